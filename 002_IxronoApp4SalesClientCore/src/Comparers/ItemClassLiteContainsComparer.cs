@@ -1,0 +1,63 @@
+using Ixrono.App4Sales.Client.Models;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Ixrono.App4Sales.Client.Core.Comparers
+{
+    /// <summary>
+    /// Two items are equal when their ItemClass matches and their Value lists share at least one
+    /// element. This overlap test is not transitive.
+    /// </summary>
+    public class ItemClassLiteContainsComparer : IEqualityComparer<ItemClassLite>
+    {
+        private static ItemClassLiteContainsComparer _instance;
+
+        public static ItemClassLiteContainsComparer Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new ItemClassLiteContainsComparer();
+                }
+                return _instance;
+            }
+        }
+        public bool Equals(ItemClassLite x, ItemClassLite y)
+        {
+            if (x == null && y == null)
+            {
+                return true;
+            }
+
+            if (x == null || y == null)
+            {
+                return false;
+            }
+
+            if (x.ItemClass != y.ItemClass)
+            {
+                return false;
+            }
+
+            if (x.Value == null && y.Value == null)
+            {
+                return true;
+            }
+
+            return x.Value.Any(e => y.Value.Any(g => g == e));
+        }
+
+        public int GetHashCode(ItemClassLite obj)
+        {
+            // Null, nonzero ItemClass and empty Value all hash to 0, so Equals alone separates
+            // them.
+            if (obj == null || obj.ItemClass != 0 || !obj.Value.Any())
+            {
+                return 0;
+            }
+
+            return $"{obj.ItemClass}{string.Join(",", obj.Value)}".GetHashCode();
+        }
+    }
+}

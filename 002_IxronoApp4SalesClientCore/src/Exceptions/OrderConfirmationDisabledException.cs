@@ -1,0 +1,14 @@
+using System;
+
+namespace Ixrono.App4Sales.Client.Core.Exceptions
+{
+    /// <summary>
+    /// Carries no message or data. The type alone signals the condition.
+    /// </summary>
+    public class OrderConfirmationDisabledException : Exception
+    {        
+        public OrderConfirmationDisabledException()
+        {            
+        }
+    }
+}

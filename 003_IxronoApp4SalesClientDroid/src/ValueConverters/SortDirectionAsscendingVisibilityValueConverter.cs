@@ -1,0 +1,22 @@
+using MvvmCross.Plugin.Visibility;
+using MvvmCross.UI;
+using Ixrono.App4Sales.Client.Models.Enums;
+using System;
+using System.Globalization;
+
+namespace Ixrono.App4Sales.Client.Droid.ValueConverters
+{
+    public class SortDirectionAsscendingVisibilityValueConverter : MvxVisibilityValueConverter
+    {
+        protected override MvxVisibility Convert(object value, object parameter, CultureInfo culture)
+        {
+            // Assumes a non-null SortDirection value; anything else throws.
+            if ((SortDirection)value == SortDirection.Asc)
+            {
+                return MvxVisibility.Visible;
+            }
+
+            return MvxVisibility.Collapsed;
+        }
+    }
+}
