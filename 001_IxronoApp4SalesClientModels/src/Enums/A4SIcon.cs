@@ -19,6 +19,23 @@ namespace Ixrono.App4Sales.Client.Models.Enums
         History,
         AddCustomer,
         Locked,
-        Unlocked
+        Unlocked,
+        Menu,
+        CarouselView,
+        AddCircle,
+        Barcode,
+        LockOpen,
+        Item,
+        Calculator,
+        Admin,
+        Database,
+        Tag,
+        Cart,
+        Quotation,
+        ItemReference,
+        RetailItems,
+        Information,
+        Role,
+        Camera
     }
 }

@@ -7,6 +7,7 @@ namespace Ixrono.App4Sales.Client.Models.Enums
     {
         Left,
         Center,
-        Right
+        Right,
+        Start
     }
 }

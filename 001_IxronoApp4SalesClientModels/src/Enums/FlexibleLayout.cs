@@ -17,6 +17,17 @@ namespace Ixrono.App4Sales.Client.Models.Enums
         EntityDetails,
         CustomList,
         InvoiceHistory,
-        InvoiceLines
+        InvoiceLines,
+        DocumentHistoryLines,
+        Entity,
+        Form,
+        List,
+        OfflineOrder,
+        HistoryByCustomer,
+        Generic_History_of_customer,
+        SingleOrderNoLines,
+        ListView,
+        TwoColumns,
+        PictureGrid
     }
 }

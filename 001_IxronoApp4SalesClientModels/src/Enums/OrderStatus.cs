@@ -9,6 +9,10 @@ namespace Ixrono.App4Sales.Client.Models.Enums
         Incomplete,
         Deleted,
         Sent,
-        WorkingCopy
+        WorkingCopy,
+        Stored,
+        Backup,
+        SendToBackoffice,
+        OrdersSend
     }
 }

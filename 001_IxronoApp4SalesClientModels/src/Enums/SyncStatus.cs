@@ -9,6 +9,9 @@ namespace Ixrono.App4Sales.Client.Models.Enums
         Skipped,
         Running,
         Done,
-        Saving
+        Saving,
+        InProgress,
+        Finished,
+        NotActivated
     }
 }

@@ -8,6 +8,9 @@ namespace Ixrono.App4Sales.Client.Models.Requests
         Unknown,
         Portal,
         ManualEntry,
-        CustomerPrice
+        CustomerPrice,
+        Manual,
+        PriceList,
+        System
     }
 }

@@ -142,11 +142,11 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
 			}
 			else if (definition.UniqueName.IsEquals("UsesPriceField"))
 			{
-				return NewCustomerFieldType.Pricelist;
+				return NewCustomerFieldType.PriceList;
 			}
 			else if (definition.UniqueName.IsEquals("VatLiable"))
 			{
-				return NewCustomerFieldType.VatType;
+				return NewCustomerFieldType.VatLiable;
 			}
 			else if(definition.UniqueName.IsEquals("PaymentConditionCode"))
 			{
@@ -154,7 +154,7 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
 			}
 			else if (definition.FieldType.IsEquals("numeric") || definition.FieldType.IsEquals("number"))
 			{
-				return NewCustomerFieldType.Number;
+				return NewCustomerFieldType.Numeric;
 			}
 			else if (definition.FieldType.IsEquals("date") || definition.FieldType.IsEquals("datetime"))
 			{
@@ -166,7 +166,7 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
 			}
 			else if (definition.FieldType.IsEquals("dropdown"))
 			{
-				return NewCustomerFieldType.DropDown;
+				return NewCustomerFieldType.Dropdown;
 			}
 			return NewCustomerFieldType.Text;
 		}

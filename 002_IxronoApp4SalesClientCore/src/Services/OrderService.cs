@@ -619,7 +619,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
                         // Back-office prices are customer-specific, so they are dropped for the
                         // new customer and the line counts as unchanged again.
                         orderLine.CustomPrice = null;
-                        orderLine.AddChangeFlag(ChangeStatus.NoChange);
+                        orderLine.AddChangeFlag(ChangeStatus.None);
                     }
                 }
             }

@@ -367,7 +367,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                             // Non-home editions are placed from 10 upward, after the fixed items
                             // (sequences 0 to 7); for example an edition with Sequence 3 sorts at
                             // 13.
-                            menu.Add(new EditionMenuItem(edition, LanguageService, 10 + edition.Sequence, A4SIcon.LookBook));
+                            menu.Add(new EditionMenuItem(edition, LanguageService, 10 + edition.Sequence, A4SIcon.Lookbook));
                         }
                     }
                 }

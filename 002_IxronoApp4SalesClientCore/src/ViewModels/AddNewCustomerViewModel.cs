@@ -204,13 +204,13 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         {
             Address address1 = new Address
             {
-                AddressType = AddressType.Visit,
+                AddressType = AddressType.VIS,
                 IsMainAddress = true,
             };
 
             Address address2 = new Address
             {
-                AddressType = AddressType.Delivery,
+                AddressType = AddressType.DEL,
                 IsMainAddress = true,
             };
 

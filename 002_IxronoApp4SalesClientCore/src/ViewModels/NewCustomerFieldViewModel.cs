@@ -171,7 +171,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 if (_vatLiableSource != null)
                     return _vatLiableSource;
 
-                if (Type == NewCustomerFieldType.VATLiable)
+                if (Type == NewCustomerFieldType.VatLiable)
                 {
                     _vatLiableSource = new List<SelectableObject>()
                     {   new SelectableObject { Code = "", Name = "Choose".Translate()},
@@ -194,7 +194,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 if (_dropdownSource != null)
                     return _dropdownSource;
 
-                if (Type == NewCustomerFieldType.DropDown)
+                if (Type == NewCustomerFieldType.Dropdown)
                 {
                     // The placeholder has a null Id, so choosing it sets Value to null.
                     _dropdownSource = new List<CustomDropdownValue>() { new CustomDropdownValue() { Id = null, Name = "Choose".Translate() } };
@@ -242,7 +242,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                     // the placeholder.
                     CountryValue = CountrySource?.FirstOrDefault(x => x.IsoCode.IsEquals(FieldDefinition.DefaultValue));
                     break;
-                case NewCustomerFieldType.DropDown:
+                case NewCustomerFieldType.Dropdown:
                     // The HasValue check skips the placeholder, whose null Id would otherwise turn
                     // into an empty string.
                     DropdownValue = DropdownSource?.FirstOrDefault(x => x.Id.HasValue && x.Id.ToString().IsEquals(FieldDefinition.DefaultValue));
@@ -256,7 +256,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 case NewCustomerFieldType.PriceList:
                     PriceListValue = PriceListSource?.FirstOrDefault(x => x.Id.ToString().IsEquals(FieldDefinition.DefaultValue));
                     break;
-                case NewCustomerFieldType.VATLiable:
+                case NewCustomerFieldType.VatLiable:
                     VatLiableValue = VatLiableSource?.FirstOrDefault(x => x.Code.IsEquals(FieldDefinition.DefaultValue));
                     break;
                 case NewCustomerFieldType.PaymentCondition:

@@ -51,7 +51,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 _deliveryAddresses =
                     new ObservableCollection<Address>(
                         OrderService.Customer?.Addresses?.OrderByDescending(x => x.IsMainAddress)
-                            .Where(x => x.AddressType == AddressType.Delivery));
+                            .Where(x => x.AddressType == AddressType.DEL));
             }
         }
 

@@ -96,7 +96,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 AddressLine2 = AddressLine2,
                 AddressLine3 = AddressLine3,
                 PostalCode = PostalCode,
-                AddressType = AddressType.Delivery,
+                AddressType = AddressType.DEL,
                 City = City,
                 Country = Country,
                 IsMainAddress = false,

@@ -333,7 +333,7 @@ namespace Ixrono.App4Sales.Client.Droid.Extensions
                 case NewCustomerFieldType.Numeric:
                     return CreateEditText(field, context, currentId, false, true);
 
-                case NewCustomerFieldType.Checkbox:
+                case NewCustomerFieldType.Boolean:
                     return field.CreateSwitchCompat(context, currentId);
 
                 case NewCustomerFieldType.Date:
@@ -344,7 +344,7 @@ namespace Ixrono.App4Sales.Client.Droid.Extensions
                     // gives -1 from IndexOf, which is passed to SetSelection as is.
                     return field.CreateSpinner(context, layoutInflater, currentId, field.GenderSource, field.GenderSource.IndexOfSafe(field.GenderValue), (position) => field.GenderValue = field.GenderSource[position]);
 
-                case NewCustomerFieldType.VatLiabale:
+                case NewCustomerFieldType.VatLiable:
                     return field.CreateSpinner(context, layoutInflater, currentId, field.VatLiableSource, field.VatLiableSource.IndexOfSafe(field.VatLiableValue), (position) => field.VatLiableValue = field.VatLiableSource[position]);
 
                 case NewCustomerFieldType.PaymentCondition:
@@ -359,7 +359,7 @@ namespace Ixrono.App4Sales.Client.Droid.Extensions
                 case NewCustomerFieldType.Language:
                     return field.CreateSpinner(context, layoutInflater, currentId, field.LanguageSource, field.LanguageSource.IndexOfSafe(field.LanguageValue), (position) => field.LanguageValue = field.LanguageSource[position]);
 
-                case NewCustomerFieldType.CustomDropdown:
+                case NewCustomerFieldType.Dropdown:
                     return field.CreateSpinner(context, layoutInflater, currentId, field.DropdownSource, field.DropdownSource.IndexOfSafe(field.DropdownValue), (position) => field.DropdownValue = field.DropdownSource[position]);
 
                 default:

@@ -11,7 +11,7 @@ namespace Ixrono.App4Sales.Client.Droid.ValueConverters
         protected override MvxVisibility Convert(object value, object parameter, CultureInfo culture)
         {
             // Assumes a non-null SortDirection value; anything else throws.
-            if ((SortDirection)value == SortDirection.Desc)
+            if ((SortDirection)value == SortDirection.Descending)
             {
                 return MvxVisibility.Visible;
             }

@@ -1,0 +1,21 @@
+using System;
+using Ixrono.App4Sales.Client.Models.Enums;
+
+namespace Ixrono.App4Sales.Client.Models
+{
+    public class Address
+    {
+        public AddressType AddressType { get; set; }
+        public Guid Id { get; set; }
+        public bool IsMainAddress { get; set; }
+        public string AddressLine1 { get; set; }
+        public string AddressLine2 { get; set; }
+        public string AddressLine3 { get; set; }
+        public string BackofficeId { get; set; }
+        public string City { get; set; }
+        public string Country { get; set; }
+        public string CountryCode { get; set; }
+        public string PostalCode { get; set; }
+        public string State { get; set; }
+    }
+}

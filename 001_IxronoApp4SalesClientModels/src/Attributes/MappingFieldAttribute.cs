@@ -1,0 +1,9 @@
+using System;
+
+namespace Ixrono.App4Sales.Client.Models.Attributes
+{
+    public class MappingFieldAttribute : Attribute
+    {
+        public string Id { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ixrono.App4Sales.Client.Models
+{
+    public class Country
+    {
+        public string IsoCode { get; set; }
+        public string Value { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Ixrono.App4Sales.Client.Models
+{
+    public class Dashboard
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ixrono.App4Sales.Client.Models
+{
+    public class LinkedItem
+    {
+        public string ItemCode { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ixrono.App4Sales.Client.Models
+{
+    public enum LogLevel
+    {
+        Debug,
+        Error,
+        Info
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ixrono.App4Sales.Client.Models
+{
+    public class PaymentCondition
+    {
+        public string Code { get; set; }
+        public string Description { get; set; }
+    }
+}

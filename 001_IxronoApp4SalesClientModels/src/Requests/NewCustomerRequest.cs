@@ -1,0 +1,7 @@
+namespace Ixrono.App4Sales.Client.Models.Requests
+{
+    public class NewCustomerRequest : BaseRequest
+    {
+        public Customer Customer { get; set; }
+    }
+}
