@@ -31,7 +31,7 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
 			};
 		}
 
-		public static string GetCurrencySymbol(this Customer customer, OrderType orderType, string defaultCurrency)
+		public static string GetCurrencySymbol(this Customer customer, OrderType orderType, string defaultCurrency = null)
 		{
 			// The order type's price list currency goes first, then the customer's price list
 			// currency, then the default.

@@ -44,7 +44,7 @@ namespace Ixrono.App4Sales.Client.Core.Interfaces
         /// <summary>
         /// withDiscount selects whether the customer discount is applied to the returned price.
         /// </summary>
-        decimal GetDisplayPrice(ItemBase item, bool withDiscount);
+        decimal GetDisplayPrice(ItemBase item, bool withDiscount = false);
 
         /// <summary>
         /// Picture sync info records which item pictures are on the device so sync can compare

@@ -89,11 +89,11 @@ namespace Ixrono.App4Sales.Client.Core.Interfaces
         Task<List<StoredOrder>> GetStoredOrders(OrderStatus status);
 
         decimal GetCustomerPrice(ItemBase item, bool withDiscount = true, Customer customer = null);
-        Task<bool> LoadPricesFromBackoffice(Order order);
+        Task<bool> LoadPricesFromBackoffice(Order order = null);
         /// <summary>
         /// resetSignature clears the signature, since edits after signing invalidate it.
         /// </summary>
-        Task SaveChanges(bool resetSignature, bool updateAllOrders = false);
+        Task SaveChanges(bool resetSignature = false, bool updateAllOrders = false);
         void SaveSignature(string signatureBase64, PointF[] drawingPoints);
         void UpdateOrderTypes(OrderType defaultOrderType);
         void UpdateOrderAttachments(List<Attachment> attachments);

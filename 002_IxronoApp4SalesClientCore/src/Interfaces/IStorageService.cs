@@ -33,7 +33,7 @@ namespace Ixrono.App4Sales.Client.Core.Interfaces
 		/// </summary>
 		TObject GetObject<TObject>(string directory = null, string uniqueKey = null, bool enableCaching = false) where TObject : class, new();
 		Task<TObject> GetObjectAsync<TObject>(string directory = null, string uniqueKey = null, bool enableCaching = false) where TObject : class, new();
-		Task<bool> DeleteFileAsync(string directory, string uniqueKey, string extension);
+		Task<bool> DeleteFileAsync(string directory, string uniqueKey, string extension = ".json");
 		Task<bool> MoveFileAsync(string uniqueKey, string extension, string source, string destination);
 		Task<bool> StoreFileAsync(string directory, string uniqueKey, byte[] content, string extension);
 		string GetFilePath(string directory, string uniqueKey, string extension);

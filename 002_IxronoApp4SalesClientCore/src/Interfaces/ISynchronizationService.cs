@@ -2,12 +2,10 @@ using System.Threading.Tasks;
 using System.Net.Http;
 using Acr.UserDialogs;
 using Ixrono.MvvmcrossEx.Core;
-using Ixrono.MvvmcrossEx.Services;
 using Ixrono.App4Sales.Client.Core;
 using Ixrono.App4Sales.Client.Core.Settings;
 using Ixrono.App4Sales.Client.Core.Services;
 using Ixrono.App4Sales.Client.Models;
-using Ixrono.MvvmcrossEx.Logging;
 using Ixrono.App4Sales.Client.Models.Enums;
 
 namespace Ixrono.App4Sales.Client.Core.Interfaces

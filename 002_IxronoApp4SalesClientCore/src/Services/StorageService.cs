@@ -3,18 +3,14 @@ using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Models;
 using Ixrono.App4Sales.Client.Models.Enums;
 using Ixrono.MvvmcrossEx.Core;
-using Ixrono.MvvmcrossEx.Logging;
 using Ixrono.MvvmcrossEx.Interfaces;
-using Ixrono.MvvmcrossEx.Services;
-using Ixrono.MvvmcrossEx.Utils;
-using Xamarin.Essentials;
 
 namespace Ixrono.App4Sales.Client.Core.Services
 {
 	/// <summary>
 	/// The counts are nullable, so an update can carry a status without progress numbers.
 	/// </summary>
-	public delegate void UpdateCallback(SyncInfo syncInfo, SyncStatus status, int? currentCount, int? totalCount);
+	public delegate void UpdateCallback(SyncInfo syncInfo, SyncStatus status, int? currentCount = null, int? totalCount = null);
 	/// <summary>
 	/// Reports a failure together with the SyncInfo it belongs to.
 	/// </summary>

@@ -1,4 +1,3 @@
-using MoreLinq.Extensions;
 using MvvmCross;
 using Ixrono.App4Sales.Client.Core.Exceptions;
 using Ixrono.App4Sales.Client.Core.Extensions;

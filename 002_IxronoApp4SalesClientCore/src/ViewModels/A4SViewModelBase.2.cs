@@ -13,6 +13,7 @@ using Ixrono.App4Sales.Client.Models;
 using Ixrono.App4Sales.Client.Models.Enums;
 using Ixrono.App4Sales.Client.Models.Responses;
 using Ixrono.MvvmcrossEx.Core.Extensions;
+using StringExtensions = Ixrono.MvvmcrossEx.Core.Extensions.StringExtensions;
 using Ixrono.MvvmcrossEx.Core.Services;
 using Ixrono.MvvmcrossEx.Core.Utils;
 using Ixrono.MvvmcrossEx.Core.ViewModels;

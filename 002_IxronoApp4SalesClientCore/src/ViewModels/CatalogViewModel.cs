@@ -5,6 +5,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
     using Extensions;
     using Interfaces;
     using Models;
+    using Ixrono.App4Sales.Client.Models;
     using Models.Enums;
     using MvvmCross;
     using MvvmCross.Commands;

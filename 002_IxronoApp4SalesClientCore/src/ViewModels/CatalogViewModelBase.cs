@@ -8,6 +8,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
     using Extensions;
     using Interfaces;
     using Models;
+    using Ixrono.App4Sales.Client.Models;
     using MvvmCross.Commands;
     using Ixrono.MvvmcrossEx.Core.Extensions;
     using ViewModels.Requests;

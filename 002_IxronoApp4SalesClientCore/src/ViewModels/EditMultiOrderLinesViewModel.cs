@@ -3,7 +3,6 @@ using MvvmCross.ViewModels;
 using Ixrono.App4Sales.Client.Core.Extensions;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Core.Models;
-using Ixrono.App4Sales.Client.Core.Properties;
 using Ixrono.App4Sales.Client.Core.Utils;
 using Ixrono.App4Sales.Client.Core.ViewModels.Requests;
 using Ixrono.App4Sales.Client.Models;

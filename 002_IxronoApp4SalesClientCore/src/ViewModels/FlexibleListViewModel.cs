@@ -84,7 +84,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         {
             base.SaveStateToBundle(bundle);
 
-            bundle.SaveState(this, _request);
+            bundle.SaveState<FlexibleListViewModel>(_request);
         }
 
         protected override void ReloadFromBundle(IMvxBundle state)

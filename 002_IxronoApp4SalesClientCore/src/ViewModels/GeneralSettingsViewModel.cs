@@ -1,4 +1,3 @@
-using Ixrono.App4Sales.Client.Core.Helpers;
 using Ixrono.App4Sales.Client.Core.Settings;
 using Ixrono.App4Sales.Client.Models;
 using Ixrono.MvvmcrossEx.Core.Extensions;

@@ -4,7 +4,6 @@ using Ixrono.App4Sales.Client.Models;
 using Ixrono.App4Sales.Client.Core.ViewModels.Requests;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Core.Extensions;
-using Ixrono.App4Sales.Client.Models.ECommerce;
 
 namespace Ixrono.App4Sales.Client.Core.ViewModels
 {

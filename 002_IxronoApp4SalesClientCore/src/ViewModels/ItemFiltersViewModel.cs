@@ -11,7 +11,6 @@ using Ixrono.MvvmcrossEx.Core.Extensions;
 using Ixrono.MvvmcrossEx.Core.Services;
 using System.Runtime.CompilerServices;
 using Ixrono.MvvmcrossEx.Models;
-using Ixrono.App4Sales.Client.Models.ECommerce;
 
 namespace Ixrono.App4Sales.Client.Core.ViewModels
 {

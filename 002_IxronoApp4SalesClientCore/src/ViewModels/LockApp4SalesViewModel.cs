@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Ixrono.App4Sales.Client.Core.Extensions;
+using Ixrono.MvvmcrossEx.Core.Extensions;
 using Ixrono.App4Sales.Client.Core.Settings;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross;

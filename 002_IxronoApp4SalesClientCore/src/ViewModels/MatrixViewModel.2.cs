@@ -1,17 +1,10 @@
 using System.Collections.Generic;
-using MoreLinq;
 using Ixrono.MvvmcrossEx.Core;
-using Ixrono.MvvmcrossEx.Commands;
 using Ixrono.MvvmcrossEx.Interfaces;
-using Ixrono.MvvmcrossEx.Messengers;
-using Ixrono.MvvmcrossEx.Services;
-using Ixrono.MvvmcrossEx.Visitors;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Core.Services;
 using Ixrono.App4Sales.Client.Models;
-using Ixrono.MvvmcrossEx.Logging;
 using MvvmCross.ViewModels;
-using Ixrono.MvvmcrossEx.ViewModels;
 
 namespace Ixrono.App4Sales.Client.Core.ViewModels
 {

@@ -1,4 +1,3 @@
-using Ixrono.App4Sales.Client.Core.Constants;
 using System.Threading.Tasks;
 using Ixrono.App4Sales.Client.Models;
 using MvvmCross.ViewModels;

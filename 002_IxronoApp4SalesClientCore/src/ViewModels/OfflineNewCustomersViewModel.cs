@@ -9,8 +9,6 @@ using Ixrono.App4Sales.Client.Core.Utils;
 using Ixrono.App4Sales.Client.Models.Enums;
 using Ixrono.MvvmcrossEx.Core.Exceptions;
 using Ixrono.MvvmcrossEx.Core.Extensions;
-using Xamarin.Essentials;
-using Geolocation = Xamarin.Essentials.Geolocation;
 
 namespace Ixrono.App4Sales.Client.Core.ViewModels
 {

@@ -1,7 +1,6 @@
 using MvvmCross.Commands;
 using MvvmCross.ViewModels;
 using Ixrono.App4Sales.Client.Core.Extensions;
-using Ixrono.App4Sales.Client.Core.LoadingDialog;
 using Ixrono.App4Sales.Client.Core.Models;
 using Ixrono.App4Sales.Client.Core.Services;
 using Ixrono.App4Sales.Client.Core.Settings;

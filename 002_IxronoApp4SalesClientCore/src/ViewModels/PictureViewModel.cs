@@ -1,5 +1,4 @@
 using Ixrono.App4Sales.Client.Core.Interfaces;
-using Ixrono.App4Sales.Client.Core.Services.Dynamics.Items;
 using Ixrono.App4Sales.Client.Core.ViewModels.Requests;
 using System;
 using System.Collections.Generic;

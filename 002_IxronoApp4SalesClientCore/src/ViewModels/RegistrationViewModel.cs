@@ -1,5 +1,6 @@
 using MvvmCross.ViewModels;
 using Ixrono.App4Sales.Client.Core.Extensions;
+using Ixrono.MvvmcrossEx.Core.Extensions;
 using Ixrono.App4Sales.Client.Core.Services;
 using Ixrono.App4Sales.Client.Core.ViewModels.Requests;
 using Ixrono.App4Sales.Client.Models;

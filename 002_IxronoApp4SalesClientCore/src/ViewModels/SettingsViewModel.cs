@@ -3,7 +3,6 @@ using MvvmCross;
 using Ixrono.App4Sales.Client.Core.Extensions;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.MvvmcrossEx.Core.Extensions;
-using Ixrono.MvvmcrossEx.Core.Navigation;
 
 namespace Ixrono.App4Sales.Client.Core.ViewModels
 {

@@ -2,7 +2,6 @@ using MvvmCross.ViewModels;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Core.Settings;
 using Ixrono.MvvmcrossEx.Core.Extensions;
-using Ixrono.MvvmcrossEx.Core.Settings;
 using System;
 
 namespace Ixrono.App4Sales.Client.Core.ViewModels

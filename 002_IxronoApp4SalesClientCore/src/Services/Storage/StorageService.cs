@@ -23,7 +23,6 @@ namespace Ixrono.App4Sales.Client.Core.Services.Storage
     using Ixrono.MvvmcrossEx.Models;
     using MvvmCross;
     using MvvmCross.Base;
-    using Xamarin.Essentials;
 
     /// <inheritdoc />
     public sealed class StorageService : StorageServiceBase, IStorageService

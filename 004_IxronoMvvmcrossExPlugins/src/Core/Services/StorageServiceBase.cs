@@ -15,7 +15,7 @@ namespace Ixrono.MvvmcrossEx.Core.Services
     /// Objects and lists as JSON files, and binary files, through the app's IMvxFileStore. A file is
     /// {GetFullDirectory(directory)}/{uniqueKey}{extension}; without a key an object is named after
     /// its type (a list after its element type). Batches are files 0.json, 1.json... holding the
-    /// objects whose Index / batch size is that number. Objects read or written with caching stay
+    /// objects whose Index / batch size is that number. A list that has no file is empty. Objects read or written with caching stay
     /// in Cache by their key.
     /// </summary>
     public abstract class StorageServiceBase : NotifyPropertyChanged
@@ -100,7 +100,7 @@ namespace Ixrono.MvvmcrossEx.Core.Services
 
         public List<TObject> GetList<TObject>(string directory = null, string uniqueKey = null)
         {
-            return Read<List<TObject>>(GetFullPath(directory, KeyOf<TObject>(uniqueKey)));
+            return Read<List<TObject>>(GetFullPath(directory, KeyOf<TObject>(uniqueKey))) ?? new List<TObject>();
         }
 
         public Task<List<TObject>> GetListAsync<TObject>(string directory = null)
