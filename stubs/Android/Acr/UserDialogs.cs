@@ -174,6 +174,11 @@ namespace Acr.UserDialogs
         public static List<string> Toasts { get; } = new List<string>();
 
         public static IUserDialogs Instance { get; set; } = new UserDialogsImpl();
+
+        /// <summary>The dialogs show on the device, whichever activity is on top.</summary>
+        public static void Init(Android.App.Activity activity)
+        {
+        }
     }
 
     public class SynchronizedList

@@ -1,0 +1,382 @@
+// Stand-in for Mono.Android's Android.App (not served here): activities and their back stack, run by the device.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.App
+{
+    public enum Result
+    {
+        Canceled = 0,
+        Ok = -1
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ActivityAttribute : Attribute
+    {
+        public bool MainLauncher { get; set; }
+        public string Theme { get; set; }
+        public bool NoHistory { get; set; }
+        public string Label { get; set; }
+        public SoftInput WindowSoftInputMode { get; set; }
+        public ConfigChanges ConfigurationChanges { get; set; }
+        public ScreenOrientation ScreenOrientation { get; set; }
+    }
+
+    public class Application : ContextWrapper
+    {
+        public static Context Context { get; } = new Application();
+    }
+
+    public class Activity : ContextThemeWrapper
+    {
+        public Intent Intent { get; set; }
+        public Window Window { get; } = new Window();
+        public IWindowManager WindowManager { get; } = new WindowManager();
+        public View CurrentFocus => null;
+        public MenuInflater MenuInflater => new MenuInflater(this);
+        public ComponentName ComponentName { get; } = new ComponentName();
+        public FragmentManager FragmentManager { get; } = new FragmentManager();
+        public ScreenOrientation RequestedOrientation { get; set; }
+
+        /// <summary>The view tree on screen.</summary>
+        public View ContentView { get; private set; }
+
+        /// <summary>The toolbar menu, once OnCreateOptionsMenu has filled it.</summary>
+        public IMenu OptionsMenu { get; internal set; }
+
+        public bool IsFinishing { get; internal set; }
+
+        public View FindViewById(int id) => ContentView?.FindViewById(id);
+
+        public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
+
+        public virtual void SetContentView(int layoutResID) => SetContentView(new LayoutInflater(this).Inflate(layoutResID, null));
+
+        public virtual void SetContentView(View view) => ContentView = view;
+
+        public void RunOnUiThread(Action action)
+        {
+            if (Looper.MainLooper.IsCurrentThread)
+            {
+                action();
+            }
+            else
+            {
+                Looper.MainLooper.Post(action);
+            }
+        }
+
+        public void StartActivityForResult(Intent intent, int requestCode) => ActivityThread.StartActivity(intent, this, requestCode);
+
+        public virtual void Finish() => ActivityThread.Finish(this);
+
+        public void SetResult(Result resultCode, Intent data = null)
+        {
+            ResultCode = resultCode;
+            ResultData = data;
+        }
+
+        internal Result ResultCode { get; private set; } = Result.Canceled;
+        internal Intent ResultData { get; private set; }
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnRestart() { }
+        protected virtual void OnPostCreate(Bundle savedInstanceState) { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
+        public virtual void OnBackPressed() => Finish();
+        public virtual void OnConfigurationChanged(Configuration newConfig) { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
+        public virtual bool OnCreateOptionsMenu(IMenu menu) => false;
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+        public virtual bool OnTouchEvent(MotionEvent e) => false;
+        public virtual void OnWindowFocusChanged(bool hasFocus) { }
+        public virtual ActionMode StartActionMode(ActionMode.ICallback callback) => ActionMode.Start(this, callback);
+
+        internal void PerformCreate()
+        {
+            OnCreate(null);
+            OnStart();
+            OnPostCreate(null);
+            OnResume();
+            var menu = new Menu(this);
+            if (OnCreateOptionsMenu(menu))
+            {
+                OptionsMenu = menu;
+            }
+        }
+
+        internal void PerformRestart()
+        {
+            OnRestart();
+            OnStart();
+            OnResume();
+        }
+
+        internal void PerformStop()
+        {
+            OnPause();
+            OnStop();
+        }
+
+        internal void PerformDestroy() => OnDestroy();
+
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+    }
+
+    /// <summary>
+    /// The device's side of Android: it starts the app's activities and keeps their back stack, and
+    /// finds the app's resources (ids through its Resource class, files in its Resources folder).
+    /// </summary>
+    public static class ActivityThread
+    {
+        private static readonly List<Activity> Stack = new List<Activity>();
+        private static readonly Dictionary<Activity, (Activity Caller, int RequestCode)> Callers = new Dictionary<Activity, (Activity, int)>();
+        private static Type _resource;
+        private static List<XElement> _values;
+
+        public static Assembly App { get; private set; }
+        public static string ResourcesFolder { get; private set; }
+
+        /// <summary>The dialogs of the app's own (not Acr) dialogs that are showing.</summary>
+        public static List<Dialog> Dialogs { get; } = new List<Dialog>();
+
+        public static IReadOnlyList<Activity> Activities
+        {
+            get
+            {
+                lock (Stack)
+                {
+                    return Stack.ToList();
+                }
+            }
+        }
+
+        public static Activity Top => Activities.LastOrDefault();
+
+        /// <summary>Starts the app's activity marked MainLauncher, on the main looper.</summary>
+        public static void Launch(Assembly app, string resourcesFolder)
+        {
+            App = app;
+            ResourcesFolder = resourcesFolder;
+            _resource = app.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
+            var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            Looper.MainLooper.Post(() => StartActivity(new Intent(Application.Context, launcher)));
+        }
+
+        public static void StartActivity(Intent intent) => StartActivity(intent, null, 0);
+
+        internal static void StartActivity(Intent intent, Activity caller, int requestCode)
+        {
+            if (intent.Type == null)
+            {
+                return;
+            }
+
+            var previous = Top;
+            if (intent.Flags.HasFlag(ActivityFlags.ClearTop))
+            {
+                var existing = Activities.LastOrDefault(a => a.GetType() == intent.Type);
+                if (existing != null)
+                {
+                    foreach (var above in Activities.SkipWhile(a => a != existing).Skip(1).Reverse())
+                    {
+                        Remove(above);
+                    }
+
+                    if (intent.Flags.HasFlag(ActivityFlags.SingleTop))
+                    {
+                        existing.PerformRestart();
+                        return;
+                    }
+
+                    Remove(existing);
+                    previous = null;
+                }
+            }
+
+            var activity = (Activity)Activator.CreateInstance(intent.Type);
+            activity.Intent = intent;
+            lock (Stack)
+            {
+                Stack.Add(activity);
+                if (caller != null)
+                {
+                    Callers[activity] = (caller, requestCode);
+                }
+            }
+
+            if (previous != null && Activities.Contains(previous))
+            {
+                previous.PerformStop();
+                if (previous.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
+                {
+                    Remove(previous);
+                }
+            }
+
+            activity.PerformCreate();
+        }
+
+        public static void Finish(Activity activity)
+        {
+            if (activity.IsFinishing)
+            {
+                return;
+            }
+
+            var wasTop = Top == activity;
+            Remove(activity);
+            if (wasTop && Top != null)
+            {
+                Top.PerformRestart();
+            }
+        }
+
+        private static void Remove(Activity activity)
+        {
+            (Activity Caller, int RequestCode) caller;
+            bool hasCaller;
+            lock (Stack)
+            {
+                if (!Stack.Remove(activity))
+                {
+                    return;
+                }
+
+                hasCaller = Callers.Remove(activity, out caller);
+            }
+
+            activity.IsFinishing = true;
+            activity.PerformStop();
+            activity.PerformDestroy();
+            if (hasCaller)
+            {
+                caller.Caller.PerformActivityResult(caller.RequestCode, activity.ResultCode, activity.ResultData);
+            }
+        }
+
+        /// <summary>The name of a resource id of the app, e.g. "login_auth" for Resource.Id.login_auth.</summary>
+        public static string ResourceName(int id) => _resource?.GetNestedTypes()
+            .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
+            .FirstOrDefault(f => f.IsLiteral && f.FieldType == typeof(int) && (int)f.GetRawConstantValue() == id)?.Name;
+
+        /// <summary>The id of "@kind/name" (e.g. @+id/login_auth, @layout/Login), or 0.</summary>
+        public static int ResourceId(string reference)
+        {
+            var parts = reference.TrimStart('@', '+').Split('/');
+            var kind = parts[0] switch
+            {
+                "id" => "Id",
+                "layout" => "Layout",
+                "string" => "String",
+                "drawable" => "Drawable",
+                "mipmap" => "Mipmap",
+                "color" => "Color",
+                "menu" => "Menu",
+                "bool" => "Boolean",
+                "anim" => "Animation",
+                "style" => "Style",
+                _ => parts[0]
+            };
+            var field = _resource?.GetNestedType(kind)?.GetField(parts[1], BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
+            return field == null ? 0 : (int)field.GetRawConstantValue();
+        }
+
+        /// <summary>The XML file of a layout or menu id.</summary>
+        public static XElement Xml(string folder, int id)
+        {
+            var name = ResourceName(id);
+            var file = Directory.GetFiles(Path.Combine(ResourcesFolder, folder), "*.xml")
+                .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase));
+            if (file == null)
+            {
+                throw new Resources.NotFoundException($"{folder}/{name}");
+            }
+
+            return XElement.Load(file);
+        }
+
+        /// <summary>The entries of the app's values files (strings, bools, colours...).</summary>
+        public static List<XElement> Values() => _values ??= Directory.GetFiles(Path.Combine(ResourcesFolder, "values"), "*.xml")
+            .SelectMany(f => XElement.Load(f).Elements()).ToList();
+    }
+
+    public class Dialog : Java.Lang.Object
+    {
+        public Dialog(Context context = null)
+        {
+        }
+
+        public string Title { get; set; }
+
+        public virtual void Show()
+        {
+            lock (ActivityThread.Dialogs)
+            {
+                ActivityThread.Dialogs.Add(this);
+            }
+        }
+
+        public void Dismiss()
+        {
+            lock (ActivityThread.Dialogs)
+            {
+                ActivityThread.Dialogs.Remove(this);
+            }
+        }
+    }
+
+    public class Fragment : Java.Lang.Object
+    {
+        public Activity Activity => ActivityThread.Top;
+    }
+
+    public class FragmentManager : Java.Lang.Object
+    {
+    }
+
+    public class DialogFragment : Fragment
+    {
+        public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog();
+
+        public void Show(FragmentManager manager, string tag) => OnCreateDialog(null).Show();
+    }
+
+    public class DatePickerDialog : Dialog
+    {
+        public interface IOnDateSetListener
+        {
+            void OnDateSet(DatePicker view, int year, int month, int dayOfMonth);
+        }
+
+        public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth) : base(context)
+        {
+            Title = new DateTime(year, month + 1, dayOfMonth).ToString("yyyy-MM-dd");
+        }
+    }
+
+    public class SearchableInfo : Java.Lang.Object
+    {
+    }
+
+    public class SearchManager : Java.Lang.Object
+    {
+        public SearchableInfo GetSearchableInfo(ComponentName componentName) => new SearchableInfo();
+    }
+}
+

@@ -1,0 +1,220 @@
+// Stand-ins for Android libraries that no registry serves here: Glide, ZXing.Net.Mobile's camera views, SignaturePad,
+// PhotoView, Flexbox, App Center and Mapsui's Android map control. Nothing is drawn; the camera sees no barcode.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Android.Content;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace Com.Bumptech.Glide.Load.Engine
+{
+    public class DiskCacheStrategy : Java.Lang.Object
+    {
+        public static DiskCacheStrategy None { get; } = new DiskCacheStrategy();
+    }
+}
+
+namespace Com.Bumptech.Glide.Request
+{
+    public class RequestOptions : Java.Lang.Object
+    {
+        public RequestOptions InvokeDiskCacheStrategy(Load.Engine.DiskCacheStrategy strategy) => this;
+        public RequestOptions SkipMemoryCache(bool skip) => this;
+        public RequestOptions FitCenter() => this;
+        public RequestOptions Override(int width, int height) => this;
+    }
+}
+
+namespace Com.Bumptech.Glide
+{
+    /// <summary>Loads an image into an image view: the view then shows that file or those bytes.</summary>
+    public class RequestBuilder : Java.Lang.Object
+    {
+        private readonly string _source;
+
+        internal RequestBuilder(string source)
+        {
+            _source = source;
+        }
+
+        public RequestBuilder Apply(Request.RequestOptions options) => this;
+
+        public void Into(ImageView view) => view.Source = _source;
+    }
+
+    public class RequestManager : Java.Lang.Object
+    {
+        public RequestBuilder Load(string path) => new RequestBuilder(path);
+        public RequestBuilder Load(byte[] bytes) => new RequestBuilder($"{bytes?.Length ?? 0} bytes");
+    }
+
+    public static class Glide
+    {
+        public static RequestManager With(Context context) => new RequestManager();
+    }
+}
+
+namespace ZXing.Mobile
+{
+    public class MobileBarcodeScanningOptions
+    {
+    }
+
+    public class CameraPreviewView : SurfaceView
+    {
+        public CameraPreviewView(Context context) : base(context)
+        {
+        }
+
+        public bool IsTorchOn { get; private set; }
+        public bool IsScanning { get; private set; }
+
+        public void ToggleTorch() => IsTorchOn = !IsTorchOn;
+        public void StartScanning(Action<ZXing.Result> scanResultCallback, MobileBarcodeScanningOptions options = null) => IsScanning = true;
+        public void StopScanning() => IsScanning = false;
+    }
+
+    public class BarcodeOverlayView : View
+    {
+        public BarcodeOverlayView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+}
+
+namespace Xamarin.Controls
+{
+    /// <summary>A signature: the points drawn on it.</summary>
+    public class SignaturePadView : ViewGroup
+    {
+        public SignaturePadView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public PointF[] Points { get; private set; } = Array.Empty<PointF>();
+        public string ClearLabelText { get; set; }
+        public string CaptionText { get; set; }
+        public string SignaturePromptText { get; set; }
+
+        public void LoadPoints(PointF[] points) => Points = points ?? Array.Empty<PointF>();
+
+        public Android.Graphics.Bitmap GetImage(bool shouldCrop = true, bool keepAspectRatio = true) =>
+            new Android.Graphics.Bitmap($"signature of {Points.Length} points");
+
+        public void Clear() => Points = Array.Empty<PointF>();
+    }
+}
+
+namespace ImageViews.Photo
+{
+    public class PhotoView : ImageView
+    {
+        public PhotoView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+}
+
+namespace Com.Google.Android.Flexbox
+{
+    public class FlexboxLayout : ViewGroup
+    {
+        public FlexboxLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+
+            public int Order { get; set; }
+            public float FlexGrow { get; set; }
+        }
+    }
+}
+
+namespace Microsoft.AppCenter
+{
+    /// <summary>Records that the app started App Center; nothing is sent.</summary>
+    public static class AppCenter
+    {
+        public static List<Type> StartedServices { get; } = new List<Type>();
+
+        public static void Start(string appSecret, params Type[] services) => StartedServices.AddRange(services);
+    }
+}
+
+namespace Microsoft.AppCenter.Analytics
+{
+    public class Analytics
+    {
+    }
+}
+
+namespace Microsoft.AppCenter.Crashes
+{
+    public class Crashes
+    {
+    }
+}
+
+namespace Mapsui.UI.Android
+{
+    public class MapControl : ViewGroup, IMapControl, INavigator
+    {
+        public MapControl(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        private Map _map;
+
+        /// <summary>Showing a map runs its Home navigation.</summary>
+        public Map Map
+        {
+            get => _map;
+            set
+            {
+                _map = value;
+                _map?.Home?.Invoke(this);
+            }
+        }
+
+        public INavigator Navigator => this;
+        public Mapsui.Geometries.Point Center { get; private set; }
+        public double Resolution { get; private set; }
+
+        public event EventHandler<MapInfoEventArgs> Info;
+
+        public void NavigateTo(Mapsui.Geometries.Point center, double resolution, long duration = 0)
+        {
+            Center = center;
+            Resolution = resolution;
+        }
+
+        /// <summary>A tap on a feature of the map.</summary>
+        public void PerformInfo(Mapsui.Providers.IFeature feature) => Info?.Invoke(this, new MapInfoEventArgs { MapInfo = new MapInfo { Feature = feature } });
+    }
+}
+
+namespace Mapsui.Styles
+{
+    public class Color
+    {
+        public Color(int red, int green, int blue, int alpha = 255)
+        {
+            R = red;
+            G = green;
+            B = blue;
+            A = alpha;
+        }
+
+        public int R { get; }
+        public int G { get; }
+        public int B { get; }
+        public int A { get; }
+    }
+}
