@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 
+using Ixrono.App4Sales.Client.Models.Interfaces;
+
 namespace Ixrono.App4Sales.Client.Models
 {
-    public class OrderType
+    public class OrderType : IDisplayable
     {
         public List<ItemClassLite> ItemFilters { get; set; }
         public List<OrderHeader> OrderHeaders { get; set; }

@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Ixrono.App4Sales.Client.Models;
-using Ixrono.MvvmcrossEx.Core.NavigationEntities;
 using System;
 using System.Reflection;
 using System.Threading.Tasks;

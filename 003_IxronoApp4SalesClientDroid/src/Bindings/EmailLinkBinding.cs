@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Widget;
 using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Binding.Target;
-using Xamarin.Essentials;
 
 namespace Ixrono.App4Sales.Client.Droid.Bindings
 {

@@ -10,7 +10,6 @@ using MvvmCross.Droid.Support.V4;
 using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Binding.Target;
 using Ixrono.App4Sales.Client.Droid.Interfaces;
-using Xamarin.Essentials;
 
 namespace Ixrono.App4Sales.Client.Droid.Bindings
 {

@@ -4,7 +4,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Ixrono.App4Sales.Client.Core.ViewModels;
-using Ixrono.App4Sales.Client.Droid.Utils;
 using Ixrono.App4Sales.Client.Models;
 using Ixrono.MvvmcrossEx.Core.Extensions;
 

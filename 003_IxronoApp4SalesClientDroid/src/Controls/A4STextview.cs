@@ -1,5 +1,4 @@
 using Android.Content;
-using Android.Media.TV;
 using Android.Util;
 using Android.Widget;
 using Ixrono.App4Sales.Client.Droid.Handlers;

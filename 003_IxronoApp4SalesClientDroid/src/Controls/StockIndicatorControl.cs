@@ -4,7 +4,6 @@ using Android.Widget;
 using MvvmCross.Base;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Models;
-using Xamarin.Essentials;
 
 namespace Ixrono.App4Sales.Client.Droid.Controls
 {

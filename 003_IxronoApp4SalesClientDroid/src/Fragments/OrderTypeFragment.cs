@@ -1,7 +1,6 @@
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using MvvmCross.Droid.Support.RecyclerView;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Models;
 using Ixrono.MvvmcrossEx.Core.Extensions;

@@ -11,12 +11,10 @@ using Ixrono.App4Sales.Client.Droid.Handlers;
 using Ixrono.App4Sales.Client.Models;
 using Ixrono.MvvmcrossEx.Core;
 using Ixrono.MvvmcrossEx.Core.Extensions;
-using Java.Util.Concurrent;
 using MvvmCross;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Droid.Support.V4;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
-using Ixrono.App4Sales.Client.Droid.Bindings.TargetBindings;
 using Android.Support.V7.Widget;
 
 namespace Ixrono.App4Sales.Client.Droid.Fragments

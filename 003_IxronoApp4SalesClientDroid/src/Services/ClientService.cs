@@ -5,6 +5,7 @@ using Android.Webkit;
 using MvvmCross;
 using MvvmCross.Platforms.Android;
 using Ixrono.App4Sales.Client.Core;
+using Ixrono.App4Sales.Client.Core.Extensions;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Droid.Extensions;
 using Ixrono.MvvmcrossEx.Core;
@@ -79,7 +80,7 @@ namespace Ixrono.App4Sales.Client.Droid.Services
             // find the same list.
             languageCode = languageCode.ToUpperInvariant();
 
-            var translations = Mvx.IoCProvider.Resolve<IStorageService>().GetObject<AppTranslations>(shared: true);
+            var translations = Mvx.IoCProvider.Resolve<IStorageService>().GetObject<AppTranslations>(enableCaching: true);
 
             // Returns null for an unknown code rather than an empty list.
             if (translations.ContainsKey(languageCode))
@@ -134,9 +135,9 @@ namespace Ixrono.App4Sales.Client.Droid.Services
             {
                 var activity = Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
 
-                int screenHeight = ((Context)activity).GetScreenHeight();
+                int screenHeight = activity.GetScreenHeight();
 
-                int screenWidth = ((Context)activity).GetScreenWidth();
+                int screenWidth = activity.GetScreenWidth();
 
                 // DecodeFile returns null for a missing or unreadable file; the full screen size
                 // is returned then.

@@ -14,7 +14,6 @@ using Ixrono.App4Sales.Client.Core;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Droid.Controls;
 using Ixrono.App4Sales.Client.Droid.Extensions;
-using Ixrono.App4Sales.Client.Models.UIModels;
 using Ixrono.MvvmcrossEx.Core;
 
 namespace Ixrono.App4Sales.Client.Droid.Views

@@ -1,8 +1,6 @@
 using MvvmCross;
 using MvvmCross.Droid.Support.V4;
-using MvvmCross.Droid.Views.Attributes;
 using Ixrono.App4Sales.Client.Core.ViewModels;
-using Ixrono.MvvmcrossEx.Plugins.Droid.Views;
 using Android.App;
 using Android.Views;
 using Android.Widget;
@@ -16,9 +14,7 @@ using Ixrono.App4Sales.Client.Core.ViewModels.Requests;
 using Ixrono.App4Sales.Client.Droid.Extensions;
 using Ixrono.App4Sales.Client.Droid.Controls;
 using Ixrono.App4Sales.Client.Droid.Fragments;
-using Ixrono.App4Sales.Client.Droid.Helpers;
 using Ixrono.App4Sales.Client.Models;
-using Android.InputMethodServices;
 
 namespace Ixrono.App4Sales.Client.Droid.Views
 {

@@ -22,7 +22,6 @@ using Ixrono.App4Sales.Client.Droid.Fragments;
 using Ixrono.MvvmcrossEx.Core.Extensions;
 using Ixrono.MvvmcrossEx.Plugins;
 using ZXing.Mobile;
-using ZXing.Net.Mobile.Android;
 using static Android.Views.ViewGroup;
 
 namespace Ixrono.App4Sales.Client.Droid.Views

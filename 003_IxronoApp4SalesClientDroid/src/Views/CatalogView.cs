@@ -9,7 +9,6 @@ using Ixrono.App4Sales.Client.Droid.Adapters;
 using Ixrono.App4Sales.Client.Droid.Controls;
 using Ixrono.App4Sales.Client.Droid.Extensions;
 using Ixrono.App4Sales.Client.Droid.Fragments;
-using Ixrono.App4Sales.Client.Droid.Resources;
 using Ixrono.App4Sales.Client.Models;
 using Ixrono.App4Sales.Client.Models.Enums;
 using Ixrono.MvvmcrossEx.Core;

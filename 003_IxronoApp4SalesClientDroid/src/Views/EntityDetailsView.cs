@@ -2,7 +2,6 @@ using Android.App;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using FlexboxLayoutXamarinBindingAndroid;
 using MvvmCross.Binding.BindingContext;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Core.ViewModels.Requests;

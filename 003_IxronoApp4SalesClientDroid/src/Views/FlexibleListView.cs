@@ -4,13 +4,10 @@ using Android.Runtime;
 using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
-using MvvmCross.Binding.Converters;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Core.ViewModels.Requests;
 using Ixrono.App4Sales.Client.Droid.Controls;
-using Ixrono.App4Sales.Client.Droid.FormsHelpers;
 using Ixrono.App4Sales.Client.Models;
-using Ixrono.App4Sales.Client.Models.Actions;
 using Ixrono.App4Sales.Client.Models.Enums;
 using static Android.Views.ViewGroup;
 

@@ -1,13 +1,10 @@
 using MvvmCross;
 using MvvmCross.Binding.BindingContext;
-using MvvmCross.Core;
 using MvvmCross.Platforms.Android.Binding;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Droid.Extensions;
-using Ixrono.App4Sales.Client.Droid.Helpers;
 using Ixrono.App4Sales.Client.Droid.Services;
 using static Ixrono.App4Sales.Client.Droid.Extensions.ItemDetailsExtensions;
-using static Ixrono.App4Sales.Client.Droid.Helpers.SharedViewModelsHelper;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
@@ -28,7 +25,6 @@ using Ixrono.App4Sales.Client.Droid.Fragments;
 using Ixrono.App4Sales.Client.Droid.Handlers;
 using Ixrono.App4Sales.Client.Models;
 using Ixrono.App4Sales.Client.Models.Enums;
-using Ixrono.MvvmcrossEx.Plugins.Droid.Views;
 using Android.App;
 
 namespace Ixrono.App4Sales.Client.Droid.Views

@@ -2,15 +2,12 @@ using System.Collections.Generic;
 using MvvmCross;
 using MvvmCross.Droid.Support.V4;
 using MvvmCross.IoC;
-using MvvmCross.Logging;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Core.Services;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Droid.Extensions;
 using Ixrono.App4Sales.Client.Droid.Fragments;
-using Ixrono.App4Sales.Client.Droid.Helpers;
 using Ixrono.App4Sales.Client.Models;
-using Ixrono.MvvmcrossEx.Plugins.Droid.Views;
 
 namespace Ixrono.App4Sales.Client.Droid.Views
 {
@@ -71,7 +68,7 @@ namespace Ixrono.App4Sales.Client.Droid.Views
                 _thumbnailUrls = value;
                 // The view model must implement IThumbnailViewModel. Otherwise the cast throws
                 // when thumbnails are bound.
-                SharedViewModelsHelper.CreateImageThumbnails(this, _thumbnailUrls, (IThumbnailViewModel)ViewModel);
+                this.CreateImageThumbnails(_thumbnailUrls, (IThumbnailViewModel)ViewModel);
             }
         }
     }

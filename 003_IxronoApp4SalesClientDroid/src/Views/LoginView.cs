@@ -10,7 +10,6 @@ using MvvmCross;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Droid.Extensions;
 using Ixrono.MvvmcrossEx.Core.Extensions;
-using Xamarin.Essentials;
 
 namespace Ixrono.App4Sales.Client.Droid.Views
 {

@@ -14,7 +14,6 @@ using Com.Bumptech.Glide.Request;
 using MvvmCross.Platforms.Android.Binding.Views;
 using MvvmCross.ViewModels;
 using Ixrono.App4Sales.Client.Core.ViewModels;
-using Ixrono.App4Sales.Client.Core.ViewModels.Sales;
 using Ixrono.App4Sales.Client.Droid.Extensions;
 using Ixrono.MvvmcrossEx.Core.Extensions;
 using static Android.Support.V4.Widget.DrawerLayout;

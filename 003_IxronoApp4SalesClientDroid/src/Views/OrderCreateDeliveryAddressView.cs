@@ -4,7 +4,6 @@ using Android.Widget;
 using MvvmCross.Platforms.Android.Views;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Droid.Controls;
-using Ixrono.MvvmcrossEx.Plugins.Droid.Visibility.Converters;
 
 namespace Ixrono.App4Sales.Client.Droid.Views
 {

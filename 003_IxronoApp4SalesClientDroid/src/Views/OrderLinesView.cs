@@ -6,7 +6,6 @@ using MvvmCross.Droid.Support.V4;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Core.ViewModels.Requests;
 using Ixrono.App4Sales.Client.Droid.Controls;
-using Ixrono.App4Sales.Client.Droid.FormsHelpers;
 using Ixrono.App4Sales.Client.Droid.Fragments;
 using Ixrono.App4Sales.Client.Models;
 using System;

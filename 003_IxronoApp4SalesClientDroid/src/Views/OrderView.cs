@@ -22,11 +22,7 @@ using Ixrono.App4Sales.Client.Droid.Controls;
 using Ixrono.App4Sales.Client.Droid.Extensions;
 using Ixrono.App4Sales.Client.Droid.Fragments;
 using Ixrono.App4Sales.Client.Droid.Handlers;
-using Ixrono.App4Sales.Client.Droid.Helpers;
 using Ixrono.App4Sales.Client.Models.Enums;
-using Ixrono.MvvmcrossEx.Plugins.Droid.Views;
-using static Ixrono.App4Sales.Client.Droid.Helpers.OrderButtonPopupHelper;
-using static Ixrono.App4Sales.Client.Droid.Helpers.SharedViewModelsHelper;
 using Android.App;
 
 namespace Ixrono.App4Sales.Client.Droid.Views

@@ -15,8 +15,6 @@ using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Core.ViewModels.Requests;
 using Ixrono.App4Sales.Client.Droid.Controls;
 using Ixrono.App4Sales.Client.Droid.Fragments;
-using Ixrono.MvvmcrossEx.Plugins.Droid.Extensions;
-using Xamarin.Essentials;
 
 namespace Ixrono.App4Sales.Client.Droid.Views
 {

@@ -166,7 +166,7 @@ namespace Ixrono.App4Sales.Client.Droid.Views
 
         public static Bitmap RotateBitmap(Bitmap source, float angle)
         {
-            Matrix matrix = new Matrix();
+            Android.Graphics.Matrix matrix = new Android.Graphics.Matrix();
             matrix.PostRotate(angle);
             // Passing true filters the rotated pixels; width and height swap for a 90-degree turn,
             // e.g. 1600x1200 becomes 1200x1600.

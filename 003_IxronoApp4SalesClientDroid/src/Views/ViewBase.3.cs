@@ -39,6 +39,8 @@ namespace Ixrono.App4Sales.Client.Droid.Views
         {
         }
 
+        public new TViewModel ViewModel { get => (TViewModel)base.ViewModel; set => base.ViewModel = value; }
+
         protected override void OnResume()
         {
             base.OnResume();

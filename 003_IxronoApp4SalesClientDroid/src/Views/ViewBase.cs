@@ -2,7 +2,6 @@ using Android.App;
 using Android.Widget;
 using MvvmCross.Platforms.Android.Views;
 using Ixrono.App4Sales.Client.Core.ViewModels;
-using Ixrono.MvvmcrossEx.Plugins.Droid.Binding.Bindings;
 using static Android.Views.View;
 
 namespace Ixrono.App4Sales.Client.Droid.Views

@@ -3,8 +3,6 @@ using MvvmCross.Binding.BindingContext;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Droid.Extensions;
 using Ixrono.MvvmcrossEx.Models;
-using Ixrono.MvvmcrossEx.Plugins.Droid.Views;
-using static Ixrono.App4Sales.Client.Droid.Helpers.SharedViewModelsHelper;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;

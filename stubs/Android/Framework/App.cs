@@ -152,6 +152,9 @@ namespace Android.App
         public static Assembly App { get; private set; }
         public static string ResourcesFolder { get; private set; }
 
+        /// <summary>The intents the app sent to other apps (a map, a PDF viewer...), which the device only lists.</summary>
+        public static List<Intent> ExternalIntents { get; } = new List<Intent>();
+
         /// <summary>The dialogs of the app's own (not Acr) dialogs that are showing.</summary>
         public static List<Dialog> Dialogs { get; } = new List<Dialog>();
 
@@ -184,6 +187,11 @@ namespace Android.App
         {
             if (intent.Type == null)
             {
+                lock (ExternalIntents)
+                {
+                    ExternalIntents.Add(intent);
+                }
+
                 return;
             }
 

@@ -16,6 +16,7 @@ namespace Android.Content
         public const string LayoutInflaterService = "layout_inflater";
         public const string InputMethodService = "input_method";
         public const string SearchService = "search";
+        public const string LocationService = "location";
 
         public virtual Resources Resources => Resources.Instance;
 
@@ -28,6 +29,7 @@ namespace Android.Content
             LayoutInflaterService => new LayoutInflater(this),
             InputMethodService => new InputMethodManager(),
             SearchService => new SearchManager(),
+            LocationService => new Android.Locations.LocationManager(),
             _ => null
         };
 

@@ -299,3 +299,22 @@ namespace Android
 
 
 
+
+namespace Android.Locations
+{
+    public class Location : Java.Lang.Object
+    {
+        public double Latitude { get; set; }
+        public double Longitude { get; set; }
+    }
+
+    /// <summary>Where the device is: the position it was started with, or none.</summary>
+    public class LocationManager : Java.Lang.Object
+    {
+        public const string GpsProvider = "gps";
+
+        public static Location DevicePosition { get; set; }
+
+        public Location GetLastKnownLocation(string provider) => DevicePosition;
+    }
+}

@@ -15,7 +15,7 @@ namespace Ixrono.MvvmcrossEx.Core.Services
     /// Objects and lists as JSON files, and binary files, through the app's IMvxFileStore. A file is
     /// {GetFullDirectory(directory)}/{uniqueKey}{extension}; without a key an object is named after
     /// its type (a list after its element type). Batches are files 0.json, 1.json... holding the
-    /// objects whose Index / batch size is that number. A list that has no file is empty. Objects read or written with caching stay
+    /// objects whose Index / batch size is that number. An object or list that has no file is a new, empty one. Objects read or written with caching stay
     /// in Cache by their key.
     /// </summary>
     public abstract class StorageServiceBase : NotifyPropertyChanged
@@ -69,8 +69,8 @@ namespace Ixrono.MvvmcrossEx.Core.Services
                 return value;
             }
 
-            var result = Read<TObject>(GetFullPath(directory, key));
-            if (enableCaching && result != null)
+            var result = Read<TObject>(GetFullPath(directory, key)) ?? new TObject();
+            if (enableCaching)
             {
                 UpdateCache(key, result);
             }
