@@ -34,6 +34,11 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             Settings.PriceLists, Settings.Dashboards, Settings.ItemPictures, Settings.UserSettings, Settings.Lookbooks
         };
 
+        /// <summary>
+        /// A custom sync shows its groups to choose from before it starts.
+        /// </summary>
+        public bool IsCustom => !_request.FullUpdate;
+
         public string ProgressText { get => _progressText; set => SetProperty(() => ProgressText, ref _progressText, value); }
 
         public string ErrorText { get => _errorText; set => SetProperty(() => ErrorText, ref _errorText, value); }

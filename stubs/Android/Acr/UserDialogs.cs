@@ -203,6 +203,12 @@ namespace Acr.UserDialogs
                 return _items.Contains(dialog);
         }
 
+        public void Clear()
+        {
+            lock (_items)
+                _items.Clear();
+        }
+
         public List<OpenDialog> ToList()
         {
             lock (_items)

@@ -169,17 +169,62 @@ namespace Android.App
             }
         }
 
-        public static Activity Top => Activities.LastOrDefault();
+        public static Activity Top => Activities.LastOrDefault(a => !a.IsFinishing);
 
-        /// <summary>Starts the app's activity marked MainLauncher, on the main looper.</summary>
-        public static void Launch(Assembly app, string resourcesFolder)
+        /// <summary>What the app's main thread threw.</summary>
+        public static List<Exception> Errors { get; } = new List<Exception>();
+
+        public static void Report(Exception exception)
         {
-            App = app;
-            ResourcesFolder = resourcesFolder;
-            _resource = app.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
-            var launcher = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-            Looper.MainLooper.Post(() => StartActivity(new Intent(Application.Context, launcher)));
+            lock (Errors)
+            {
+                Errors.Add(exception);
+            }
         }
+
+        /// <summary>Counts the app's launches; a launch starts the app afresh, as a new process would.</summary>
+        public static int Launches { get; private set; }
+
+        /// <summary>
+        /// Starts the app as the device starts it: its files in dataFolder, its activity marked
+        /// MainLauncher on the main looper's thread, then waits until it is idle.
+        /// </summary>
+        public static void Launch(Assembly app, string resourcesFolder, string dataFolder)
+        {
+            if (Looper.MainLooper.Thread == null)
+            {
+                new System.Threading.Thread(() => Looper.MainLooper.Loop(Report)) { IsBackground = true }.Start();
+            }
+
+            Do(() =>
+            {
+                foreach (var activity in Activities.Reverse())
+                {
+                    Remove(activity);
+                }
+
+                Acr.UserDialogs.UserDialogs.Open.Clear();
+                Dialogs.Clear();
+                ExternalIntents.Clear();
+                Launches++;
+                App = app;
+                ResourcesFolder = resourcesFolder;
+                _values = null;
+                _resource = app.GetTypes().First(t => t.Name == "Resource" && t.GetNestedType("Layout") != null);
+                Android.OS.Environment.ExternalStorageDirectory = new Java.IO.File(dataFolder);
+                StartActivity(new Intent(Application.Context, app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)));
+            });
+        }
+
+        /// <summary>Runs an action of the device's (a tap, typing...) on the main thread and waits until the app is idle.</summary>
+        public static void Do(Action action)
+        {
+            Looper.MainLooper.Post(action);
+            Looper.MainLooper.WaitIdle();
+        }
+
+        /// <summary>The view of the top activity with that id name (e.g. login_auth), or null.</summary>
+        public static View FindView(string idName) => Top?.FindViewById(ResourceId("@id/" + idName));
 
         public static void StartActivity(Intent intent) => StartActivity(intent, null, 0);
 

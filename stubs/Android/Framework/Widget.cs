@@ -30,9 +30,9 @@ namespace Android.Widget
 
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            var text = (attrs as XmlAttributeSet)?["text"];
-            _text = text != null && text.StartsWith("@string/") ? Resources.GetString(Android.App.ActivityThread.ResourceId(text)) : text ?? string.Empty;
-            Hint = (attrs as XmlAttributeSet)?["hint"];
+            _text = Value(attrs, "text") ?? string.Empty;
+            Hint = Value(attrs, "hint");
+            InputType = (attrs as XmlAttributeSet)?["inputType"] == "textPassword" ? InputTypes.ClassText | InputTypes.TextVariationPassword : InputTypes.ClassText;
         }
 
         public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs)
@@ -41,6 +41,13 @@ namespace Android.Widget
 
         public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs)
         {
+        }
+
+        /// <summary>An attribute's text, or the string it refers to.</summary>
+        private string Value(IAttributeSet attrs, string name)
+        {
+            var text = (attrs as XmlAttributeSet)?[name];
+            return text != null && text.StartsWith("@string/") ? Resources.GetString(Android.App.ActivityThread.ResourceId(text)) : text;
         }
 
         public class EditorActionEventArgs : EventArgs

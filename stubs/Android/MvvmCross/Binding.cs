@@ -163,15 +163,47 @@ namespace MvvmCross.Binding
             return (owner, path.LastOrDefault());
         }
 
+        /// <summary>The value at the path; a method at the end of the path is a command that calls it.</summary>
         private object SourceValue()
         {
             var (owner, member) = Leaf();
-            return member == null ? owner : owner?.GetType().GetProperty(member)?.GetValue(owner);
+            var property = owner?.GetType().GetProperty(member ?? string.Empty);
+            if (member == null || property != null)
+            {
+                return member == null ? owner : property.GetValue(owner);
+            }
+
+            var method = owner?.GetType().GetMethods().FirstOrDefault(m => m.Name == member && m.GetParameters().Length <= 1);
+            return method == null ? null : new MethodCommand(owner, method);
+        }
+
+        private sealed class MethodCommand : ICommand
+        {
+            private readonly object _owner;
+            private readonly MethodInfo _method;
+
+            public MethodCommand(object owner, MethodInfo method)
+            {
+                _owner = owner;
+                _method = method;
+            }
+
+            public event EventHandler CanExecuteChanged { add { } remove { } }
+
+            public bool CanExecute(object parameter) => true;
+
+            public void Execute(object parameter)
+            {
+                if (_method.Invoke(_owner, _method.GetParameters().Length == 0 ? null : new[] { parameter }) is System.Threading.Tasks.Task task)
+                {
+                    task.ContinueWith(t => Android.App.ActivityThread.Report(t.Exception), System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
+                }
+            }
         }
 
         private void UpdateTarget()
         {
-            if (Mode == MvxBindingMode.OneWayToSource || _description.TargetName == "Click" || _description.TargetName == "ItemClick" && !(TargetProperty?.CanWrite ?? false))
+            if (Mode == MvxBindingMode.OneWayToSource || _description.TargetName == "Click")
             {
                 return;
             }
@@ -246,27 +278,13 @@ namespace MvvmCross.Binding
             property.SetValue(owner, ToTargetType(value, property.PropertyType));
         }
 
-        /// <summary>Runs the source command with a parameter, or calls the source method of that name.</summary>
+        /// <summary>Runs the source command, or calls the source method of that name.</summary>
         private void Execute(object parameter)
         {
-            var (owner, member) = Leaf();
-            if (owner == null || member == null)
+            if (SourceValue() is ICommand command && command.CanExecute(parameter))
             {
-                return;
+                command.Execute(parameter);
             }
-
-            if (owner.GetType().GetProperty(member)?.GetValue(owner) is ICommand command)
-            {
-                if (command.CanExecute(parameter))
-                {
-                    command.Execute(parameter);
-                }
-
-                return;
-            }
-
-            var method = owner.GetType().GetMethods().FirstOrDefault(m => m.Name == member && m.GetParameters().Length <= 1);
-            method?.Invoke(owner, method.GetParameters().Length == 0 ? null : new[] { parameter });
         }
 
         private void AttachTarget()

@@ -1,0 +1,159 @@
+// Stand-in for the Android device (host side): it starts the app's MainLauncher activity with its files in the data
+// folder, prints the screen as text after each step, and reads a person's actions from standard input:
+//   tap ID | type ID TEXT | item ID N | menu ID | back | answer ok|cancel | quit
+// Usage: dotnet run --project stubs/Device -- DATA_FOLDER [--position LATITUDE,LONGITUDE]
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Acr.UserDialogs;
+using Android.App;
+using Android.Locations;
+using Android.Support.V7.Widget;
+using Android.Text;
+using Android.Views;
+using Android.Widget;
+
+var dataFolder = Path.GetFullPath(args.FirstOrDefault(a => !a.StartsWith("--")) ?? "device-data");
+var position = Array.IndexOf(args, "--position");
+if (position >= 0 && position + 1 < args.Length)
+{
+    var latLon = args[position + 1].Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+    LocationManager.DevicePosition = new Location { Latitude = latLon[0], Longitude = latLon[1] };
+}
+
+Directory.CreateDirectory(dataFolder);
+ActivityThread.Launch(typeof(Ixrono.App4Sales.Client.Droid.Setup).Assembly, Path.Combine(AppContext.BaseDirectory, "Resources"), dataFolder);
+Screen.Print();
+string line;
+while ((line = Console.ReadLine()) != null)
+{
+    var words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+    if (words.Length == 0)
+    {
+        Screen.Print();
+        continue;
+    }
+
+    if (words[0] == "quit")
+    {
+        break;
+    }
+
+    ActivityThread.Do(() =>
+    {
+        var view = words.Length > 1 ? ActivityThread.FindView(words[1]) : null;
+        var menuItem = words.Length > 1 ? ActivityThread.Top?.OptionsMenu?.FindItem(ActivityThread.ResourceId("@id/" + words[1])) : null;
+        switch (words[0])
+        {
+            case "tap" when view != null:
+                view.PerformClick();
+                break;
+            case "tap" when menuItem != null:
+            case "menu" when menuItem != null:
+                ActivityThread.Top.OnOptionsItemSelected(menuItem);
+                break;
+            case "type" when view is TextView text:
+                text.Text = words.Length > 2 ? words[2] : string.Empty;
+                break;
+            case "item" when view is AdapterView list:
+                list.PerformItemClick(int.Parse(words[2]));
+                break;
+            case "item" when view is ViewGroup group:
+                group.GetChildAt(int.Parse(words[2]))?.PerformClick();
+                break;
+            case "back":
+                ActivityThread.Top?.OnBackPressed();
+                break;
+            case "answer":
+                UserDialogs.Open.ToList().LastOrDefault()?.Answer(words.Length > 1 && words[1] == "ok");
+                break;
+            default:
+                Console.WriteLine($"? {line}");
+                break;
+        }
+    });
+    Screen.Print();
+}
+
+/// <summary>The screen as text: the top activity's views, its menu, open dialogs, toasts and what went to other apps.</summary>
+static class Screen
+{
+    public static void Print()
+    {
+        var activity = ActivityThread.Top;
+        Console.WriteLine($"== {activity?.GetType().Name ?? "(no activity)"}");
+        if (activity?.ContentView != null)
+        {
+            Describe(activity.ContentView, 1);
+        }
+
+        var menu = activity?.OptionsMenu?.Items.Where(i => i.IsVisible).Select(i => $"{ActivityThread.ResourceName(i.ItemId)} \"{i.Title}\"").ToList();
+        if (menu?.Count > 0)
+        {
+            Console.WriteLine("menu: " + string.Join(", ", menu));
+        }
+
+        foreach (var dialog in UserDialogs.Open.ToList())
+        {
+            var buttons = dialog.Kind == "confirm" ? $" [{dialog.OkText} | {dialog.CancelText}]" : dialog.Kind == "alert" ? $" [{dialog.OkText}]" : string.Empty;
+            Console.WriteLine($"dialog ({dialog.Kind}): {dialog.Title}{(dialog.Title != null ? ": " : string.Empty)}{dialog.Message}{buttons}");
+        }
+
+        lock (UserDialogs.Toasts)
+        {
+            UserDialogs.Toasts.ForEach(t => Console.WriteLine("toast: " + t));
+            UserDialogs.Toasts.Clear();
+        }
+
+        lock (ActivityThread.ExternalIntents)
+        {
+            ActivityThread.ExternalIntents.ForEach(i => Console.WriteLine($"to another app: {i.Action} {i.Data} {i.MimeType}"));
+            ActivityThread.ExternalIntents.Clear();
+        }
+
+        lock (ActivityThread.Errors)
+        {
+            ActivityThread.Errors.ForEach(e => Console.WriteLine("error: " + e));
+            ActivityThread.Errors.Clear();
+        }
+
+        Console.WriteLine(">");
+    }
+
+    private static void Describe(View view, int depth)
+    {
+        if (view.Visibility == ViewStates.Gone)
+        {
+            return;
+        }
+
+        var id = view.Id == -1 ? null : ActivityThread.ResourceName(view.Id);
+        var state = view switch
+        {
+            CompoundButton button => $" [{(button.Checked ? "x" : " ")}] \"{button.Text}\"",
+            EditText edit => $" \"{(edit.InputType.HasFlag(InputTypes.TextVariationPassword) ? new string('*', edit.Text.Length) : edit.Text)}\"" + (edit.Hint != null ? $" hint \"{edit.Hint}\"" : string.Empty),
+            TextView text => $" \"{text.Text}\"",
+            ImageView image when image.Source != null => $" image {image.Source}",
+            _ => string.Empty
+        };
+        var shown = id != null || state.Length > 0 || view is AdapterView || view is RecyclerView;
+        if (shown)
+        {
+            Console.WriteLine($"{new string(' ', depth * 2)}{view.GetType().Name}{(id != null ? " " + id : string.Empty)}{state}{(view.Enabled ? string.Empty : " (disabled)")}");
+        }
+
+        if (view is ViewGroup group)
+        {
+            for (var i = 0; i < group.ChildCount; i++)
+            {
+                if (view is AdapterView || view is RecyclerView)
+                {
+                    Console.WriteLine($"{new string(' ', (depth + 1) * 2)}[{i}]");
+                }
+
+                Describe(group.GetChildAt(i), shown ? depth + 1 : depth);
+            }
+        }
+    }
+}
