@@ -318,4 +318,10 @@ namespace MvvmCross.Plugin.Visibility
             return visible ? MvxVisibility.Visible : MvxVisibility.Collapsed;
         }
     }
+
+    public class MvxInvertedVisibilityValueConverter : MvxVisibilityValueConverter
+    {
+        protected override MvxVisibility Convert(object value, object parameter, CultureInfo culture) =>
+            base.Convert(value, parameter, culture) == MvxVisibility.Visible ? MvxVisibility.Collapsed : MvxVisibility.Visible;
+    }
 }

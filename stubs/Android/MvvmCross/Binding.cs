@@ -329,7 +329,7 @@ namespace MvvmCross.Binding
         }
     }
 
-    /// <summary>The value converters of the setup's assemblies by name: the type name less "ValueConverter" or "Converter".</summary>
+    /// <summary>The value converters of the setup's assemblies by name: the type name less "Mvx" and "ValueConverter" or "Converter".</summary>
     public static class MvxValueConverterRegistry
     {
         private static readonly Dictionary<string, IMvxValueConverter> Converters = new Dictionary<string, IMvxValueConverter>();
@@ -339,8 +339,8 @@ namespace MvvmCross.Binding
             foreach (var type in assemblies.Distinct().SelectMany(a => a.GetTypes())
                          .Where(t => !t.IsAbstract && typeof(IMvxValueConverter).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null))
             {
-                var name = type.Name.EndsWith("ValueConverter") ? type.Name[..^"ValueConverter".Length]
-                    : type.Name.EndsWith("Converter") ? type.Name[..^"Converter".Length] : type.Name;
+                var name = type.Name.StartsWith("Mvx") ? type.Name[3..] : type.Name;
+                name = name.EndsWith("ValueConverter") ? name[..^"ValueConverter".Length] : name.EndsWith("Converter") ? name[..^"Converter".Length] : name;
                 Converters[name] = (IMvxValueConverter)Activator.CreateInstance(type);
             }
         }

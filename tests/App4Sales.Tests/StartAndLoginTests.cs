@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using Acr.UserDialogs;
+using Android.App;
+using Android.Widget;
+using Ixrono.App4Sales.Client.Core.Interfaces;
+using Ixrono.App4Sales.Client.Core.ViewModels;
+using Ixrono.App4Sales.Client.Droid.Views;
+using Ixrono.App4Sales.Client.Models;
+using Ixrono.MvvmcrossEx.Core.Extensions;
+using MvvmCross;
+using MvvmCross.ViewModels;
+using Xunit;
+
+namespace App4Sales.Tests
+{
+    /// <summary>The app on the device stand-in, started as the device starts it, used through its screens.</summary>
+    [Collection("Server")]
+    public class StartAndLoginTests
+    {
+        private readonly ServerFixture _server;
+        private readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "app4sales-" + Guid.NewGuid());
+
+        public StartAndLoginTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static void Launch(string dataFolder) =>
+            ActivityThread.Launch(typeof(Ixrono.App4Sales.Client.Droid.Setup).Assembly, Path.Combine(AppContext.BaseDirectory, "Resources"), dataFolder);
+
+        /// <summary>Waits until the app shows what the test expects, as a person waits for the screen.</summary>
+        private static T Until<T>(Func<T> read, int seconds = 30) where T : class
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            T value;
+            while ((value = OnMainThread(read)) == null && DateTime.Now < end)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+
+            return value;
+        }
+
+        private static T OnMainThread<T>(Func<T> read)
+        {
+            T value = default;
+            Android.OS.Looper.MainLooper.Send(_ => value = read(), null);
+            return value;
+        }
+
+        private static void Type(string id, string text) => ActivityThread.Do(() => ((TextView)ActivityThread.FindView(id)).Text = text);
+
+        private static string TapAndReadDialog(string id)
+        {
+            ActivityThread.Do(() => ActivityThread.FindView(id).PerformClick());
+            var dialog = Until(() => UserDialogs.Open.ToList().LastOrDefault(d => d.Kind == "alert"));
+            ActivityThread.Do(() => dialog?.Answer(true));
+            return dialog?.Message;
+        }
+
+        [Fact]
+        public void TheAppStartsAtLoginWithoutAnAdministrationAndAtMainWithOne()
+        {
+            Launch(_dataFolder);
+            Assert.NotNull(Until(() => ActivityThread.Top as LoginView));
+
+            ActivityThread.Do(() => Mvx.IoCProvider.Resolve<IStorageService>().StoreAdministrationAsync(new Administration("Demo", "rep", "secret", _server.Url[..^"Demo".Length], true), true));
+            Launch(_dataFolder);
+
+            var main = Until(() => ActivityThread.Top as MainView);
+            Assert.NotNull(Until(() => main.ViewModel.Menu));
+            Assert.Equal("Demo - rep", main.ViewModel.AdministrationName);
+            Assert.Contains(main.ViewModel.Menu, m => m.ViewModelType == typeof(CatalogViewModel));
+            Assert.Empty(ActivityThread.Errors);
+        }
+
+        [Fact]
+        public void LoggingInChecksTheFieldsAndTheServerThenSyncsUntilTheLicenceCheckStopsIt()
+        {
+            Launch(_dataFolder);
+            Until(() => ActivityThread.Top as LoginView);
+            Assert.Equal("AdministrationNameMustBeFilledIn".Translate(), TapAndReadDialog("login_auth"));
+
+            Type("login_administration", _server.Url);
+            Type("login_username", "rep");
+            Assert.Equal("UsernameOrPasswordNotFilledIn".Translate(), TapAndReadDialog("login_auth"));
+
+            Type("login_password", "wrong");
+            Assert.Equal("Invalid username or password", TapAndReadDialog("login_auth"));
+            Assert.Null(Mvx.IoCProvider.Resolve<IStorageService>().Current);
+
+            Type("login_password", "secret");
+            ActivityThread.Do(() => ActivityThread.FindView("login_auth").PerformClick());
+
+            Until(() => ActivityThread.Top as SynchronizationView);
+            Assert.Equal("LicenseExpired".Translate(), Until(() => ((TextView)ActivityThread.FindView("sync_error")).Text is { Length: > 0 } text ? text : null));
+            Assert.Equal("rep", Mvx.IoCProvider.Resolve<IStorageService>().Current.Username);
+            Assert.Empty(ActivityThread.Errors);
+        }
+
+        [Fact]
+        public void EveryViewModelOfTheAppResolvesAfterTheSetup()
+        {
+            Launch(_dataFolder);
+            Until(() => ActivityThread.Top as LoginView);
+
+            var viewModels = typeof(MainViewModel).Assembly.GetTypes().Where(t => typeof(IMvxViewModel).IsAssignableFrom(t) && !t.IsAbstract &&
+                t.GetConstructors().Any(c => c.GetParameters().All(p => p.ParameterType.IsInterface)));
+            var unresolved = OnMainThread(() => viewModels.Where(type =>
+            {
+                try
+                {
+                    return Mvx.IoCProvider.IoCConstruct(type) == null;
+                }
+                catch (Exception)
+                {
+                    return true;
+                }
+            }).Select(type => type.Name).ToList());
+            Assert.Empty(unresolved);
+        }
+    }
+}
