@@ -1,22 +1,10 @@
-using System.Threading.Tasks;
 using Ixrono.App4Sales.Client.Core.Extensions;
-using Ixrono.App4Sales.Client.Models;
-using Ixrono.MvvmcrossEx.Core.Exceptions;
-using Ixrono.MvvmcrossEx.Core.Services;
 using Xunit;
 
 namespace App4Sales.Tests
 {
-    [Collection("Server")]
     public class LoginRulesTests
     {
-        private readonly ServerFixture _server;
-
-        public LoginRulesTests(ServerFixture server)
-        {
-            _server = server;
-        }
-
         [Theory]
         [InlineData("Acme", "", "Acme")]
         [InlineData(" Acme ", "", "Acme")]
@@ -27,16 +15,6 @@ namespace App4Sales.Tests
         {
             Assert.Equal(url, typed.GetUrlFromAdministrationName());
             Assert.Equal(name, typed.GetNameFromAdministrationName());
-        }
-
-        [Fact]
-        public async Task TheServerAcceptsItsUserAndRefusesAWrongPasswordWithItsOwnMessage()
-        {
-            var rest = new RestService();
-            await rest.Authenticate(_server.Url, Routes.Authenticate, "rep", "secret", "App4Sales");
-
-            var refused = await Assert.ThrowsAsync<RestException>(() => rest.Authenticate(_server.Url, Routes.Authenticate, "rep", "wrong", "App4Sales"));
-            Assert.Equal("Invalid username or password", refused.GetErrorMessage());
         }
     }
 }

@@ -60,20 +60,46 @@ namespace App4Sales.Tests
             return dialog?.Message;
         }
 
-        [Fact]
-        public void TheAppStartsAtLoginWithoutAnAdministrationAndAtMainWithOne()
+        /// <summary>Starts the app at login, stores the server's administration through the app and starts it again.</summary>
+        private MainView StartWithAnAdministration()
         {
             Launch(_dataFolder);
             Assert.NotNull(Until(() => ActivityThread.Top as LoginView));
 
             ActivityThread.Do(() => Mvx.IoCProvider.Resolve<IStorageService>().StoreAdministrationAsync(new Administration("Demo", "rep", "secret", _server.Url[..^"Demo".Length], true), true));
             Launch(_dataFolder);
+            return Until(() => ActivityThread.Top as MainView);
+        }
 
-            var main = Until(() => ActivityThread.Top as MainView);
+        private static string SyncError() => Until(() => ((TextView)ActivityThread.FindView("sync_error"))?.Text is { Length: > 0 } text ? text : null);
+
+        [Fact]
+        public void TheAppStartsAtLoginWithoutAnAdministrationAndAtMainWithOne()
+        {
+            var main = StartWithAnAdministration();
+
             Assert.NotNull(Until(() => main.ViewModel.Menu));
             Assert.Equal("Demo - rep", main.ViewModel.AdministrationName);
             Assert.Contains(main.ViewModel.Menu, m => m.ViewModelType == typeof(CatalogViewModel));
             Assert.Empty(ActivityThread.Errors);
+        }
+
+        [Fact]
+        public void TheServersFullSyncCommandOpensTheSynchronisation()
+        {
+            StartWithAnAdministration();
+
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                Assert.NotNull(Until(() =>
+                {
+                    client.PostAsync(_server.Url + "/Rpc/rep/FullSync", null).Wait();
+                    System.Threading.Thread.Sleep(500);
+                    return ActivityThread.Top as SynchronizationView;
+                }));
+            }
+
+            Assert.Equal("LicenseExpired".Translate(), SyncError());
         }
 
         [Fact]
@@ -95,7 +121,7 @@ namespace App4Sales.Tests
             ActivityThread.Do(() => ActivityThread.FindView("login_auth").PerformClick());
 
             Until(() => ActivityThread.Top as SynchronizationView);
-            Assert.Equal("LicenseExpired".Translate(), Until(() => ((TextView)ActivityThread.FindView("sync_error")).Text is { Length: > 0 } text ? text : null));
+            Assert.Equal("LicenseExpired".Translate(), SyncError());
             Assert.Equal("rep", Mvx.IoCProvider.Resolve<IStorageService>().Current.Username);
             Assert.Empty(ActivityThread.Errors);
         }

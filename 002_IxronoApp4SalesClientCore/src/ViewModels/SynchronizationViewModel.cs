@@ -18,7 +18,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
     /// </summary>
     public class SynchronizationViewModel : A4SViewModelBase<SynchronizationViewModelRequest>
     {
-        private SynchronizationViewModelRequest _request;
+        // Opened without a request (StartFullSync clears the stack and passes none), it runs a full sync.
+        private SynchronizationViewModelRequest _request = new SynchronizationViewModelRequest(true, false, false);
         private string _progressText;
         private string _errorText;
         private bool _isRunning;
@@ -47,8 +48,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
 
         public override void Prepare(SynchronizationViewModelRequest parameter)
         {
-            // StartFullSync passes no request: that is a full sync.
-            _request = parameter ?? new SynchronizationViewModelRequest(true, false, false);
+            _request = parameter ?? _request;
         }
 
         public override Task Initialize()
