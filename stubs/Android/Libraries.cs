@@ -1,5 +1,5 @@
 // Stand-ins for Android libraries that no registry serves here: Glide, ZXing.Net.Mobile's camera views, SignaturePad,
-// PhotoView, Flexbox, App Center and Mapsui's Android map control. Nothing is drawn; the camera sees no barcode.
+// PhotoView, Flexbox, App Center and Mapsui's Android map control and styles. Nothing is drawn; the camera sees no barcode.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -194,9 +194,6 @@ namespace Mapsui.UI.Android
             Center = center;
             Resolution = resolution;
         }
-
-        /// <summary>A tap on a feature of the map.</summary>
-        public void PerformInfo(Mapsui.Providers.IFeature feature) => Info?.Invoke(this, new MapInfoEventArgs { MapInfo = new MapInfo { Feature = feature } });
     }
 }
 
@@ -204,17 +201,5 @@ namespace Mapsui.Styles
 {
     public class Color
     {
-        public Color(int red, int green, int blue, int alpha = 255)
-        {
-            R = red;
-            G = green;
-            B = blue;
-            A = alpha;
-        }
-
-        public int R { get; }
-        public int G { get; }
-        public int B { get; }
-        public int A { get; }
     }
 }

@@ -28,7 +28,6 @@ namespace MvvmCross.Plugin.File
     /// <summary>Files of the app, by paths relative to the store's own folder.</summary>
     public interface IMvxFileStore
     {
-        string PathCombine(string items0, string items1);
         string NativePath(string path);
         bool Exists(string path);
         bool FolderExists(string folderPath);
@@ -53,7 +52,6 @@ namespace MvvmCross.Plugin.File
 
         public string BasePath { get; }
 
-        public string PathCombine(string items0, string items1) => Path.Combine(items0, items1);
         public string NativePath(string path) => Path.Combine(BasePath, path);
         public bool Exists(string path) => System.IO.File.Exists(NativePath(path));
         public bool FolderExists(string folderPath) => Directory.Exists(NativePath(folderPath));
@@ -105,19 +103,6 @@ namespace MvvmCross.Plugin.ResourceLoader
     public abstract class MvxResourceLoader : IMvxResourceLoader
     {
         public abstract void GetResourceStream(string resourcePath, Action<Stream> streamAction);
-
-        public virtual bool ResourceExists(string resourcePath)
-        {
-            try
-            {
-                GetResourceStream(resourcePath, stream => { });
-                return true;
-            }
-            catch (IOException)
-            {
-                return false;
-            }
-        }
 
         public virtual string GetTextResource(string resourcePath)
         {

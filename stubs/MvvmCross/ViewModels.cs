@@ -31,7 +31,6 @@ namespace MvvmCross.Base
 
     public interface IMvxResourceLoader
     {
-        bool ResourceExists(string resourcePath);
         string GetTextResource(string resourcePath);
     }
 }
@@ -69,11 +68,6 @@ namespace MvvmCross.ViewModels
         IDictionary<string, string> Data { get; }
     }
 
-    public class MvxBundle : IMvxBundle
-    {
-        public IDictionary<string, string> Data { get; } = new Dictionary<string, string>();
-    }
-
     public interface IMvxViewModel
     {
         void ViewCreated();
@@ -84,8 +78,6 @@ namespace MvvmCross.ViewModels
         void ViewDestroy(bool viewFinishing = true);
         void Prepare();
         Task Initialize();
-        void SaveState(IMvxBundle state);
-        void ReloadState(IMvxBundle state);
     }
 
     public interface IMvxViewModel<TParameter> : IMvxViewModel
@@ -112,9 +104,6 @@ namespace MvvmCross.ViewModels
         public virtual void ViewDestroy(bool viewFinishing = true) { }
         public virtual void Prepare() { }
         public virtual Task Initialize() => Task.CompletedTask;
-
-        public void SaveState(IMvxBundle state) => SaveStateToBundle(state);
-        public void ReloadState(IMvxBundle state) => ReloadFromBundle(state);
 
         protected virtual void SaveStateToBundle(IMvxBundle bundle) { }
         protected virtual void ReloadFromBundle(IMvxBundle state) { }
@@ -148,7 +137,6 @@ namespace MvvmCross.ViewModels
 
         public Type ViewModelType { get; }
         public IMvxViewModel ViewModelInstance { get; }
-        public IDictionary<string, string> PresentationValues { get; set; }
     }
 
     public class MvxPresentationHint

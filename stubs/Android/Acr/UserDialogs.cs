@@ -40,13 +40,9 @@ namespace Acr.UserDialogs
         }
 
         public string Message { get; }
-        public Color? MessageTextColor { get; private set; }
 
-        public ToastConfig SetMessageTextColor(Color color)
-        {
-            MessageTextColor = color;
-            return this;
-        }
+        /// <summary>Nothing is drawn, so the colour changes nothing.</summary>
+        public ToastConfig SetMessageTextColor(Color color) => this;
     }
 
     public interface IProgressDialog : IDisposable

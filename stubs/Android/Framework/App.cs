@@ -80,15 +80,6 @@ namespace Android.App
 
         public virtual void Finish() => ActivityThread.Finish(this);
 
-        public void SetResult(Result resultCode, Intent data = null)
-        {
-            ResultCode = resultCode;
-            ResultData = data;
-        }
-
-        internal Result ResultCode { get; private set; } = Result.Canceled;
-        internal Intent ResultData { get; private set; }
-
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
         protected virtual void OnRestart() { }
@@ -319,7 +310,7 @@ namespace Android.App
             activity.PerformDestroy();
             if (hasCaller)
             {
-                caller.Caller.PerformActivityResult(caller.RequestCode, activity.ResultCode, activity.ResultData);
+                caller.Caller.PerformActivityResult(caller.RequestCode, Result.Canceled, null);
             }
         }
 

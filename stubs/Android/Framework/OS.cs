@@ -88,7 +88,7 @@ namespace Android.OS
             _queue.Add(action);
         }
 
-        /// <summary>Runs the posted callbacks on this thread until Quit; an exception of one is reported and the loop goes on.</summary>
+        /// <summary>Runs the posted callbacks on this thread; an exception of one is reported and the loop goes on.</summary>
         public void Loop(Action<Exception> onError)
         {
             Thread = System.Threading.Thread.CurrentThread;
@@ -110,8 +110,6 @@ namespace Android.OS
                 }
             }
         }
-
-        public void Quit() => _queue.CompleteAdding();
 
         /// <summary>Waits until nothing has run for quietMilliseconds, at most timeoutMilliseconds.</summary>
         public void WaitIdle(int quietMilliseconds = 500, int timeoutMilliseconds = 30000)

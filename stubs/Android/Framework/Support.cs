@@ -384,8 +384,6 @@ namespace Android.Support.V7.Widget
         }
 
         public void OnActionViewCollapsed() => Query = string.Empty;
-
-        public void PerformClose() => Close?.Invoke(this, new CloseEventArgs());
     }
 
     public class RecyclerView : ViewGroup
@@ -445,8 +443,6 @@ namespace Android.Support.V7.Widget
         }
 
         private Adapter _adapter;
-
-        public Adapter GetAdapter() => _adapter;
 
         /// <summary>Shows the adapter's items: a view holder is made and bound for each position.</summary>
         public void SetAdapter(Adapter adapter)

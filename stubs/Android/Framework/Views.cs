@@ -268,8 +268,6 @@ namespace Android.Views
 
         public virtual bool DispatchTouchEvent(MotionEvent e) => OnTouchEvent(e);
 
-        public void RaiseKeyPress(Keycode keyCode) => KeyPress?.Invoke(this, new KeyEventArgs { KeyCode = keyCode });
-
         public static View Inflate(Context context, int resource, ViewGroup root) => new LayoutInflater(context).Inflate(resource, root);
     }
 

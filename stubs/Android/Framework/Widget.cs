@@ -109,8 +109,6 @@ namespace Android.Widget
         public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
 
         protected virtual void OnTextChanged(ICharSequence text, int start, int lengthBefore, int lengthAfter) { }
-
-        public void OnEditorAction(ImeAction action) => EditorAction?.Invoke(this, new EditorActionEventArgs(action));
     }
 
     public class EditText : TextView
@@ -270,7 +268,6 @@ namespace Android.Widget
 
         public void SetImageResource(int resId) => Source = Android.App.ActivityThread.ResourceName(resId);
         public void SetImageDrawable(Drawable drawable) => Source = drawable?.Source;
-        public void SetImageBitmap(Bitmap bitmap) => Source = bitmap?.Source;
         public void SetScaleType(ScaleType scaleType) { }
     }
 
