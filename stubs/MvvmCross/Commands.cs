@@ -12,19 +12,7 @@ namespace MvvmCross.Commands
         bool CanExecute();
     }
 
-    public interface IMvxCommand<T> : ICommand
-    {
-        void RaiseCanExecuteChanged();
-        void Execute(T parameter);
-        bool CanExecute(T parameter);
-    }
-
-    public interface IMvxAsyncCommand : IMvxCommand
-    {
-        Task ExecuteAsync(object parameter = null);
-    }
-
-    public interface IMvxAsyncCommand<T> : IMvxCommand<T>
+    public interface IMvxAsyncCommand<T> : ICommand
     {
         Task ExecuteAsync(T parameter);
     }
@@ -59,7 +47,7 @@ namespace MvvmCross.Commands
         public void Execute(object parameter) => Execute();
     }
 
-    public class MvxCommand<T> : MvxCommandBase, IMvxCommand, IMvxCommand<T>
+    public class MvxCommand<T> : MvxCommandBase, IMvxCommand
     {
         private readonly Action<T> _execute;
         private readonly Func<T, bool> _canExecute;
@@ -82,24 +70,6 @@ namespace MvvmCross.Commands
 
         public void Execute(object parameter) => Execute(parameter is T value ? value : default);
         public void Execute() => Execute(default(T));
-    }
-
-    public class MvxAsyncCommand : MvxCommandBase, IMvxAsyncCommand
-    {
-        private readonly Func<Task> _execute;
-        private readonly Func<bool> _canExecute;
-
-        public MvxAsyncCommand(Func<Task> execute, Func<bool> canExecute = null, bool allowConcurrentExecutions = false)
-        {
-            _execute = execute;
-            _canExecute = canExecute;
-        }
-
-        public bool CanExecute() => _canExecute?.Invoke() ?? true;
-        public bool CanExecute(object parameter) => CanExecute();
-        public Task ExecuteAsync(object parameter = null) => CanExecute() ? _execute() : Task.CompletedTask;
-        public void Execute() => ExecuteAsync();
-        public void Execute(object parameter) => ExecuteAsync(parameter);
     }
 
     public class MvxAsyncCommand<T> : MvxCommandBase, IMvxAsyncCommand<T>, IMvxCommand

@@ -40,7 +40,6 @@ namespace MvvmCross.Plugin.Messenger
     public interface IMvxMessenger
     {
         MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage;
-        void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionId) where TMessage : MvxMessage;
         void Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
     }
 
@@ -59,8 +58,6 @@ namespace MvvmCross.Plugin.Messenger
             }
             return new MvxSubscriptionToken(id, () => Unsubscribe<TMessage>(id));
         }
-
-        public void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionId) where TMessage : MvxMessage => Unsubscribe<TMessage>(subscriptionId.Id);
 
         private void Unsubscribe<TMessage>(Guid id)
         {

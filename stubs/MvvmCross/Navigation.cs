@@ -25,10 +25,8 @@ namespace MvvmCross.Navigation
 
     public interface IMvxNavigationService
     {
-        Task<bool> Navigate(Type viewModelType, object parameter = null);
         Task<bool> Navigate<TViewModel>() where TViewModel : IMvxViewModel;
         Task<bool> Navigate<TViewModel, TParameter>(TParameter param) where TViewModel : IMvxViewModel<TParameter>;
-        Task<TResult> Navigate<TViewModel, TResult>() where TViewModel : IMvxViewModelResult<TResult>;
         Task<TResult> Navigate<TViewModel, TParameter, TResult>(TParameter param) where TViewModel : IMvxViewModel<TParameter, TResult>;
         Task<bool> Close(IMvxViewModel viewModel);
         Task<bool> Close<TResult>(IMvxViewModelResult<TResult> viewModel, TResult result);
@@ -43,16 +41,6 @@ namespace MvvmCross.Navigation
     {
         private IMvxViewPresenter Presenter => Mvx.IoCProvider.Resolve<IMvxViewPresenter>();
 
-        public async Task<bool> Navigate(Type viewModelType, object parameter = null)
-        {
-            var viewModel = (IMvxViewModel)Mvx.IoCProvider.IoCConstruct(viewModelType);
-            viewModel.Prepare();
-            if (parameter != null)
-                viewModelType.GetMethod("Prepare", new[] { parameter.GetType() })?.Invoke(viewModel, new[] { parameter });
-            await Show(viewModel);
-            return true;
-        }
-
         public async Task<bool> Navigate<TViewModel>() where TViewModel : IMvxViewModel
         {
             await Show(Create<TViewModel>());
@@ -66,9 +54,6 @@ namespace MvvmCross.Navigation
             await Show(viewModel);
             return true;
         }
-
-        public async Task<TResult> Navigate<TViewModel, TResult>() where TViewModel : IMvxViewModelResult<TResult> =>
-            await ShowForResult<TResult>(Create<TViewModel>());
 
         public async Task<TResult> Navigate<TViewModel, TParameter, TResult>(TParameter param) where TViewModel : IMvxViewModel<TParameter, TResult>
         {

@@ -22,7 +22,7 @@ namespace App4Sales.Tests
             listener.Start();
             var root = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
             listener.Stop();
-            new Thread(() => typeof(Server.Data).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "--urls", root } })) { IsBackground = true }.Start();
+            new Thread(() => typeof(Server.Data).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "--urls", root, "--Logging:LogLevel:Default=Warning" } })) { IsBackground = true }.Start();
             using (var client = new HttpClient())
             {
                 for (var i = 0; i < 100; i++)
