@@ -134,7 +134,7 @@ static class Screen
             CompoundButton button => $" [{(button.Checked ? "x" : " ")}] \"{button.Text}\"",
             EditText edit => $" \"{(edit.InputType.HasFlag(InputTypes.TextVariationPassword) ? new string('*', edit.Text.Length) : edit.Text)}\"" + (edit.Hint != null ? $" hint \"{edit.Hint}\"" : string.Empty),
             TextView text => $" \"{text.Text}\"",
-            ImageView image when image.Source != null => $" image {image.Source}",
+            ImageView image when !string.IsNullOrEmpty(image.Source) => $" image {image.Source}",
             _ => string.Empty
         };
         var shown = id != null || state.Length > 0 || view is AdapterView || view is RecyclerView;
