@@ -51,22 +51,32 @@ namespace Ixrono.MvvmcrossEx.Core.Services
             FileStore.WriteFile(path, JsonConvert.SerializeObject(value));
         }
 
+        /// <summary>
+        /// Loads run in parallel, so the cache is written under a lock.
+        /// </summary>
         public void UpdateCache(string uniqueKey, object value)
         {
-            Cache[uniqueKey] = value;
+            lock (Cache)
+            {
+                Cache[uniqueKey] = value;
+            }
         }
 
         public T GetFromCache<T>(string uniqueKey)
         {
-            return Cache.TryGetValue(uniqueKey, out var value) && value is T typed ? typed : default;
+            lock (Cache)
+            {
+                return Cache.TryGetValue(uniqueKey, out var value) && value is T typed ? typed : default;
+            }
         }
 
         public TObject GetObject<TObject>(string directory = null, string uniqueKey = null, bool enableCaching = false) where TObject : class, new()
         {
             var key = KeyOf<TObject>(uniqueKey);
-            if (enableCaching && Cache.TryGetValue(key, out var cached) && cached is TObject value)
+            var cached = enableCaching ? GetFromCache<TObject>(key) : null;
+            if (cached != null)
             {
-                return value;
+                return cached;
             }
 
             var result = Read<TObject>(GetFullPath(directory, key)) ?? new TObject();
