@@ -83,8 +83,14 @@ api.MapHub<App4SalesHub>("/App4SalesHub");
 // Sends one command (FullSync, ReadLogFiles, ReadOrders, Unlock...) to the devices of a user; the body is an optional JSON array of its parameters.
 api.MapPost("/Rpc/{username}/{command}", async (string administration, string username, string command, HttpRequest request, IHubContext<App4SalesHub> hub) =>
 {
+    var group = App4SalesHub.Group(administration, username);
+    if (!App4SalesHub.Connected.TryGetValue(group, out var devices) || devices == 0)
+    {
+        return Results.NotFound(new { Message = $"ERROR: no device of {username} is connected" });
+    }
+
     var parameters = request.ContentLength > 0 ? await JsonSerializer.DeserializeAsync<object[]>(request.Body) : Array.Empty<object>();
-    await hub.Clients.Group(App4SalesHub.Group(administration, username)).SendAsync("ExecuteCommand", command, parameters);
+    await hub.Clients.Group(group).SendAsync("ExecuteCommand", command, parameters);
     return Results.Ok();
 });
 
@@ -95,13 +101,28 @@ namespace Server
     /// <summary>The push channel: a device joins the group of its administration and user.</summary>
     public class App4SalesHub : Hub
     {
+        /// <summary>The number of devices connected in each group.</summary>
+        public static System.Collections.Concurrent.ConcurrentDictionary<string, int> Connected { get; } = new System.Collections.Concurrent.ConcurrentDictionary<string, int>();
+
         public static string Group(string administration, string username) => $"{administration}/{username}".ToLowerInvariant();
+
+        private string GroupOfConnection()
+        {
+            var http = Context.GetHttpContext();
+            return Group((string)http.Request.RouteValues["administration"], http.Request.Query["username"]);
+        }
 
         public override async Task OnConnectedAsync()
         {
-            var http = Context.GetHttpContext();
-            await Groups.AddToGroupAsync(Context.ConnectionId, Group((string)http.Request.RouteValues["administration"], http.Request.Query["username"]));
+            await Groups.AddToGroupAsync(Context.ConnectionId, GroupOfConnection());
+            Connected.AddOrUpdate(GroupOfConnection(), 1, (group, count) => count + 1);
             await base.OnConnectedAsync();
+        }
+
+        public override Task OnDisconnectedAsync(Exception exception)
+        {
+            Connected.AddOrUpdate(GroupOfConnection(), 0, (group, count) => count - 1);
+            return base.OnDisconnectedAsync(exception);
         }
     }
 }

@@ -91,14 +91,11 @@ namespace App4Sales.Tests
 
             using (var client = new System.Net.Http.HttpClient())
             {
-                Assert.NotNull(Until(() =>
-                {
-                    client.PostAsync(_server.Url + "/Rpc/rep/FullSync", null).Wait();
-                    System.Threading.Thread.Sleep(500);
-                    return ActivityThread.Top as SynchronizationView;
-                }));
+                // Sent once the device is connected.
+                Assert.NotNull(Until(() => client.PostAsync(_server.Url + "/Rpc/rep/FullSync", null).Result.IsSuccessStatusCode ? "sent" : null));
             }
 
+            Assert.NotNull(Until(() => ActivityThread.Top as SynchronizationView));
             Assert.Equal("LicenseExpired".Translate(), SyncError());
         }
 
