@@ -3,10 +3,12 @@ using Ixrono.MvvmcrossEx.Models;
 
 namespace Ixrono.App4Sales.Client.Models
 {
+    /// <summary>
+    /// The languages the app has texts in (Assets/Text/{Id}/Text.json).
+    /// </summary>
     public static class Languages
     {
         public static AppLanguage English { get; } = new AppLanguage { Id = "en", Code = "en-GB" };
-        public static AppLanguage Dutch { get; } = new AppLanguage { Id = "nl", Code = "nl-NL" };
-        public static List<AppLanguage> SupportedLanguages { get; } = new List<AppLanguage> { English, Dutch };
+        public static List<AppLanguage> SupportedLanguages { get; } = new List<AppLanguage> { English };
     }
 }
