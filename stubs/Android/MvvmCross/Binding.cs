@@ -128,8 +128,11 @@ namespace MvvmCross.Binding
                     {
                         if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == member)
                         {
-                            Subscribe();
-                            UpdateTarget();
+                            OnMainThread(() =>
+                            {
+                                Subscribe();
+                                UpdateTarget();
+                            });
                         }
                     };
                     notify.PropertyChanged += handler;
@@ -137,6 +140,20 @@ namespace MvvmCross.Binding
                 }
 
                 current = current?.GetType().GetProperty(name)?.GetValue(current);
+            }
+        }
+
+        /// <summary>Views change on the main thread, whichever thread the source changed on.</summary>
+        private static void OnMainThread(Action action)
+        {
+            var looper = Android.OS.Looper.MainLooper;
+            if (looper.Thread == null || looper.IsCurrentThread)
+            {
+                action();
+            }
+            else
+            {
+                looper.Post(action);
             }
         }
 
