@@ -66,7 +66,9 @@ namespace App4Sales.Tests
             Launch(_dataFolder);
             Assert.NotNull(Until(() => ActivityThread.Top as LoginView));
 
-            ActivityThread.Do(() => Mvx.IoCProvider.Resolve<IStorageService>().StoreAdministrationAsync(new Administration("Demo", "rep", "secret", _server.Url[..^"Demo".Length], true), true));
+            System.Threading.Tasks.Task<bool> stored = null;
+            ActivityThread.Do(() => stored = Mvx.IoCProvider.Resolve<IStorageService>().StoreAdministrationAsync(new Administration("Demo", "rep", "secret", _server.Url[..^"Demo".Length], true), true));
+            Assert.True(stored.Wait(30000) && stored.Result);
             Launch(_dataFolder);
             return Until(() => ActivityThread.Top as MainView);
         }
