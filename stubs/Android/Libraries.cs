@@ -139,12 +139,12 @@ namespace Com.Google.Android.Flexbox
 
 namespace Microsoft.AppCenter
 {
-    /// <summary>Records that the app started App Center; nothing is sent.</summary>
+    /// <summary>App Center, started by the app; nothing is recorded or sent.</summary>
     public static class AppCenter
     {
-        public static List<Type> StartedServices { get; } = new List<Type>();
-
-        public static void Start(string appSecret, params Type[] services) => StartedServices.AddRange(services);
+        public static void Start(string appSecret, params Type[] services)
+        {
+        }
     }
 }
 
@@ -185,14 +185,12 @@ namespace Mapsui.UI.Android
 
         public INavigator Navigator => this;
         public Mapsui.Geometries.Point Center { get; private set; }
-        public double Resolution { get; private set; }
 
         public event EventHandler<MapInfoEventArgs> Info;
 
         public void NavigateTo(Mapsui.Geometries.Point center, double resolution, long duration = 0)
         {
             Center = center;
-            Resolution = resolution;
         }
     }
 }

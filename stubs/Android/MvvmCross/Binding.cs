@@ -308,9 +308,6 @@ namespace MvvmCross.Binding
         {
             if (_customTarget != null)
             {
-                EventHandler<object> changed = (s, value) => UpdateSource(value);
-                _customTarget.ValueChanged += changed;
-                _detachTarget = () => _customTarget.ValueChanged -= changed;
                 return;
             }
 
@@ -374,7 +371,6 @@ namespace MvvmCross.Binding.Bindings.Target
         Type TargetType { get; }
         MvxBindingMode DefaultMode { get; }
         void SetValue(object value);
-        event EventHandler<object> ValueChanged;
     }
 }
 
