@@ -8,7 +8,7 @@ namespace Ixrono.App4Sales.Client.Models
     public class ItemBase
     {
         public string ItemCode { get; set; }
-        public string ItemCodeToLower { get; set; }
+        public string ItemCodeToLower => ItemCode?.ToLower();
         public string Description { get; set; }
         public List<Translation> Descriptions { get; set; }
         public string EanCode { get; set; }

@@ -11,6 +11,7 @@ namespace Ixrono.App4Sales.Client.Models
         public int Sequence { get; set; }
         public int Size { get; set; }
         public string DisplayName { get; set; }
-        public bool IsEdition { get; set; }
+        /// <summary>A tile of a sub-edition: it has an edition id, a mood picture's tile has none.</summary>
+        public bool IsEdition => EditionId != 0;
     }
 }

@@ -87,6 +87,15 @@ namespace Server
         public JsonArray Pictures(string folder) => new JsonArray(Files(Path.Combine("pictures", folder))
             .Select(f => (JsonNode)new JsonObject { ["UniqueId"] = Path.GetFileNameWithoutExtension(f), ["Hash"] = Hash(f) }).ToArray());
 
+        /// <summary>The rows of a list, each with the Hash of its picture (pictures/{folder}/{UniqueId}.jpg) when it has one.</summary>
+        public JsonArray WithPictureHashes(string list, string folder) => new JsonArray(List(list).Select(x =>
+        {
+            var row = x.DeepClone();
+            var file = Path.Combine(_folder, "pictures", folder, (string)x["UniqueId"] + ".jpg");
+            row["Hash"] = File.Exists(file) ? Hash(file) : null;
+            return row;
+        }).ToArray());
+
         public IResult Picture(string folder, string hash)
         {
             var file = Files(Path.Combine("pictures", folder)).FirstOrDefault(f => Hash(f) == hash);

@@ -43,10 +43,13 @@ api.MapGet("/Register", () => true);
 api.MapPost("/LicenseCheck", () => new LicenseCheckResponse { Expired = true });
 
 api.MapGet("/UserProfile", () => data.UserProfile());
-foreach (var list in new[] { "OrderTypes", "CustomerNoteTypes", "ShippingCosts", "NewCustomerDefinition", "Translations", "Editions", "MoodPictures" })
+foreach (var list in new[] { "OrderTypes", "CustomerNoteTypes", "ShippingCosts", "NewCustomerDefinition", "Translations" })
 {
     api.MapGet("/" + list, () => Json(data.List(list)));
 }
+
+api.MapGet("/Editions", () => Json(data.WithPictureHashes("Editions", "editions")));
+api.MapGet("/MoodPictures", () => Json(data.WithPictureHashes("MoodPictures", "moodpictures")));
 
 api.MapGet("/ItemsActive", () => data.List("Items").Select(x => (string)x["ItemCode"]).ToList());
 api.MapGet("/ItemPictures", () => Json(data.Pictures("items")));

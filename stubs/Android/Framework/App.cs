@@ -217,6 +217,14 @@ namespace Android.App
         /// <summary>The view of the top activity with that id name (e.g. login_auth), or null.</summary>
         public static View FindView(string idName) => Top?.FindViewById(ResourceId("@id/" + idName));
 
+        /// <summary>The views of the top activity with that id name (e.g. the tiles of a list), in the order of the tree.</summary>
+        public static List<View> FindViews(string idName)
+        {
+            var id = ResourceId("@id/" + idName);
+            IEnumerable<View> All(View view) => view is ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
+            return Top?.ContentView == null ? new List<View>() : All(Top.ContentView).Where(v => v.Id == id).ToList();
+        }
+
         public static void StartActivity(Intent intent) => StartActivity(intent, null, 0);
 
         internal static void StartActivity(Intent intent, Activity caller, int requestCode)
@@ -337,7 +345,8 @@ namespace Android.App
                 "style" => "Style",
                 _ => parts[0]
             };
-            var field = _resource?.GetNestedType(kind)?.GetField(parts[1], BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase);
+            var fields = _resource?.GetNestedType(kind)?.GetFields(BindingFlags.Public | BindingFlags.Static);
+            var field = fields?.FirstOrDefault(f => f.Name == parts[1]) ?? fields?.FirstOrDefault(f => string.Equals(f.Name, parts[1], StringComparison.OrdinalIgnoreCase));
             return field == null ? 0 : (int)field.GetRawConstantValue();
         }
 

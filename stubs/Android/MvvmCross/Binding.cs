@@ -100,7 +100,19 @@ namespace MvvmCross.Binding
             }
         }
 
-        private string[] Path => string.IsNullOrEmpty(_description.SourcePath) ? Array.Empty<string>() : _description.SourcePath.Split('.');
+        /// <summary>The members of the source path: property names and list indexes such as [0].</summary>
+        private string[] Path => System.Text.RegularExpressions.Regex.Matches(_description.SourcePath ?? string.Empty, @"\[\d+\]|[^.\[\]]+").Select(m => m.Value).ToArray();
+
+        /// <summary>The most derived property of that name, as a hiding (new) property hides the others.</summary>
+        private static PropertyInfo Property(object owner, string name) => owner?.GetType().GetProperties()
+            .Where(p => p.Name == name && p.GetIndexParameters().Length == 0).OrderByDescending(p => Depth(p.DeclaringType)).FirstOrDefault();
+
+        private static int Depth(Type type) => type == null ? 0 : 1 + Depth(type.BaseType);
+
+        /// <summary>A member's value: the property of that name, or the list's item at an index such as [0].</summary>
+        private static object Value(object owner, string name) => name.StartsWith('[')
+            ? owner is IList list && int.Parse(name.Trim('[', ']')) < list.Count ? list[int.Parse(name.Trim('[', ']'))] : null
+            : Property(owner, name)?.GetValue(owner);
 
         private IMvxValueConverter Converter => _description.Converter == null ? null : MvxValueConverterRegistry.Find(_description.Converter);
 
@@ -139,7 +151,7 @@ namespace MvvmCross.Binding
                     _subscriptions.Add((notify, handler));
                 }
 
-                current = current?.GetType().GetProperty(name)?.GetValue(current);
+                current = Value(current, name);
             }
         }
 
@@ -174,7 +186,7 @@ namespace MvvmCross.Binding
             object owner = _dataContext;
             foreach (var name in path.Take(path.Length - 1))
             {
-                owner = owner?.GetType().GetProperty(name)?.GetValue(owner);
+                owner = Value(owner, name);
             }
 
             return (owner, path.LastOrDefault());
@@ -184,10 +196,10 @@ namespace MvvmCross.Binding
         private object SourceValue()
         {
             var (owner, member) = Leaf();
-            var property = owner?.GetType().GetProperty(member ?? string.Empty);
-            if (member == null || property != null)
+            var property = Property(owner, member ?? string.Empty);
+            if (member == null || property != null || member.StartsWith('['))
             {
-                return member == null ? owner : property.GetValue(owner);
+                return member == null ? owner : Value(owner, member);
             }
 
             var method = owner?.GetType().GetMethods().FirstOrDefault(m => m.Name == member && m.GetParameters().Length <= 1);
@@ -272,6 +284,12 @@ namespace MvvmCross.Binding
                 return type.IsValueType ? Activator.CreateInstance(type) : null;
             }
 
+            if (type.IsEnum && value is Enum)
+            {
+                // An enum of another type takes the member of the same value, as MvvmCross converts it.
+                return Enum.ToObject(type, Convert.ToInt64(value, CultureInfo.InvariantCulture));
+            }
+
             return type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
         }
 
@@ -283,7 +301,7 @@ namespace MvvmCross.Binding
             }
 
             var (owner, member) = Leaf();
-            var property = owner?.GetType().GetProperty(member ?? string.Empty);
+            var property = Property(owner, member ?? string.Empty);
             if (property?.CanWrite != true)
             {
                 return;
