@@ -33,15 +33,16 @@ namespace Server
 
         public Dictionary<string, List<JsonNode>> Received { get; } = new Dictionary<string, List<JsonNode>>();
 
-        /// <summary>A list of data/{name}.json; lists the app adds to are kept in memory.</summary>
-        public JsonArray List(string name)
+        /// <summary>A list of data/{name}.json, or of data/{administration}/{name}.json where an administration has its own; lists the app adds to are kept in memory.</summary>
+        public JsonArray List(string name, string administration = null)
         {
+            var own = Path.Combine(_folder, administration ?? string.Empty, name + ".json");
+            var path = administration != null && File.Exists(own) ? own : Path.Combine(_folder, name + ".json");
             lock (_lists)
             {
-                if (!_lists.TryGetValue(name, out var list))
+                if (!_lists.TryGetValue(path, out var list))
                 {
-                    var path = Path.Combine(_folder, name + ".json");
-                    _lists[name] = list = File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)).AsArray() : new JsonArray();
+                    _lists[path] = list = File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)).AsArray() : new JsonArray();
                 }
 
                 return list;
@@ -88,7 +89,7 @@ namespace Server
             .Select(f => (JsonNode)new JsonObject { ["UniqueId"] = Path.GetFileNameWithoutExtension(f), ["Hash"] = Hash(f) }).ToArray());
 
         /// <summary>The rows of a list, each with the Hash of its picture (pictures/{folder}/{UniqueId}.jpg) when it has one.</summary>
-        public JsonArray WithPictureHashes(string list, string folder) => new JsonArray(List(list).Select(x =>
+        public JsonArray WithPictureHashes(string list, string folder, string administration) => new JsonArray(List(list, administration).Select(x =>
         {
             var row = x.DeepClone();
             var file = Path.Combine(_folder, "pictures", folder, (string)x["UniqueId"] + ".jpg");

@@ -48,8 +48,8 @@ foreach (var list in new[] { "OrderTypes", "CustomerNoteTypes", "ShippingCosts",
     api.MapGet("/" + list, () => Json(data.List(list)));
 }
 
-api.MapGet("/Editions", () => Json(data.WithPictureHashes("Editions", "editions")));
-api.MapGet("/MoodPictures", () => Json(data.WithPictureHashes("MoodPictures", "moodpictures")));
+api.MapGet("/Editions", (string administration) => Json(data.WithPictureHashes("Editions", "editions", administration)));
+api.MapGet("/MoodPictures", (string administration) => Json(data.WithPictureHashes("MoodPictures", "moodpictures", administration)));
 
 api.MapGet("/ItemsActive", () => data.List("Items").Select(x => (string)x["ItemCode"]).ToList());
 api.MapGet("/ItemPictures", () => Json(data.Pictures("items")));

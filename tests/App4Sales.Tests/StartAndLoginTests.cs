@@ -12,6 +12,7 @@ using Ixrono.MvvmcrossEx.Core.Extensions;
 using MvvmCross;
 using MvvmCross.ViewModels;
 using Xunit;
+using static App4Sales.Tests.Device;
 
 namespace App4Sales.Tests
 {
@@ -27,37 +28,10 @@ namespace App4Sales.Tests
             _server = server;
         }
 
-        private static void Launch(string dataFolder) =>
-            ActivityThread.Launch(typeof(Ixrono.App4Sales.Client.Droid.Setup).Assembly, Path.Combine(AppContext.BaseDirectory, "Resources"), dataFolder);
-
-        /// <summary>Waits until the app shows what the test expects, as a person waits for the screen.</summary>
-        private static T Until<T>(Func<T> read, int seconds = 30) where T : class
-        {
-            var end = DateTime.Now.AddSeconds(seconds);
-            T value;
-            while ((value = OnMainThread(read)) == null && DateTime.Now < end)
-            {
-                System.Threading.Thread.Sleep(50);
-            }
-
-            return value;
-        }
-
-        private static T OnMainThread<T>(Func<T> read)
-        {
-            T value = default;
-            Android.OS.Looper.MainLooper.Send(_ => value = read(), null);
-            return value;
-        }
-
-        private static void Type(string id, string text) => ActivityThread.Do(() => ((TextView)ActivityThread.FindView(id)).Text = text);
-
         private static string TapAndReadDialog(string id)
         {
             ActivityThread.Do(() => ActivityThread.FindView(id).PerformClick());
-            var dialog = Until(() => UserDialogs.Open.ToList().LastOrDefault(d => d.Kind == "alert"));
-            ActivityThread.Do(() => dialog?.Answer(true));
-            return dialog?.Message;
+            return Device.Answer("alert");
         }
 
         /// <summary>Starts the app at login, stores the server's administration through the app and starts it again.</summary>
