@@ -4,7 +4,7 @@ namespace Ixrono.App4Sales.Client.Models
 {
     public class ItemClassLite
     {
-        public List<string> Value { get; set; }
+        public List<string> Value { get; set; } = new List<string>();
         public int ItemClass { get; set; }
     }
 }

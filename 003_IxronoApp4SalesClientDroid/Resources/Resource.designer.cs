@@ -110,8 +110,8 @@ namespace Ixrono.App4Sales.Client.Droid
             public const int btn_filter_back = 2131165263;
             public const int btn_no_filter = 2131165264;
             public const int businesscard_image = 2131165218;
-            public const int buttonFooter = 2131165255;
-            public const int buttonFooterAction = 2131165258;
+            public const int buttonFooter = 2131165261;
+            public const int buttonFooterAction = 2131165262;
             public const int button_container = 2131165232;
             public const int cancelButton = 2131165307;
             public const int code = 2131165287;
@@ -126,7 +126,7 @@ namespace Ixrono.App4Sales.Client.Droid
             public const int editTextBarcode = 2131165314;
             public const int expandCollapseImage = 2131165247;
             public const int flexboxLayout = 2131165310;
-            public const int footer = 2131165254;
+            public const int footer = 2131165257;
             public const int footer_bottom_image = 2131165275;
             public const int frameLayout = 2131165317;
             public const int generic_view_back_button = 2131165185;
@@ -178,7 +178,7 @@ namespace Ixrono.App4Sales.Client.Droid
             public const int menu_search = 2131165322;
             public const int menu_send = 2131165323;
             public const int menu_unlock = 2131165329;
-            public const int minus = 2131165262;
+            public const int minus = 2131165258;
             public const int name = 2131165242;
             public const int nav_administration = 2131165216;
             public const int nearbyCustomers = 2131165190;
@@ -193,13 +193,13 @@ namespace Ixrono.App4Sales.Client.Droid
             public const int orderlinesCountLabel = 2131165195;
             public const int overlay = 2131165221;
             public const int picture = 2131165289;
-            public const int plus = 2131165261;
+            public const int plus = 2131165260;
             public const int price = 2131165256;
             public const int priceField = 2131165207;
             public const int priceValue = 2131165206;
             public const int productList = 2131165203;
             public const int propertiesTable = 2131165252;
-            public const int quantity = 2131165257;
+            public const int quantity = 2131165259;
             public const int quantityField = 2131165211;
             public const int recyclerView = 2131165272;
             public const int recyclerview = 2131165266;
@@ -211,7 +211,7 @@ namespace Ixrono.App4Sales.Client.Droid
             public const int signatureView = 2131165298;
             public const int sortOptions = 2131165302;
             public const int sourceList = 2131165237;
-            public const int stockIndicator = 2131165260;
+            public const int stockIndicator = 2131165255;
             public const int sync_error = 2131165304;
             public const int sync_groups = 2131165305;
             public const int sync_progress = 2131165303;
@@ -219,7 +219,7 @@ namespace Ixrono.App4Sales.Client.Droid
             public const int tabSelectorPager = 2131165292;
             public const int tabs = 2131165226;
             public const int takePictureButton = 2131165318;
-            public const int thumbnail = 2131165259;
+            public const int thumbnail = 2131165254;
             public const int tilesLayout = 2131165201;
             public const int toggleFlash = 2131165224;
             public const int toolbar = 2131165212;

@@ -52,7 +52,7 @@ while ((line = Console.ReadLine()) != null)
         switch (words[0])
         {
             case "tap" when view != null:
-                view.PerformClick();
+                ActivityThread.Tap(view);
                 break;
             case "tap" when menuItem != null:
             case "menu" when menuItem != null:
@@ -61,11 +61,17 @@ while ((line = Console.ReadLine()) != null)
             case "type" when view is TextView text:
                 text.Text = words.Length > 2 ? words[2] : string.Empty;
                 break;
+            case "type" when menuItem?.ActionView is SearchView search:
+                search.SetQuery(words.Length > 2 ? words[2] : string.Empty, submit: true);
+                break;
             case "item" when view is AdapterView list:
                 list.PerformItemClick(int.Parse(words[2]));
                 break;
             case "item" when view is ViewGroup group:
                 group.GetChildAt(int.Parse(words[2]))?.PerformClick();
+                break;
+            case "back" when ActivityThread.Popups.LastOrDefault(p => p.Owner == ActivityThread.Top) is PopupWindow popup:
+                popup.Dismiss();
                 break;
             case "back":
                 ActivityThread.Top?.OnBackPressed();
@@ -91,6 +97,27 @@ static class Screen
         if (activity?.ContentView != null)
         {
             Describe(activity.ContentView, 1);
+        }
+
+        lock (ActivityThread.Popups)
+        {
+            ActivityThread.Popups.Where(p => p.Owner == activity).ToList().ForEach(p =>
+            {
+                Console.WriteLine("popup:");
+                Describe(p.ContentView, 1);
+            });
+        }
+
+        lock (ActivityThread.Dialogs)
+        {
+            ActivityThread.Dialogs.ToList().ForEach(d =>
+            {
+                Console.WriteLine($"dialog: {d.Title}");
+                if (d.ContentView != null)
+                {
+                    Describe(d.ContentView, 1);
+                }
+            });
         }
 
         var menu = activity?.OptionsMenu?.Items.Where(i => i.IsVisible).Select(i => $"{ActivityThread.ResourceName(i.ItemId)} \"{i.Title}\"").ToList();

@@ -46,7 +46,7 @@ namespace App4Sales.Tests
         public static void Type(string id, string text) => ActivityThread.Do(() => ((TextView)ActivityThread.FindView(id)).Text = text);
 
         /// <summary>Taps the index-th view with that id, as the device's "tap ID N".</summary>
-        public static void Tap(string id, int index = 0) => ActivityThread.Do(() => ActivityThread.FindViews(id)[index].PerformClick());
+        public static void Tap(string id, int index = 0) => ActivityThread.Do(() => ActivityThread.Tap(ActivityThread.FindViews(id)[index]));
 
         /// <summary>Taps the item at a position of a list, as the device's "item ID N".</summary>
         public static void Item(string id, int position) => ActivityThread.Do(() => ((AdapterView)ActivityThread.FindView(id)).PerformItemClick(position));

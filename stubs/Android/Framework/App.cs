@@ -149,6 +149,29 @@ namespace Android.App
         /// <summary>The dialogs of the app's own (not Acr) dialogs that are showing.</summary>
         public static List<Dialog> Dialogs { get; } = new List<Dialog>();
 
+        /// <summary>The popup windows that are showing, oldest first.</summary>
+        public static List<PopupWindow> Popups { get; } = new List<PopupWindow>();
+
+        /// <summary>What shows over the top activity, newest first: its popups, then the dialogs' views.</summary>
+        public static List<View> Windows()
+        {
+            lock (Popups)
+            lock (Dialogs)
+            {
+                return Popups.Where(p => p.Owner == Top).Select(p => p.ContentView)
+                    .Concat(Dialogs.Select(d => d.ContentView)).Where(v => v != null).Reverse().ToList();
+            }
+        }
+
+        /// <summary>A tap on a view: it goes to the view, or up to the nearest one around it that handles taps, as Android's touch does.</summary>
+        public static void Tap(View view)
+        {
+            while (view != null && !view.PerformClick())
+            {
+                view = view.Parent as View;
+            }
+        }
+
         public static IReadOnlyList<Activity> Activities
         {
             get
@@ -196,6 +219,7 @@ namespace Android.App
 
                 Acr.UserDialogs.UserDialogs.Open.Clear();
                 Dialogs.Clear();
+                Popups.Clear();
                 ExternalIntents.Clear();
                 Launches++;
                 App = app;
@@ -215,14 +239,14 @@ namespace Android.App
         }
 
         /// <summary>The view of the top activity with that id name (e.g. login_auth), or null.</summary>
-        public static View FindView(string idName) => Top?.FindViewById(ResourceId("@id/" + idName));
+        public static View FindView(string idName) => FindViews(idName).FirstOrDefault();
 
         /// <summary>The views of the top activity with that id name (e.g. the tiles of a list), in the order of the tree.</summary>
         public static List<View> FindViews(string idName)
         {
             var id = ResourceId("@id/" + idName);
             IEnumerable<View> All(View view) => view is ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
-            return Top?.ContentView == null ? new List<View>() : All(Top.ContentView).Where(v => v.Id == id).ToList();
+            return Windows().Append(Top?.ContentView).Where(v => v != null).SelectMany(All).Where(v => v.Id == id).ToList();
         }
 
         public static void StartActivity(Intent intent) => StartActivity(intent, null, 0);
@@ -376,6 +400,9 @@ namespace Android.App
         }
 
         public string Title { get; set; }
+
+        /// <summary>The dialog's own views, if it has any.</summary>
+        public View ContentView { get; protected set; }
 
         public virtual void Show()
         {

@@ -581,7 +581,6 @@ namespace Android.Support.Design.Widget
         }
 
         public Window Window { get; } = new Window();
-        public Android.Views.View ContentView { get; private set; }
 
         public void SetContentView(Android.Views.View view, ViewGroup.LayoutParams layoutParams) => ContentView = view;
     }

@@ -445,7 +445,7 @@ namespace Android.Views
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            var view = Create(ActivityThread.Xml("layout", resource));
+            var view = Create(ActivityThread.Xml("layout", resource), root);
             if (root != null && attachToRoot)
             {
                 root.AddView(view);
@@ -455,11 +455,11 @@ namespace Android.Views
             return view;
         }
 
-        private View Create(XElement element)
+        private View Create(XElement element, ViewGroup parent)
         {
             if (element.Name.LocalName == "include")
             {
-                return Create(ActivityThread.Xml("layout", ActivityThread.ResourceId(new XmlAttributeSet(element)["layout"])));
+                return Create(ActivityThread.Xml("layout", ActivityThread.ResourceId(new XmlAttributeSet(element)["layout"])), parent);
             }
 
             var attributes = new XmlAttributeSet(element);
@@ -468,6 +468,7 @@ namespace Android.Views
                 ? Activator.CreateInstance(type, Context, attributes)
                 : Activator.CreateInstance(type, Context));
             view.Attributes = attributes;
+            view.LayoutParameters = LayoutParams(parent, Size(attributes["layout_width"]), Size(attributes["layout_height"]));
             if (attributes["id"] != null)
             {
                 view.Id = ActivityThread.ResourceId(attributes["id"]);
@@ -484,12 +485,36 @@ namespace Android.Views
             {
                 foreach (var child in element.Elements())
                 {
-                    group.AddView(Create(child));
+                    group.AddView(Create(child, group));
                 }
             }
 
             return view;
         }
+
+        /// <summary>The layout parameters of a view in that parent: of the parent's own LayoutParams type, as Android makes them.</summary>
+        private static ViewGroup.LayoutParams LayoutParams(ViewGroup parent, int width, int height)
+        {
+            for (var type = parent?.GetType(); type != null; type = type.BaseType)
+            {
+                var constructor = type.GetNestedType("LayoutParams")?.GetConstructor(new[] { typeof(int), typeof(int) });
+                if (constructor != null)
+                {
+                    return (ViewGroup.LayoutParams)constructor.Invoke(new object[] { width, height });
+                }
+            }
+
+            return new ViewGroup.LayoutParams(width, height);
+        }
+
+        /// <summary>A layout size: match_parent, wrap_content, or dp/px as pixels at the device's density.</summary>
+        private static int Size(string text) => text switch
+        {
+            null or "wrap_content" => ViewGroup.LayoutParams.WrapContent,
+            "match_parent" or "fill_parent" => ViewGroup.LayoutParams.MatchParent,
+            _ when text.EndsWith("dp") => (int)(int.Parse(text[..^2]) * new Android.Util.DisplayMetrics().Density),
+            _ => int.Parse(text.TrimEnd('p', 'x'))
+        };
 
         private static Type ViewType(string name)
         {

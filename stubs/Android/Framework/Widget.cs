@@ -267,6 +267,13 @@ namespace Android.Widget
         public string Source { get; set; }
 
         public void SetImageResource(int resId) => Source = Android.App.ActivityThread.ResourceName(resId);
+
+        /// <summary>MvvmCross's DrawableId binding target: the drawable resource shown.</summary>
+        public int DrawableId
+        {
+            get => Android.App.ActivityThread.ResourceId("@drawable/" + Source);
+            set => SetImageResource(value);
+        }
         public void SetImageDrawable(Drawable drawable) => Source = drawable?.Source;
         public void SetScaleType(ScaleType scaleType) { }
     }
@@ -521,6 +528,7 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>A window over the activity that showed it, until it is dismissed; the device shows it and taps into it.</summary>
     public class PopupWindow : Java.Lang.Object
     {
         public PopupWindow(View contentView, int width, int height, bool focusable = false)
@@ -532,10 +540,32 @@ namespace Android.Widget
         public bool OutsideTouchable { get; set; }
         public bool IsShowing { get; private set; }
 
+        /// <summary>The activity that showed it.</summary>
+        public Android.App.Activity Owner { get; private set; }
+
         public void SetBackgroundDrawable(Drawable background) { }
-        public void ShowAsDropDown(View anchor, int xoff, int yoff) => IsShowing = true;
-        public void ShowAtLocation(View parent, GravityFlags gravity, int x, int y) => IsShowing = true;
+        public void ShowAsDropDown(View anchor, int xoff, int yoff) => Show();
+        public void ShowAtLocation(View parent, GravityFlags gravity, int x, int y) => Show();
         public void Update() { }
-        public void Dismiss() => IsShowing = false;
+
+        private void Show()
+        {
+            IsShowing = true;
+            Owner = Android.App.ActivityThread.Top;
+            lock (Android.App.ActivityThread.Popups)
+            {
+                Android.App.ActivityThread.Popups.Remove(this);
+                Android.App.ActivityThread.Popups.Add(this);
+            }
+        }
+
+        public void Dismiss()
+        {
+            IsShowing = false;
+            lock (Android.App.ActivityThread.Popups)
+            {
+                Android.App.ActivityThread.Popups.Remove(this);
+            }
+        }
     }
 }
