@@ -120,7 +120,8 @@ static class Screen
             });
         }
 
-        var menu = activity?.OptionsMenu?.Items.Where(i => i.IsVisible).Select(i => $"{ActivityThread.ResourceName(i.ItemId)} \"{i.Title}\"").ToList();
+        var menu = activity?.OptionsMenu?.Items.Where(i => i.IsVisible).Select(i => $"{ActivityThread.ResourceName(i.ItemId)} \"{i.Title}\"" +
+            string.Concat(((i.ActionView as ViewGroup)?.Children ?? new View[0]).OfType<TextView>().Select(t => $" ({t.Text})"))).ToList();
         if (menu?.Count > 0)
         {
             Console.WriteLine("menu: " + string.Join(", ", menu));
@@ -155,7 +156,7 @@ static class Screen
 
     private static void Describe(View view, int depth)
     {
-        if (view.Visibility == ViewStates.Gone)
+        if (view.Visibility == ViewStates.Gone || view is Android.Support.V7.View.Menu.ActionMenuItemView)
         {
             return;
         }

@@ -125,7 +125,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         private string _searchText;
         public string SearchText { get => _searchText; set => SetProperty(() => SearchText, ref _searchText, value); }
 
-        public virtual string Title { get; set; }
+        private string _title;
+        public virtual string Title { get => _title; set => SetProperty(() => Title, ref _title, value); }
 
         #endregion Properies
 

@@ -80,33 +80,33 @@ namespace Ixrono.App4Sales.Client.Droid.Views
 
             switch (item.ItemId)
             {
-                case Resource.Id.view_customer_dashboard:
+                case Resource.Id.menu_customerDashboard:
                     ((A4SViewModelBase<TViewModelRequest, TViewModelResponse>)ViewModel).OpenCustomerDashboard();
                     break;
-                case Resource.Id.edit:
+                case Resource.Id.menu_edit:
                     ((A4SViewModelBase<TViewModelRequest, TViewModelResponse>)ViewModel).EditCustomer();
                     break;
                 // Both menu ids map to the same lock/unlock action.
-                case Resource.Id.lockunlock:
-                case Resource.Id.lockUnlockCustomers:
+                case Resource.Id.menu_lock:
+                case Resource.Id.menu_unlock:
                     ((A4SViewModelBase<TViewModelRequest, TViewModelResponse>)ViewModel).LockUnlock();
                     break;
-                case Resource.Id.nearbyCustomers:
+                case Resource.Id.menu_nearbyCustomersLocationButton:
                     ((A4SViewModelBase<TViewModelRequest, TViewModelResponse>)ViewModel).OpenNearbyCustomers();
                     break;
-                case Resource.Id.AddNewItem:
+                case Resource.Id.menu_createNew:
                     ((A4SViewModelBase<TViewModelRequest, TViewModelResponse>)ViewModel).CreateNew();
                     break;
-                case Resource.Id.open_catalog:
+                case Resource.Id.menu_Catalog:
                     ((A4SViewModelBase<TViewModelRequest, TViewModelResponse>)ViewModel).OpenCatalog();
                     break;
                 case Resource.Id.toggleFlash:
                     ToggleFlash();
                     break;
-                case Resource.Id.send:
+                case Resource.Id.menu_send:
                     ((A4SViewModelBase<TViewModelRequest, TViewModelResponse>)ViewModel).Send();
                     break;
-                case Resource.Id.Sorting:
+                case Resource.Id.menu_filter:
                     ((A4SViewModelBase<TViewModelRequest, TViewModelResponse>)ViewModel).Sorting();
                     break;
             }
@@ -291,7 +291,7 @@ namespace Ixrono.App4Sales.Client.Droid.Views
         {
             var popupView = ((LayoutInflater) GetSystemService(LayoutInflaterService)).Inflate(Resource.Layout.sorting_popup, null);
             var sortOptions = popupView.FindViewById<MvxRecyclerView>(Resource.Id.sortOptions);
-            View anchorView = FindViewById<ActionMenuItemView>(Resource.Id.Sorting);
+            View anchorView = FindViewById<ActionMenuItemView>(Resource.Id.menu_filter);
 
             if (anchorView == null)
             {

@@ -108,8 +108,12 @@ namespace Android.App
             if (OnCreateOptionsMenu(menu))
             {
                 OptionsMenu = menu;
+                OnOptionsMenuShown(menu);
             }
         }
+
+        /// <summary>The options menu is on screen: an app bar shows its items.</summary>
+        protected internal virtual void OnOptionsMenuShown(IMenu menu) { }
 
         internal void PerformRestart()
         {
@@ -251,6 +255,10 @@ namespace Android.App
 
         public static void StartActivity(Intent intent) => StartActivity(intent, null, 0);
 
+        /// <summary>How long the system takes to launch an activity; the app's own work goes on meanwhile.</summary>
+        private const int LaunchMilliseconds = 100;
+
+        /// <summary>Starts an activity as Android does: later, on the main thread, once the system has launched it.</summary>
         internal static void StartActivity(Intent intent, Activity caller, int requestCode)
         {
             if (intent.Type == null)
@@ -263,6 +271,11 @@ namespace Android.App
                 return;
             }
 
+            Looper.MainLooper.PostDelayed(() => Launch(intent, caller, requestCode), LaunchMilliseconds);
+        }
+
+        private static void Launch(Intent intent, Activity caller, int requestCode)
+        {
             var previous = Top;
             if (intent.Flags.HasFlag(ActivityFlags.ClearTop))
             {

@@ -88,6 +88,17 @@ namespace Android.OS
             _queue.Add(action);
         }
 
+        /// <summary>Posts the action after a delay; it counts as pending work from now on.</summary>
+        public void PostDelayed(Action action, int delayMilliseconds)
+        {
+            Interlocked.Increment(ref _pending);
+            System.Threading.Tasks.Task.Delay(delayMilliseconds).ContinueWith(_ =>
+            {
+                Post(action);
+                Interlocked.Decrement(ref _pending);
+            });
+        }
+
         /// <summary>Runs the posted callbacks on this thread; an exception of one is reported and the loop goes on.</summary>
         public void Loop(Action<Exception> onError)
         {
@@ -128,7 +139,7 @@ namespace Android.OS
     {
         public void PostDelayed(Action action, long delayMillis)
         {
-            System.Threading.Tasks.Task.Delay((int)delayMillis).ContinueWith(_ => Looper.MainLooper.Post(action));
+            Looper.MainLooper.PostDelayed(action, (int)delayMillis);
         }
     }
 }

@@ -246,9 +246,24 @@ namespace Android.Support.V7.App
 
     public class AppCompatActivity : Android.Support.V4.App.FragmentActivity
     {
+        private Android.Support.V7.Widget.Toolbar _toolbar;
+
         public ActionBar SupportActionBar { get; private set; }
 
-        public void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar) => SupportActionBar = toolbar == null ? null : new ActionBar();
+        public void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar)
+        {
+            _toolbar = toolbar;
+            SupportActionBar = toolbar == null ? null : new ActionBar();
+        }
+
+        /// <summary>The toolbar shows a view per menu item, with the item's id.</summary>
+        protected internal override void OnOptionsMenuShown(IMenu menu)
+        {
+            foreach (var item in menu.Items)
+            {
+                _toolbar?.AddView(new Android.Support.V7.View.Menu.ActionMenuItemView(this) { Id = item.ItemId, Text = item.Title });
+            }
+        }
 
         public ActionMode StartSupportActionMode(ActionMode.ICallback callback) => StartActionMode(callback);
     }

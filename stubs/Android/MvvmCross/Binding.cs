@@ -310,7 +310,14 @@ namespace MvvmCross.Binding
             var value = Converter != null
                 ? Converter.ConvertBack(targetValue, property.PropertyType, _description.ConverterParameter, CultureInfo.CurrentUICulture)
                 : targetValue;
-            property.SetValue(owner, ToTargetType(value, property.PropertyType));
+            try
+            {
+                property.SetValue(owner, ToTargetType(value, property.PropertyType));
+            }
+            catch (FormatException)
+            {
+                // Text that is no value of the source's type (an empty or half-typed number) leaves the source as it is.
+            }
         }
 
         /// <summary>Runs the source command, or calls the source method of that name.</summary>
