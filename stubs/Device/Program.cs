@@ -168,6 +168,7 @@ static class Screen
             EditText edit => $" \"{(edit.InputType.HasFlag(InputTypes.TextVariationPassword) ? new string('*', edit.Text.Length) : edit.Text)}\"" + (edit.Hint != null ? $" hint \"{edit.Hint}\"" : string.Empty),
             TextView text => $" \"{text.Text}\"",
             ImageView image when !string.IsNullOrEmpty(image.Source) => $" image {image.Source}",
+            Spinner spinner => $" selected [{spinner.SelectedItemPosition}]",
             _ => string.Empty
         };
         var shown = id != null || state.Length > 0 || view is AdapterView || view is RecyclerView;

@@ -124,8 +124,11 @@ namespace Android.Support.V4.View
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
     }
 
+    /// <summary>A pager that shows the page of its current item: the adapter's fragment for it, made once.</summary>
     public class ViewPager : ViewGroup
     {
+        private readonly Dictionary<int, Android.Support.V4.App.Fragment> _pages = new Dictionary<int, Android.Support.V4.App.Fragment>();
+        private PagerAdapter _adapter;
         private int _currentItem;
 
         public ViewPager(Context context) : base(context)
@@ -146,7 +149,17 @@ namespace Android.Support.V4.View
             public int Position { get; }
         }
 
-        public PagerAdapter Adapter { get; set; }
+        public PagerAdapter Adapter
+        {
+            get => _adapter;
+            set
+            {
+                _adapter = value;
+                _pages.Clear();
+                _currentItem = 0;
+                ShowPage();
+            }
+        }
 
         public int CurrentItem
         {
@@ -158,8 +171,36 @@ namespace Android.Support.V4.View
 
         public void SetCurrentItem(int item, bool smoothScroll)
         {
+            if (item < 0 || item >= (_adapter?.Count ?? 0))
+            {
+                return;
+            }
+
+            var changed = item != _currentItem;
             _currentItem = item;
-            PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
+            ShowPage();
+            if (changed)
+            {
+                PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
+            }
+        }
+
+        private void ShowPage()
+        {
+            RemoveAllViews();
+            if (_adapter is Android.Support.V4.App.FragmentStatePagerAdapter fragments && _currentItem < _adapter.Count)
+            {
+                if (!_pages.TryGetValue(_currentItem, out var page))
+                {
+                    _pages[_currentItem] = page = fragments.GetItem(_currentItem);
+                    page.CreateView(this);
+                }
+
+                if (page.View != null)
+                {
+                    AddView(page.View);
+                }
+            }
         }
     }
 }
@@ -559,30 +600,36 @@ namespace Android.Support.Design.Widget
             {
                 _layout = layout;
                 _position = position;
+                View = new TextView(layout.Context);
+                View.Click += (sender, e) => Select();
             }
 
-            public string Text { get; private set; }
+            internal TextView View { get; }
+            public string Text => View.Text;
             public bool IsSelected => _layout._pager?.CurrentItem == _position;
 
             public void Select() => _layout._pager?.SetCurrentItem(_position, false);
 
             public Tab SetText(string text)
             {
-                Text = text;
+                View.Text = text;
                 return this;
             }
         }
 
         private Android.Support.V4.View.ViewPager _pager;
 
-        /// <summary>A tab per page of the pager, titled by the adapter.</summary>
+        /// <summary>A tab per page of the pager, titled by the adapter, each shown as a view that selects it when tapped.</summary>
         public void SetupWithViewPager(Android.Support.V4.View.ViewPager viewPager)
         {
             _pager = viewPager;
             _tabs.Clear();
+            RemoveAllViews();
             for (var i = 0; i < (viewPager.Adapter?.Count ?? 0); i++)
             {
-                _tabs.Add(new Tab(this, i).SetText(viewPager.Adapter.GetPageTitleFormatted(i)?.ToString()));
+                var tab = new Tab(this, i).SetText(viewPager.Adapter.GetPageTitleFormatted(i)?.ToString());
+                _tabs.Add(tab);
+                AddView(tab.View);
             }
         }
 

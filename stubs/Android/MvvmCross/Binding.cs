@@ -125,7 +125,8 @@ namespace MvvmCross.Binding
 
         private bool IsTwoWayTarget => (_target is EditText && _description.TargetName == "Text") ||
                                        (_target is CompoundButton && _description.TargetName == "Checked") ||
-                                       (_target is SeekBar && _description.TargetName == "Progress");
+                                       (_target is SeekBar && _description.TargetName == "Progress") ||
+                                       (_target is MvvmCross.Platforms.Android.Binding.Views.MvxSpinner && _description.TargetName == "SelectedItem");
 
         private void Subscribe()
         {
@@ -352,6 +353,11 @@ namespace MvvmCross.Binding
                     EventHandler<CompoundButton.CheckedChangeEventArgs> checkedChange = (s, e) => UpdateSource(e.IsChecked);
                     button.CheckedChange += checkedChange;
                     _detachTarget = () => button.CheckedChange -= checkedChange;
+                    break;
+                case MvvmCross.Platforms.Android.Binding.Views.MvxSpinner spinner when _description.TargetName == "SelectedItem":
+                    EventHandler<AdapterView.ItemSelectedEventArgs> selected = (s, e) => UpdateSource(spinner.SelectedItem);
+                    spinner.ItemSelected += selected;
+                    _detachTarget = () => spinner.ItemSelected -= selected;
                     break;
                 case SeekBar bar when _description.TargetName == "Progress":
                     EventHandler<SeekBar.ProgressChangedEventArgs> progress = (s, e) => UpdateSource(e.Progress);
