@@ -2,6 +2,10 @@ namespace Ixrono.App4Sales.Client.Models
 {
     public class NumberOfCatalogTileValue
     {
+        public NumberOfCatalogTileValue()
+        {
+        }
+
         public NumberOfCatalogTileValue(int value) : this(value, value.ToString())
         {
         }

@@ -1,6 +1,6 @@
 // Stand-in for the Android device (host side): it starts the app's MainLauncher activity with its files in the data
 // folder, prints the screen as text after each step, and reads a person's actions from standard input:
-//   tap ID [N] | type ID TEXT | item ID N | menu ID | back | answer ok|cancel | quit
+//   tap ID [N] | hold ID [N] | type ID TEXT | item ID N | menu ID | back | answer ok|cancel | quit
 // Usage: dotnet run --project stubs/Device -- DATA_FOLDER [--position LATITUDE,LONGITUDE]
 using System;
 using System.Globalization;
@@ -43,7 +43,7 @@ while ((line = Console.ReadLine()) != null)
     ActivityThread.Do(() =>
     {
         var view = words.Length > 1 ? ActivityThread.FindView(words[1]) : null;
-        if (words[0] == "tap" && words.Length > 2 && int.TryParse(words[2], out var nth))
+        if ((words[0] == "tap" || words[0] == "hold") && words.Length > 2 && int.TryParse(words[2], out var nth))
         {
             view = ActivityThread.FindViews(words[1]).ElementAtOrDefault(nth);
         }
@@ -53,6 +53,9 @@ while ((line = Console.ReadLine()) != null)
         {
             case "tap" when view != null:
                 ActivityThread.Tap(view);
+                break;
+            case "hold" when view != null:
+                ActivityThread.Hold(view);
                 break;
             case "tap" when menuItem != null:
             case "menu" when menuItem != null:

@@ -176,6 +176,15 @@ namespace Android.App
             }
         }
 
+        /// <summary>A long press on a view, handled as a tap is.</summary>
+        public static void Hold(View view)
+        {
+            while (view != null && !view.PerformLongClick())
+            {
+                view = view.Parent as View;
+            }
+        }
+
         public static IReadOnlyList<Activity> Activities
         {
             get

@@ -35,6 +35,7 @@ namespace MvvmCross.Binding
         public string SourcePath { get; set; }
         public string Converter { get; set; }
         public object ConverterParameter { get; set; }
+        public object CommandParameter { get; set; }
         public MvxBindingMode Mode { get; set; }
 
         /// <summary>Reads "Text Username; Click SaveCommand; Visibility IsBusy, Converter=Visibility, ConverterParameter=x".</summary>
@@ -53,6 +54,9 @@ namespace MvvmCross.Binding
                             break;
                         case "ConverterParameter":
                             description.ConverterParameter = option[1].Trim('\'');
+                            break;
+                        case "CommandParameter":
+                            description.CommandParameter = option[1].Trim('\'');
                             break;
                         case "Mode":
                             description.Mode = Enum.Parse<MvxBindingMode>(option[1]);
@@ -222,9 +226,16 @@ namespace MvvmCross.Binding
 
             public bool CanExecute(object parameter) => true;
 
+            /// <summary>Calls the method; a text parameter (a CommandParameter) is converted to the method's parameter type.</summary>
             public void Execute(object parameter)
             {
-                if (_method.Invoke(_owner, _method.GetParameters().Length == 0 ? null : new[] { parameter }) is System.Threading.Tasks.Task task)
+                var type = _method.GetParameters().FirstOrDefault()?.ParameterType;
+                if (parameter is string text && type != null && type != typeof(string))
+                {
+                    parameter = Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
+                }
+
+                if (_method.Invoke(_owner, type == null ? null : new[] { parameter }) is System.Threading.Tasks.Task task)
                 {
                     task.ContinueWith(t => Android.App.ActivityThread.Report(t.Exception), System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
                 }
@@ -340,7 +351,7 @@ namespace MvvmCross.Binding
             switch (_target)
             {
                 case View view when _description.TargetName == "Click":
-                    EventHandler click = (s, e) => Execute(null);
+                    EventHandler click = (s, e) => Execute(_description.CommandParameter);
                     view.Click += click;
                     _detachTarget = () => view.Click -= click;
                     break;

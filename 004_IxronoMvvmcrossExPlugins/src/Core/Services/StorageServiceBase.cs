@@ -15,8 +15,8 @@ namespace Ixrono.MvvmcrossEx.Core.Services
     /// Objects and lists as JSON files, and binary files, through the app's IMvxFileStore. A file is
     /// {GetFullDirectory(directory)}/{uniqueKey}{extension}; without a key an object is named after
     /// its type (a list after its element type). Batches are files 0.json, 1.json... holding the
-    /// objects whose Index / batch size is that number. An object or list that has no file is a new, empty one. Objects read or written with caching stay
-    /// in Cache by their key.
+    /// objects whose Index / batch size is that number. An object or list that has no file is a new, empty one. Objects read or written with caching, and
+    /// batch lists read, stay in Cache by their key.
     /// </summary>
     public abstract class StorageServiceBase : NotifyPropertyChanged
     {
@@ -140,16 +140,28 @@ namespace Ixrono.MvvmcrossEx.Core.Services
             });
         }
 
+        /// <summary>
+        /// All batches of a directory as one list, read once and then kept in Cache by the element
+        /// type's name (the key under which the services put a list they store).
+        /// </summary>
         public Task<List<TObject>> GetBatchAsync<TObject>(string directory)
         {
             return Task.Run(() =>
             {
-                var result = new List<TObject>();
+                var key = KeyOf<TObject>(null);
+                var result = GetFromCache<List<TObject>>(key);
+                if (result != null)
+                {
+                    return result;
+                }
+
+                result = new List<TObject>();
                 for (var batch = 0; FileStore.Exists(GetFullPath(directory, batch.ToString())); batch++)
                 {
                     result.AddRange(Read<List<TObject>>(GetFullPath(directory, batch.ToString())) ?? new List<TObject>());
                 }
 
+                UpdateCache(key, result);
                 return result;
             });
         }
