@@ -123,8 +123,7 @@ static class Screen
             });
         }
 
-        var menu = activity?.OptionsMenu?.Items.Where(i => i.IsVisible).Select(i => $"{ActivityThread.ResourceName(i.ItemId)} \"{i.Title}\"" +
-            string.Concat(((i.ActionView as ViewGroup)?.Children ?? new View[0]).OfType<TextView>().Select(t => $" ({t.Text})"))).ToList();
+        var menu = activity?.OptionsMenu?.Items.Where(i => i.IsVisible).Select(i => $"{ActivityThread.ResourceName(i.ItemId)} \"{i.Title}\"").ToList();
         if (menu?.Count > 0)
         {
             Console.WriteLine("menu: " + string.Join(", ", menu));

@@ -49,7 +49,24 @@ namespace App4Sales.Tests
         public static void Tap(string id, int index = 0) => ActivityThread.Do(() => ActivityThread.Tap(ActivityThread.FindViews(id)[index]));
 
         /// <summary>Taps the item at a position of a list, as the device's "item ID N".</summary>
-        public static void Item(string id, int position) => ActivityThread.Do(() => ((AdapterView)ActivityThread.FindView(id)).PerformItemClick(position));
+        public static void Item(string id, int position) => ActivityThread.Do(() =>
+        {
+            if (ActivityThread.FindView(id) is AdapterView list)
+            {
+                list.PerformItemClick(position);
+            }
+            else
+            {
+                ActivityThread.Tap(((Android.Views.ViewGroup)ActivityThread.FindView(id)).GetChildAt(position));
+            }
+        });
+
+        /// <summary>The texts of the text views in and under the view with that id, in the order of the tree.</summary>
+        public static string[] Texts(string id) => OnMainThread(() =>
+        {
+            System.Collections.Generic.IEnumerable<Android.Views.View> All(Android.Views.View view) => view is Android.Views.ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
+            return ActivityThread.FindView(id) is { } root ? All(root).OfType<TextView>().Select(t => t.Text).ToArray() : new string[0];
+        });
 
         public static string Text(string id, int index = 0) => OnMainThread(() => (ActivityThread.FindViews(id).ElementAtOrDefault(index) as TextView)?.Text);
 

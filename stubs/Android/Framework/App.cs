@@ -233,6 +233,7 @@ namespace Android.App
                 Acr.UserDialogs.UserDialogs.Open.Clear();
                 Dialogs.Clear();
                 Popups.Clear();
+                Errors.Clear();
                 ExternalIntents.Clear();
                 Launches++;
                 App = app;

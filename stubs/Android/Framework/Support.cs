@@ -297,12 +297,12 @@ namespace Android.Support.V7.App
             SupportActionBar = toolbar == null ? null : new ActionBar();
         }
 
-        /// <summary>The toolbar shows a view per menu item, with the item's id.</summary>
+        /// <summary>The toolbar shows a view per menu item: its action view, or a view with the item's id.</summary>
         protected internal override void OnOptionsMenuShown(IMenu menu)
         {
             foreach (var item in menu.Items)
             {
-                _toolbar?.AddView(new Android.Support.V7.View.Menu.ActionMenuItemView(this) { Id = item.ItemId, Text = item.Title });
+                _toolbar?.AddView(item.ActionView ?? new Android.Support.V7.View.Menu.ActionMenuItemView(this) { Id = item.ItemId, Text = item.Title });
             }
         }
 
