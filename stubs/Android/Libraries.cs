@@ -1,5 +1,5 @@
 // Stand-ins for Android libraries that no registry serves here: Glide, ZXing.Net.Mobile's camera views, SignaturePad,
-// PhotoView, Flexbox, App Center and Mapsui's Android map control and styles. Nothing is drawn; the camera sees no barcode.
+// PhotoView, Flexbox, App Center and Mapsui's Android map control and styles. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -62,18 +62,39 @@ namespace ZXing.Mobile
     {
     }
 
+    /// <summary>The camera's preview; while it scans, a barcode shown to the camera (Show) is reported to the app.</summary>
     public class CameraPreviewView : SurfaceView
     {
+        private Action<ZXing.Result> _scanResultCallback;
+
         public CameraPreviewView(Context context) : base(context)
         {
         }
 
+        /// <summary>The preview that is scanning now, if any.</summary>
+        public static CameraPreviewView Scanning { get; private set; }
+
         public bool IsTorchOn { get; private set; }
-        public bool IsScanning { get; private set; }
+        public bool IsScanning => Scanning == this;
 
         public void ToggleTorch() => IsTorchOn = !IsTorchOn;
-        public void StartScanning(Action<ZXing.Result> scanResultCallback, MobileBarcodeScanningOptions options = null) => IsScanning = true;
-        public void StopScanning() => IsScanning = false;
+
+        public void StartScanning(Action<ZXing.Result> scanResultCallback, MobileBarcodeScanningOptions options = null)
+        {
+            _scanResultCallback = scanResultCallback;
+            Scanning = this;
+        }
+
+        public void StopScanning()
+        {
+            if (Scanning == this)
+            {
+                Scanning = null;
+            }
+        }
+
+        /// <summary>A barcode in front of the camera: the scanner decodes it and reports it.</summary>
+        public void Show(string barcode) => _scanResultCallback?.Invoke(new ZXing.Result(barcode, null, null, ZXing.BarcodeFormat.EAN_13));
     }
 
     public class BarcodeOverlayView : View

@@ -1,6 +1,6 @@
 // Stand-in for the Android device (host side): it starts the app's MainLauncher activity with its files in the data
 // folder, prints the screen as text after each step, and reads a person's actions from standard input:
-//   tap ID [N] | hold ID [N] | type ID TEXT | item ID N | menu ID | back | answer ok|cancel | quit
+//   tap ID [N] | hold ID [N] | scan CODE | photo [FILE] | type ID TEXT | item ID N | menu ID | back | answer ok|cancel | quit
 // Usage: dotnet run --project stubs/Device -- DATA_FOLDER [--position LATITUDE,LONGITUDE]
 using System;
 using System.Globalization;
@@ -72,6 +72,12 @@ while ((line = Console.ReadLine()) != null)
                 break;
             case "item" when view is ViewGroup group:
                 group.GetChildAt(int.Parse(words[2]))?.PerformClick();
+                break;
+            case "scan" when words.Length > 1 && ZXing.Mobile.CameraPreviewView.Scanning?.Context == ActivityThread.Top:
+                ZXing.Mobile.CameraPreviewView.Scanning.Show(words[1]);
+                break;
+            case "photo":
+                Android.Hardware.Camera.Shown = words.Length > 1 ? Path.GetFullPath(words[1]) : null;
                 break;
             case "back" when ActivityThread.Popups.LastOrDefault(p => p.Owner == ActivityThread.Top) is PopupWindow popup:
                 popup.Dismiss();
@@ -171,6 +177,7 @@ static class Screen
             TextView text => $" \"{text.Text}\"",
             ImageView image when !string.IsNullOrEmpty(image.Source) => $" image {image.Source}",
             Spinner spinner => $" selected [{spinner.SelectedItemPosition}]",
+            ZXing.Mobile.CameraPreviewView camera => $" camera{(camera.IsScanning ? " scanning" : string.Empty)}{(camera.IsTorchOn ? " torch on" : string.Empty)}",
             _ => string.Empty
         };
         var shown = id != null || state.Length > 0 || view is AdapterView || view is RecyclerView;

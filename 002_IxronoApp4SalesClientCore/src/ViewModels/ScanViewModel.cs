@@ -223,7 +223,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                         ShowAlert(BarcodeNotFound);
                     }
                 }
-                ClearBarcode();
+                Barcode = null;
             }
             catch(System.Exception ex)
             {

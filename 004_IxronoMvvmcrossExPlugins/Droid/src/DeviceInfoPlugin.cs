@@ -12,9 +12,6 @@ namespace Ixrono.MvvmcrossEx.Plugins.Droid
 
         public string Language => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
 
-        /// <summary>
-        /// The device has no camera.
-        /// </summary>
-        public bool HasCamera => false;
+        public bool HasCamera => Android.Hardware.Camera.NumberOfCameras > 0;
     }
 }

@@ -254,12 +254,25 @@ namespace Android.Hardware
         {
         }
 
+        /// <summary>The device has one camera.</summary>
+        public static int NumberOfCameras => 1;
+
+        /// <summary>What the camera is shown: a picture file (the device's "photo FILE"); without one it takes a blank placeholder picture.</summary>
+        public static string Shown { get; set; }
+
         public static Camera Open() => new Camera();
 
         public void AutoFocus(IAutoFocusCallback callback) => callback?.OnAutoFocus(false, this);
         public void StartPreview() { }
         public void StopPreview() { }
-        public void TakePicture(IShutterCallback shutter, IPictureCallback raw, IPictureCallback jpeg) { }
+
+        /// <summary>Takes the picture of what the camera is shown, and hands its JPEG to the app on the main thread.</summary>
+        public void TakePicture(IShutterCallback shutter, IPictureCallback raw, IPictureCallback jpeg)
+        {
+            var picture = File.ReadAllBytes(Shown ?? Path.Combine(AppContext.BaseDirectory, "camera-blank.jpg"));
+            Android.OS.Looper.MainLooper.Post(() => jpeg?.OnPictureTaken(picture, this));
+        }
+
         public void Release() { }
         public void Reconnect() { }
         public void SetDisplayOrientation(int degrees) { }

@@ -25,10 +25,15 @@ namespace Android.Support.V4.App
 
         public virtual void OnActivityCreated(Bundle savedInstanceState) { }
 
-        /// <summary>Makes the fragment's view, as its activity shows it.</summary>
+        /// <summary>Makes the fragment's view and puts it in its container, before the fragment is told its activity is created, as Android does.</summary>
         public Android.Views.View CreateView(ViewGroup container)
         {
             View = OnCreateView(new LayoutInflater(Activity), container, null);
+            if (View != null)
+            {
+                container.AddView(View);
+            }
+
             OnActivityCreated(null);
             return View;
         }
@@ -52,11 +57,7 @@ namespace Android.Support.V4.App
                 if (_activity.FindViewById(containerViewId) is ViewGroup container)
                 {
                     container.RemoveAllViews();
-                    var view = fragment.CreateView(container);
-                    if (view != null)
-                    {
-                        container.AddView(view);
-                    }
+                    fragment.CreateView(container);
                 }
             });
             return this;
@@ -195,8 +196,7 @@ namespace Android.Support.V4.View
                     _pages[_currentItem] = page = fragments.GetItem(_currentItem);
                     page.CreateView(this);
                 }
-
-                if (page.View != null)
+                else if (page.View != null)
                 {
                     AddView(page.View);
                 }
