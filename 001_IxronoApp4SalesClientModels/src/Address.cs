@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using Ixrono.App4Sales.Client.Models.Enums;
 
@@ -17,5 +18,9 @@ namespace Ixrono.App4Sales.Client.Models
         public string CountryCode { get; set; }
         public string PostalCode { get; set; }
         public string State { get; set; }
+
+        /// <summary>The address as one line, as the order shows it: e.g. "Kaai 9, 8400 Oostende, Belgium".</summary>
+        public override string ToString() => string.Join(", ", new[] { AddressLine1, AddressLine2, AddressLine3, $"{PostalCode} {City}".Trim(), Country }
+            .Where(x => !string.IsNullOrWhiteSpace(x)));
     }
 }

@@ -6,7 +6,7 @@ import os, re, shutil, subprocess, tempfile
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 ATTRS = ['id', 'layout_width', 'layout_height', 'text', 'hint', 'inputType', 'orientation', 'title', 'actionLayout', 'actionViewClass',
-         'name', 'label', 'icon', 'theme', 'fromXDelta', 'toXDelta', 'duration']
+         'name', 'label', 'icon', 'theme', 'fromXDelta', 'toXDelta', 'duration', 'src']
 KINDS = {'anim': 'Animation', 'attr': 'Attribute', 'bool': 'Boolean', 'color': 'Color', 'drawable': 'Drawable', 'id': 'Id', 'layout': 'Layout',
          'menu': 'Menu', 'mipmap': 'Mipmap', 'string': 'String', 'style': 'Style'}
 

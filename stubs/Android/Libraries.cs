@@ -2,6 +2,7 @@
 // PhotoView, Flexbox, App Center and Mapsui's Android map control and styles. Nothing is drawn.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using Android.Content;
 using Android.Util;
@@ -107,7 +108,7 @@ namespace ZXing.Mobile
 
 namespace Xamarin.Controls
 {
-    /// <summary>A signature: the points drawn on it.</summary>
+    /// <summary>A signature: the points a person draws on it (Draw). Nothing is drawn, so its image is a blank placeholder picture.</summary>
     public class SignaturePadView : ViewGroup
     {
         public SignaturePadView(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -121,8 +122,12 @@ namespace Xamarin.Controls
 
         public void LoadPoints(PointF[] points) => Points = points ?? Array.Empty<PointF>();
 
+        /// <summary>A stroke drawn on the pad.</summary>
+        public void Draw(IEnumerable<PointF> stroke) => Points = Points.Concat(stroke).ToArray();
+
+        /// <summary>The image of the signature; an empty pad has none.</summary>
         public Android.Graphics.Bitmap GetImage(bool shouldCrop = true, bool keepAspectRatio = true) =>
-            new Android.Graphics.Bitmap($"signature of {Points.Length} points");
+            Points.Length == 0 ? null : Android.Graphics.BitmapFactory.DecodeFile(System.IO.Path.Combine(AppContext.BaseDirectory, "blank.jpg"));
 
         public void Clear() => Points = Array.Empty<PointF>();
     }

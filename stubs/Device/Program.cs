@@ -1,8 +1,9 @@
 // Stand-in for the Android device (host side): it starts the app's MainLauncher activity with its files in the data
 // folder, prints the screen as text after each step, and reads a person's actions from standard input:
-//   tap ID [N] | hold ID [N] | scan CODE | photo [FILE] | type ID TEXT | item ID N | menu ID | back | answer ok|cancel | quit
+//   tap ID [N] | hold ID [N] | hold-item ID N | scan CODE | photo [FILE] | pick [FILE] | draw X,Y X,Y... | type ID TEXT | item ID N | menu ID | back | answer ok|cancel | quit
 // Usage: dotnet run --project stubs/Device -- DATA_FOLDER [--position LATITUDE,LONGITUDE]
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -48,6 +49,8 @@ while ((line = Console.ReadLine()) != null)
             view = ActivityThread.FindViews(words[1]).ElementAtOrDefault(nth);
         }
 
+        var actionMode = ActivityThread.Top?.CurrentActionMode;
+        var actionItem = words.Length > 1 ? actionMode?.Menu.FindItem(ActivityThread.ResourceId("@id/" + words[1])) : null;
         var menuItem = words.Length > 1 ? ActivityThread.Top?.OptionsMenu?.FindItem(ActivityThread.ResourceId("@id/" + words[1])) : null;
         switch (words[0])
         {
@@ -56,6 +59,10 @@ while ((line = Console.ReadLine()) != null)
                 break;
             case "hold" when view != null:
                 ActivityThread.Hold(view);
+                break;
+            case "tap" when actionItem != null:
+            case "menu" when actionItem != null:
+                actionMode.Click(actionItem);
                 break;
             case "tap" when menuItem != null:
             case "menu" when menuItem != null:
@@ -67,6 +74,9 @@ while ((line = Console.ReadLine()) != null)
             case "type" when menuItem?.ActionView is SearchView search:
                 search.SetQuery(words.Length > 2 ? words[2] : string.Empty, submit: true);
                 break;
+            case "hold-item" when view is ViewGroup group:
+                ActivityThread.Hold(group.GetChildAt(int.Parse(words[2])));
+                break;
             case "item" when view is AdapterView list:
                 list.PerformItemClick(int.Parse(words[2]));
                 break;
@@ -76,14 +86,27 @@ while ((line = Console.ReadLine()) != null)
             case "scan" when words.Length > 1 && ZXing.Mobile.CameraPreviewView.Scanning?.Context == ActivityThread.Top:
                 ZXing.Mobile.CameraPreviewView.Scanning.Show(words[1]);
                 break;
+            case "draw" when words.Length > 1 && ActivityThread.Windows().Append(ActivityThread.Top?.ContentView).SelectMany(All).OfType<Xamarin.Controls.SignaturePadView>().FirstOrDefault() is { } pad:
+                pad.Draw(line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1)
+                    .Select(p => p.Split(',')).Select(p => new System.Drawing.PointF(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture))));
+                break;
+            case "pick":
+                ActivityThread.ReturnResult(words.Length > 1 ? Path.GetFullPath(words[1]) : null);
+                break;
             case "photo":
                 Android.Hardware.Camera.Shown = words.Length > 1 ? Path.GetFullPath(words[1]) : null;
+                break;
+            case "back" when actionMode != null:
+                actionMode.Finish();
                 break;
             case "back" when ActivityThread.Popups.LastOrDefault(p => p.Owner == ActivityThread.Top) is PopupWindow popup:
                 popup.Dismiss();
                 break;
             case "back":
                 ActivityThread.Top?.OnBackPressed();
+                break;
+            case "answer" when UserDialogs.Open.ToList().Count == 0 && ActivityThread.Dialogs.LastOrDefault() is Dialog dialog:
+                dialog.Answer(words.Length > 1 ? words[1] : "ok");
                 break;
             case "answer":
                 UserDialogs.Open.ToList().LastOrDefault()?.Answer(words.Length > 1 && words[1] == "ok");
@@ -95,6 +118,8 @@ while ((line = Console.ReadLine()) != null)
     });
     Screen.Print();
 }
+
+static IEnumerable<View> All(View view) => view is ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
 
 /// <summary>The screen as text: the top activity's views, its menu, open dialogs, toasts and what went to other apps.</summary>
 static class Screen
@@ -127,6 +152,11 @@ static class Screen
                     Describe(d.ContentView, 1);
                 }
             });
+        }
+
+        if (activity?.CurrentActionMode is ActionMode mode)
+        {
+            Console.WriteLine($"action mode: {mode.Title} [{string.Join(", ", mode.Menu.Items.Select(i => ActivityThread.ResourceName(i.ItemId)))}]");
         }
 
         var menu = activity?.OptionsMenu?.Items.Where(i => i.IsVisible).Select(i => $"{ActivityThread.ResourceName(i.ItemId)} \"{i.Title}\"").ToList();
@@ -176,6 +206,7 @@ static class Screen
             EditText edit => $" \"{(edit.InputType.HasFlag(InputTypes.TextVariationPassword) ? new string('*', edit.Text.Length) : edit.Text)}\"" + (edit.Hint != null ? $" hint \"{edit.Hint}\"" : string.Empty),
             TextView text => $" \"{text.Text}\"",
             ImageView image when !string.IsNullOrEmpty(image.Source) => $" image {image.Source}",
+            Xamarin.Controls.SignaturePadView pad => $" signature of {pad.Points.Length} points",
             Spinner spinner => $" selected [{spinner.SelectedItemPosition}]",
             ZXing.Mobile.CameraPreviewView camera => $" camera{(camera.IsScanning ? " scanning" : string.Empty)}{(camera.IsTorchOn ? " torch on" : string.Empty)}",
             _ => string.Empty

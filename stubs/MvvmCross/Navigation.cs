@@ -1,5 +1,6 @@
 // Stand-in for MvvmCross 6 (not served here): the navigation service and the presenter contract it hands views to.
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.ViewModels;
 
@@ -64,12 +65,11 @@ namespace MvvmCross.Navigation
 
         public Task<bool> Close(IMvxViewModel viewModel) => Presenter.Close(viewModel);
 
-        public async Task<bool> Close<TResult>(IMvxViewModelResult<TResult> viewModel, TResult result)
+        /// <summary>The result is handed over before the view goes, as on Android, where the activity is destroyed only after the close returns.</summary>
+        public Task<bool> Close<TResult>(IMvxViewModelResult<TResult> viewModel, TResult result)
         {
-            var source = viewModel.CloseCompletionSource;
-            var closed = await Presenter.Close(viewModel);
-            source?.TrySetResult(result);
-            return closed;
+            viewModel.CloseCompletionSource?.TrySetResult(result);
+            return Presenter.Close(viewModel);
         }
 
         public Task<bool> ChangePresentation(MvxPresentationHint hint) => Presenter.ChangePresentation(hint);
@@ -77,8 +77,18 @@ namespace MvvmCross.Navigation
         private static TViewModel Create<TViewModel>() where TViewModel : IMvxViewModel
         {
             var viewModel = (TViewModel)Mvx.IoCProvider.IoCConstruct(typeof(TViewModel));
+            CallInitMethods(viewModel);
             viewModel.Prepare();
             return viewModel;
+        }
+
+        /// <summary>Calls the view model's public Init methods, as MvvmCross 6 still does before Prepare; their parameters come from no bundle.</summary>
+        public static void CallInitMethods(IMvxViewModel viewModel)
+        {
+            foreach (var init in viewModel.GetType().GetMethods().Where(m => m.Name == "Init"))
+            {
+                init.Invoke(viewModel, init.GetParameters().Select(p => p.HasDefaultValue ? p.DefaultValue : null).ToArray());
+            }
         }
 
         private async Task Show(IMvxViewModel viewModel)

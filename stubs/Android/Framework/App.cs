@@ -56,6 +56,9 @@ namespace Android.App
 
         public bool IsFinishing { get; internal set; }
 
+        /// <summary>The contextual action bar shown over the toolbar, while one is.</summary>
+        public ActionMode CurrentActionMode { get; internal set; }
+
         public View FindViewById(int id) => ContentView?.FindViewById(id);
 
         public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
@@ -150,6 +153,27 @@ namespace Android.App
         /// <summary>The intents the app sent to other apps (a map, a PDF viewer...), which the device only lists.</summary>
         public static List<Intent> ExternalIntents { get; } = new List<Intent>();
 
+        /// <summary>The activities waiting for another app's result (a picked picture...), oldest first.</summary>
+        public static List<(Activity Caller, int RequestCode)> PendingResults { get; } = new List<(Activity, int)>();
+
+        /// <summary>The other app answers the newest request: with the file a person picked, or cancelled without one.</summary>
+        public static void ReturnResult(string file)
+        {
+            (Activity Caller, int RequestCode) pending;
+            lock (ExternalIntents)
+            {
+                if (PendingResults.Count == 0)
+                {
+                    return;
+                }
+
+                pending = PendingResults[^1];
+                PendingResults.RemoveAt(PendingResults.Count - 1);
+            }
+
+            pending.Caller.PerformActivityResult(pending.RequestCode, file == null ? Result.Canceled : Result.Ok, file == null ? null : new Intent { Data = Android.Net.Uri.Parse(file) });
+        }
+
         /// <summary>The dialogs of the app's own (not Acr) dialogs that are showing.</summary>
         public static List<Dialog> Dialogs { get; } = new List<Dialog>();
 
@@ -234,6 +258,7 @@ namespace Android.App
                 Dialogs.Clear();
                 Popups.Clear();
                 Errors.Clear();
+                PendingResults.Clear();
                 ExternalIntents.Clear();
                 Launches++;
                 App = app;
@@ -276,6 +301,10 @@ namespace Android.App
                 lock (ExternalIntents)
                 {
                     ExternalIntents.Add(intent);
+                    if (caller != null)
+                    {
+                        PendingResults.Add((caller, requestCode));
+                    }
                 }
 
                 return;
@@ -442,6 +471,9 @@ namespace Android.App
                 ActivityThread.Dialogs.Remove(this);
             }
         }
+
+        /// <summary>The person answers the dialog (ok, cancel or a value); a plain dialog just closes.</summary>
+        public virtual void Answer(string text) => Dismiss();
     }
 
     public class Fragment : Java.Lang.Object
@@ -467,9 +499,22 @@ namespace Android.App
             void OnDateSet(DatePicker view, int year, int month, int dayOfMonth);
         }
 
+        private readonly IOnDateSetListener _listener;
+
         public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth) : base(context)
         {
+            _listener = listener;
             Title = new DateTime(year, month + 1, dayOfMonth).ToString("yyyy-MM-dd");
+        }
+
+        /// <summary>The person picks a date (yyyy-MM-dd) or cancels; either closes the picker.</summary>
+        public override void Answer(string text)
+        {
+            Dismiss();
+            if (DateTime.TryParse(text == "ok" ? Title : text, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var date))
+            {
+                _listener?.OnDateSet(null, date.Year, date.Month - 1, date.Day);
+            }
         }
     }
 

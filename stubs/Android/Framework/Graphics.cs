@@ -269,7 +269,7 @@ namespace Android.Hardware
         /// <summary>Takes the picture of what the camera is shown, and hands its JPEG to the app on the main thread.</summary>
         public void TakePicture(IShutterCallback shutter, IPictureCallback raw, IPictureCallback jpeg)
         {
-            var picture = File.ReadAllBytes(Shown ?? Path.Combine(AppContext.BaseDirectory, "camera-blank.jpg"));
+            var picture = File.ReadAllBytes(Shown ?? Path.Combine(AppContext.BaseDirectory, "blank.jpg"));
             Android.OS.Looper.MainLooper.Post(() => jpeg?.OnPictureTaken(picture, this));
         }
 

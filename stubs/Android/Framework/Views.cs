@@ -647,16 +647,30 @@ namespace Android.Views
         public MenuInflater MenuInflater { get; }
         public IMenu Menu { get; private set; }
 
-        internal static ActionMode Start(Context context, ICallback callback)
+        internal static ActionMode Start(Activity activity, ICallback callback)
         {
-            var mode = new ActionMode(context, callback);
-            mode.Menu = new Menu(context);
+            var mode = new ActionMode(activity, callback) { _activity = activity };
+            mode.Menu = new Menu(activity);
             callback.OnCreateActionMode(mode, mode.Menu);
             callback.OnPrepareActionMode(mode, mode.Menu);
+            activity.CurrentActionMode = mode;
             return mode;
         }
 
-        public void Finish() => _callback.OnDestroyActionMode(this);
+        private Activity _activity;
+
+        /// <summary>A tap on one of the action bar's items.</summary>
+        public bool Click(IMenuItem item) => _callback.OnActionItemClicked(this, item);
+
+        public void Finish()
+        {
+            if (_activity.CurrentActionMode == this)
+            {
+                _activity.CurrentActionMode = null;
+            }
+
+            _callback.OnDestroyActionMode(this);
+        }
     }
 
     public class WindowManagerLayoutParams : Java.Lang.Object

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -254,7 +255,7 @@ namespace Android.Widget
 
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            Source = (attrs as XmlAttributeSet)?["src"];
+            Source = (attrs as XmlAttributeSet)?["src"]?.Split('/').Last();
         }
 
         public class ScaleType : Java.Lang.Object
