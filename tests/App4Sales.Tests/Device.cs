@@ -17,8 +17,24 @@ namespace App4Sales.Tests
     /// <summary>The app on the device stand-in, used as a person uses it: started, its views tapped and typed into, its dialogs answered.</summary>
     public static class Device
     {
-        public static void Launch(string dataFolder) =>
+        /// <summary>
+        /// Starts the app. A device starts it in a new process; the tests start it again in theirs, so the app's static fields
+        /// that hold a service of an earlier start are given this start's service once it is set up.
+        /// </summary>
+        public static void Launch(string dataFolder)
+        {
             ActivityThread.Launch(typeof(Ixrono.App4Sales.Client.Droid.Setup).Assembly, Path.Combine(AppContext.BaseDirectory, "Resources"), dataFolder);
+            ActivityThread.Do(() =>
+            {
+                var assemblies = new[] { typeof(Ixrono.App4Sales.Client.Droid.Setup), typeof(IStorageService), typeof(Ixrono.MvvmcrossEx.Core.App) }.Select(t => t.Assembly);
+                foreach (var field in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters)
+                             .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                             .Where(f => !f.IsInitOnly && !f.IsLiteral && f.FieldType.IsInterface && Mvx.IoCProvider.CanResolve(f.FieldType)))
+                {
+                    field.SetValue(null, Mvx.IoCProvider.Resolve(field.FieldType));
+                }
+            });
+        }
 
         /// <summary>Waits until the app shows what the test expects, as a person waits for the screen.</summary>
         public static T Until<T>(Func<T> read, int seconds = 30) where T : class
