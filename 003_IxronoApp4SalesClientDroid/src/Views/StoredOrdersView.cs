@@ -59,7 +59,7 @@ namespace Ixrono.App4Sales.Client.Droid.Views
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            if (item.ItemId == Resource.Id.menu_orders_list_orders_sendall)
+            if (item.ItemId == Resource.Id.menu_send)
             {
                 ViewModel.SendAllOrders();
                 // The pager is rebuilt right after sending so sent orders move from their old tab
