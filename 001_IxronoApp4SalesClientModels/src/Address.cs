@@ -1,3 +1,4 @@
+using Ixrono.App4Sales.Client.Models.Attributes;
 using System.Linq;
 using System;
 using Ixrono.App4Sales.Client.Models.Enums;
@@ -15,7 +16,9 @@ namespace Ixrono.App4Sales.Client.Models
         public string BackofficeId { get; set; }
         public string City { get; set; }
         public string Country { get; set; }
+        [MappingField(Id = "Iso2")]
         public string CountryCode { get; set; }
+        [MappingField(Id = "PostCode")]
         public string PostalCode { get; set; }
         public string State { get; set; }
 

@@ -1,3 +1,4 @@
+using Ixrono.App4Sales.Client.Models.Attributes;
 using System;
 
 namespace Ixrono.App4Sales.Client.Models
@@ -10,6 +11,7 @@ namespace Ixrono.App4Sales.Client.Models
         public string FirstName { get; set; }
         public string FullName { get; set; }
         public string LastName { get; set; }
+        [MappingField(Id = "Phonenumber")]
         public string Phone { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using Ixrono.App4Sales.Client.Models.Attributes;
 using System;
 using Ixrono.MvvmcrossEx.Interfaces;
 
@@ -12,6 +13,7 @@ namespace Ixrono.App4Sales.Client.Models
         public string Code { get; set; }
         public string ContactFullName { get; set; }
         public string DeliveryAddress { get; set; }
+        [MappingField(Id = "CustomerName")]
         public string Name { get; set; }
         public string VisitAddress { get; set; }
     }

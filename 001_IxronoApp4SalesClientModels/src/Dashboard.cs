@@ -1,6 +1,11 @@
+using Ixrono.App4Sales.Client.Models.Interfaces;
+
 namespace Ixrono.App4Sales.Client.Models
 {
-    public class Dashboard
+    public class Dashboard : IBase64File
     {
+        public string Content { get; set; }
+        public string Extension { get; set; }
+        public string UniqueId { get; set; }
     }
 }

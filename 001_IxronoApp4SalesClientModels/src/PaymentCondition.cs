@@ -4,5 +4,8 @@ namespace Ixrono.App4Sales.Client.Models
     {
         public string Code { get; set; }
         public string Description { get; set; }
+
+        /// <summary>How a list shows it.</summary>
+        public override string ToString() => Description;
     }
 }

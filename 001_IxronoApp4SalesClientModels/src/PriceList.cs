@@ -10,5 +10,8 @@ namespace Ixrono.App4Sales.Client.Models
         public string Currency { get; set; }
         public string Description { get; set; }
         public string UniqueId { get; set; }
+
+        /// <summary>How a list shows it.</summary>
+        public override string ToString() => Description;
     }
 }

@@ -214,6 +214,13 @@ namespace Mapsui.UI.Android
 
         public event EventHandler<MapInfoEventArgs> Info;
 
+        /// <summary>The point features of the map's memory layers: its markers.</summary>
+        public List<Mapsui.Providers.IFeature> Markers => _map?.Layers.OfType<Mapsui.Layers.MemoryLayer>().SelectMany(l => l.DataSource?.Features ?? new List<Mapsui.Providers.IFeature>()).ToList()
+            ?? new List<Mapsui.Providers.IFeature>();
+
+        /// <summary>A tap on a marker.</summary>
+        public void Tap(Mapsui.Providers.IFeature marker) => Info?.Invoke(this, new MapInfoEventArgs { MapInfo = new MapInfo { Feature = marker } });
+
         public void NavigateTo(Mapsui.Geometries.Point center, double resolution, long duration = 0)
         {
             Center = center;

@@ -1,6 +1,7 @@
 // Stand-in for the Android device (host side): it starts the app's MainLauncher activity with its files in the data
 // folder, prints the screen as text after each step, and reads a person's actions from standard input:
 //   tap ID [N] | hold ID [N] | hold-item ID N | scan CODE | photo [FILE] | pick [FILE] | draw X,Y X,Y... | type ID TEXT | item ID N | menu ID | back | answer ok|cancel | quit
+// A field, switch or list without an id name is named @N (the N-th such on screen).
 // Usage: dotnet run --project stubs/Device -- DATA_FOLDER [--position LATITUDE,LONGITUDE]
 using System;
 using System.Collections.Generic;
@@ -43,7 +44,7 @@ while ((line = Console.ReadLine()) != null)
 
     ActivityThread.Do(() =>
     {
-        var view = words.Length > 1 ? ActivityThread.FindView(words[1]) : null;
+        var view = words.Length > 1 ? words[1].StartsWith('@') ? Screen.Inputs().ElementAtOrDefault(int.Parse(words[1][1..])) : ActivityThread.FindView(words[1]) : null;
         if ((words[0] == "tap" || words[0] == "hold") && words.Length > 2 && int.TryParse(words[2], out var nth))
         {
             view = ActivityThread.FindViews(words[1]).ElementAtOrDefault(nth);
@@ -77,16 +78,19 @@ while ((line = Console.ReadLine()) != null)
             case "hold-item" when view is ViewGroup group:
                 ActivityThread.Hold(group.GetChildAt(int.Parse(words[2])));
                 break;
+            case "item" when view is Mapsui.UI.Android.MapControl map:
+                map.Tap(map.Markers[int.Parse(words[2])]);
+                break;
             case "item" when view is AdapterView list:
                 list.PerformItemClick(int.Parse(words[2]));
                 break;
-            case "item" when view is ViewGroup group:
-                group.GetChildAt(int.Parse(words[2]))?.PerformClick();
+            case "item" when view is ViewGroup group && group.GetChildAt(int.Parse(words[2])) is { } child:
+                Screen.All(child).FirstOrDefault(v => v.PerformClick());
                 break;
             case "scan" when words.Length > 1 && ZXing.Mobile.CameraPreviewView.Scanning?.Context == ActivityThread.Top:
                 ZXing.Mobile.CameraPreviewView.Scanning.Show(words[1]);
                 break;
-            case "draw" when words.Length > 1 && ActivityThread.Windows().Append(ActivityThread.Top?.ContentView).SelectMany(All).OfType<Xamarin.Controls.SignaturePadView>().FirstOrDefault() is { } pad:
+            case "draw" when words.Length > 1 && ActivityThread.Windows().Append(ActivityThread.Top?.ContentView).SelectMany(Screen.All).OfType<Xamarin.Controls.SignaturePadView>().FirstOrDefault() is { } pad:
                 pad.Draw(line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1)
                     .Select(p => p.Split(',')).Select(p => new System.Drawing.PointF(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture))));
                 break;
@@ -119,13 +123,20 @@ while ((line = Console.ReadLine()) != null)
     Screen.Print();
 }
 
-static IEnumerable<View> All(View view) => view is ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
-
 /// <summary>The screen as text: the top activity's views, its menu, open dialogs, toasts and what went to other apps.</summary>
 static class Screen
 {
+    private static List<View> _inputs = new List<View>();
+
+    public static IEnumerable<View> All(View view) => view is ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
+
+    /// <summary>The fields, switches and lists on screen that have no id name, which the device names @0, @1...</summary>
+    public static List<View> Inputs() => ActivityThread.Windows().Append(ActivityThread.Top?.ContentView).Where(v => v != null).SelectMany(All)
+        .Where(v => (v is EditText || v is CompoundButton || v is Spinner) && (v.Id == -1 || ActivityThread.ResourceName(v.Id) == null)).ToList();
+
     public static void Print()
     {
+        _inputs = Inputs();
         var activity = ActivityThread.Top;
         Console.WriteLine($"== {activity?.GetType().Name ?? "(no activity)"}");
         if (activity?.ContentView != null)
@@ -200,6 +211,7 @@ static class Screen
         }
 
         var id = view.Id == -1 ? null : ActivityThread.ResourceName(view.Id);
+        id ??= _inputs.Contains(view) ? "@" + _inputs.IndexOf(view) : null;
         var state = view switch
         {
             CompoundButton button => $" [{(button.Checked ? "x" : " ")}] \"{button.Text}\"",
@@ -208,6 +220,8 @@ static class Screen
             ImageView image when !string.IsNullOrEmpty(image.Source) => $" image {image.Source}",
             Xamarin.Controls.SignaturePadView pad => $" signature of {pad.Points.Length} points",
             Spinner spinner => $" selected [{spinner.SelectedItemPosition}]",
+            Android.Webkit.WebView web when web.Url != null => $" url {web.Url}",
+            Mapsui.UI.Android.MapControl map => " markers: " + string.Join(", ", map.Markers.Select(m => $"\"{m["Label"]}\"")),
             ZXing.Mobile.CameraPreviewView camera => $" camera{(camera.IsScanning ? " scanning" : string.Empty)}{(camera.IsTorchOn ? " torch on" : string.Empty)}",
             _ => string.Empty
         };

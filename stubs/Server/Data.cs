@@ -215,14 +215,19 @@ namespace Server
             }
         }
 
-        /// <summary>Gives the customer a code and adds it to the customers the app synchronises.</summary>
+        /// <summary>Gives a new customer a code and adds it to the customers the app synchronises; an edited one keeps its code and replaces the old.</summary>
         public NewCustomerResponse NewCustomer(JsonNode request)
         {
             var customers = List("Customers");
             lock (customers)
             {
                 var customer = request["Customer"].DeepClone();
-                var code = $"N{customers.Count(x => ((string)x["Code"]).StartsWith("N")) + 1:0000}";
+                var code = (string)customer["Code"];
+                if (customers.RemoveAll(x => code != null && (string)x["Code"] == code) == 0)
+                {
+                    code = $"N{customers.Count(x => ((string)x["Code"]).StartsWith("N")) + 1:0000}";
+                }
+
                 customer["Code"] = code;
                 customer["UniqueId"] = code;
                 customer["SysModified"] = DateTime.Now.ToString("s");

@@ -100,7 +100,7 @@ namespace Ixrono.App4Sales.Client.Droid.Views
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            if(item.ItemId == Resource.Id.MenuCustomer)
+            if(item.ItemId == Resource.Id.menu_camera)
             {
                 ShowActiveCamera();
                 return true;

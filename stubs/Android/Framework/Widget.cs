@@ -511,13 +511,25 @@ namespace Android.Widget
         {
         }
 
+        private int _reported = -1;
+
         public int SelectedItemPosition { get; private set; }
 
         public void SetSelection(int position)
         {
             SelectedItemPosition = position;
+            _reported = position;
             RaiseItemSelected(position);
         }
+
+        /// <summary>As Android does once a spinner with items is laid out: reports a selection that was never reported.</summary>
+        protected void ReportSelectionLater() => Android.OS.Looper.MainLooper.Post(() =>
+        {
+            if (_reported != SelectedItemPosition && Adapter?.Count > 0)
+            {
+                SetSelection(SelectedItemPosition);
+            }
+        });
 
         public override void PerformItemClick(int position) => SetSelection(position);
     }

@@ -7,5 +7,8 @@ namespace Ixrono.MvvmcrossEx.Core.Common
     {
         public string Code { get; set; }
         public string Name { get; set; }
+
+        /// <summary>How a list shows it.</summary>
+        public override string ToString() => Name;
     }
 }
