@@ -1,7 +1,7 @@
-using Ixrono.App4Sales.Client.Models.Attributes;
 using System.Linq;
 using System;
 using Ixrono.App4Sales.Client.Models.Enums;
+using Ixrono.App4Sales.Client.Models.Attributes;
 
 namespace Ixrono.App4Sales.Client.Models
 {

@@ -1,5 +1,5 @@
-using Ixrono.App4Sales.Client.Models.Attributes;
 using System;
+using Ixrono.App4Sales.Client.Models.Attributes;
 
 namespace Ixrono.App4Sales.Client.Models
 {

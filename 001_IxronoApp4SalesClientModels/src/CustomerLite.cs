@@ -1,6 +1,6 @@
-using Ixrono.App4Sales.Client.Models.Attributes;
 using System;
 using Ixrono.MvvmcrossEx.Interfaces;
+using Ixrono.App4Sales.Client.Models.Attributes;
 
 namespace Ixrono.App4Sales.Client.Models
 {
