@@ -209,7 +209,7 @@ namespace App4Sales.Tests
             });
             Tap("buttonFooterAction", 0);
             Screen<AddToMultipleOrderTypeView>();
-            Assert.Equal("Quotation", Until(() => Text("name", 1)));
+            Assert.Equal("Quotation", Until(() => Text("name", 1) is { Length: > 0 } t ? t : null));
 
             Tap("plus", 0);
             Tap("plus", 1);
@@ -227,7 +227,7 @@ namespace App4Sales.Tests
             Tap("itemCode", 0);
             Screen<ItemDetailsView>();
 
-            Assert.Equal(("A100", "€ 10.89", "1"), (Until(() => Text("toolbar_title")), Text("price"), Text("packageSize")));
+            Assert.Equal(("A100", "€ 10.89", "1"), (Until(() => Text("toolbar_title") is { Length: > 0 } t ? t : null), Text("price"), Text("packageSize")));
             Tap("stockHeader");
             Assert.Equal(new[] { "Available Stock", "15" }, Until(() => Texts("lyout_Stock") is { Length: > 0 } s ? s : null));
             Assert.Equal(new[] { "2027-02-01", "15" }, Texts("lyout_NextDeliveryDates"));

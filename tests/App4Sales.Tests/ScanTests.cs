@@ -50,7 +50,7 @@ namespace App4Sales.Tests
             OpenScan<ScanView>(camera: false);
 
             Scan("8712345678906");
-            Assert.Equal(("A100", "1.0"), (Until(() => Text("itemCode")), Text("quantityField")));
+            Assert.Equal(("A100", "1.0"), (Until(() => Text("itemCode") is { Length: > 0 } t ? t : null), Text("quantityField")));
             Assert.Equal(new[] { "Available Stock", "15" }, Until(() => Texts("lyout_Stock") is { Length: > 0 } s ? s : null));
             Tap("plus");
             Tap("addButton");
@@ -66,7 +66,7 @@ namespace App4Sales.Tests
             OpenScan<ScanView>(camera: false);
 
             Scan("b200");
-            Assert.Equal("B200", Until(() => Text("itemCode")));
+            Assert.Equal("B200", Until(() => Text("itemCode") is { Length: > 0 } t ? t : null));
             Scan("B20");
             Assert.Equal("BarcodeNotFound".Translate("B20"), Until(() => Text("barcodeNotFound") is { Length: > 0 } t ? t : null));
             Scan("");

@@ -155,7 +155,7 @@ namespace App4Sales.Tests
             ActivityThread.Do(() => showOrderLines.Invoke(view.ViewModel, new object[] { order.OrderNumber, "Order", customer.CustomerGuid }));
 
             var lines = Screen<OrderLinesView>();
-            Assert.Equal("A100", Until(() => Text("itemCode")));
+            Assert.Equal("A100", Until(() => Text("itemCode") is { Length: > 0 } t ? t : null));
             Assert.Equal("Order " + response.OrderNumber, Text("toolbar_title"));
         }
 
@@ -179,7 +179,7 @@ namespace App4Sales.Tests
             Item("lstNavigation", 2);
             Screen<StoredOrdersView>();
             Assert.Equal(new[] { "Completed (1)", "Incomplete (0)", "Sent (0)", "Deleted (0)" }, Until(() => Texts("savedOrdersTabs") is { Length: 4 } t ? t : null));
-            Assert.Equal("Beach Store", Until(() => Text("customerName")));
+            Assert.Equal("Beach Store", Until(() => Text("customerName") is { Length: > 0 } t ? t : null));
 
             ActivityThread.Do(() => ActivityThread.Top.OnOptionsItemSelected(ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_send"))));
             Assert.Equal("ConfirmSendCompletedOrders".Translate(), Answer("confirm"));
