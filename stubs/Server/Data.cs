@@ -1,11 +1,13 @@
 // Stand-in for the app's back-end server: its data (JSON files under data/) and what the app has sent it.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 using Ixrono.App4Sales.Client.Models;
 using Ixrono.App4Sales.Client.Models.Responses;
@@ -244,6 +246,56 @@ namespace Server
                 return new CustomerNoteResponse { Id = Received["CustomerNote"].Count };
             }
         }
+
+        /// <summary>Reads the text of a picture (a business card) with Debian's tesseract; each line becomes a field typed by what it looks like.</summary>
+        public object Ocr(JsonNode request)
+        {
+            var picture = Path.GetTempFileName();
+            File.WriteAllBytes(picture, Convert.FromBase64String((string)request["File"] ?? string.Empty));
+            try
+            {
+                using var tesseract = Process.Start(new ProcessStartInfo("tesseract", $"{picture} stdout") { RedirectStandardOutput = true, RedirectStandardError = true });
+                var lines = tesseract.StandardOutput.ReadToEnd().Split('\n').Select(x => x.Trim()).Where(x => x.Length > 0).ToList();
+                tesseract.WaitForExit();
+                var named = false;
+                return new
+                {
+                    Fields = lines.SelectMany(line =>
+                    {
+                        var type = OcrType(line);
+                        if (type == null && !named && Regex.IsMatch(line, @"^(\p{Lu}[\p{L}'-]*|\p{Ll}+)( (\p{Lu}[\p{L}'-]*|\p{Ll}+)){1,3}$"))
+                        {
+                            (type, named) = ("ContactName", true);
+                        }
+
+                        // A postal code line ends with its city, which has no type of its own.
+                        var postalCode = Regex.Match(line, @"^(\d{4}\s?[A-Z]{2}|\d{4,5})\s+(.+)$");
+                        return type == "PostalCode" && postalCode.Success
+                            ? new[] { new { BestMatchingType = type, TextValue = postalCode.Groups[1].Value }, new { BestMatchingType = string.Empty, TextValue = postalCode.Groups[2].Value } }
+                            : new[] { new { BestMatchingType = type ?? string.Empty, TextValue = type is "Phone" or "PhoneMobile" or "EmailContactPerson" or "Website" ? Regex.Replace(line, @"^[\p{L}. ]+:\s*", string.Empty) : line } };
+                    }).ToList()
+                };
+            }
+            finally
+            {
+                File.Delete(picture);
+            }
+        }
+
+        private static string OcrType(string line) => line switch
+        {
+            _ when line.Contains('@') => "EmailContactPerson",
+            _ when Regex.IsMatch(line, @"(?i)^(www\.|https?://)|^[\w.-]+\.(com|nl|be|de|org|net|eu)(/\S*)?$") => "Website",
+            _ when Regex.IsMatch(line, @"(?i)^(p\.?\s?o\.?\s?box|postbus)\b") => "PoBox",
+            _ when Regex.IsMatch(line, @"(?i)^(mob(ile)?|cell|gsm)\b.*\d{6}|^(\+31\s?6|06)[\s-]?\d") => "PhoneMobile",
+            _ when Regex.IsMatch(line, @"^[\p{L}. ]*:?\s*\+?[\d\s()./-]{8,}$") => "Phone",
+            _ when Regex.IsMatch(line, @"^\d{4}\s?[A-Z]{2}\b|^\d{4,5}\s+\p{Lu}") => "PostalCode",
+            _ when Regex.IsMatch(line, @"^\p{L}[\p{L}. '-]+\s\d+\s?[a-zA-Z]?$") => "Address",
+            _ when Regex.IsMatch(line, @"(?i)^(the )?(netherlands|nederland|belgium|belgi[eë]|germany|deutschland|france|united kingdom)$") => "Country",
+            _ when Regex.IsMatch(line, @"(?i)\b(b\.?v\.?|n\.?v\.?|ltd|gmbh|inc|llc|company|store|shop)(\W|$)") => "CompanyName",
+            _ when Regex.IsMatch(line, @"(?i)\b(manager|director|sales|ceo|owner|buyer|representative|account)\b") => "ContactTitle",
+            _ => null,
+        };
 
         /// <summary>A card number of 12 to 19 digits is accepted and kept masked to its last four.</summary>
         public CreditCardResponse CreditCard(JsonNode request)

@@ -77,8 +77,7 @@ api.MapPost("/SendOrder", async (HttpRequest request) => data.SendOrder(await Bo
 api.MapPost("/NewCustomer", async (HttpRequest request) => data.NewCustomer(await Body(request)));
 api.MapPost("/CustomerNote", async (HttpRequest request) => data.CustomerNote(await Body(request)));
 api.MapPost("/SendCreditCard", async (HttpRequest request) => data.CreditCard(await Body(request)));
-// No OCR engine stands behind this server: a picture yields no fields.
-api.MapPost("/OcrAnalyze", () => new { Fields = Array.Empty<object>() });
+api.MapPost("/OcrAnalyze", async (HttpRequest request) => data.Ocr(await Body(request)));
 api.MapPost("/LogFiles", async (HttpRequest request) => data.Keep("LogFiles", await Body(request)));
 api.MapPost("/UploadFiles", async (HttpRequest request) => data.Keep("UploadFiles", await Body(request)));
 

@@ -1,0 +1,351 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Android.App;
+using Android.Views;
+using Android.Widget;
+using Ixrono.App4Sales.Client.Core.Interfaces;
+using Ixrono.App4Sales.Client.Core.ViewModels;
+using Ixrono.App4Sales.Client.Droid.Views;
+using Ixrono.App4Sales.Client.Models.Responses;
+using Ixrono.MvvmcrossEx.Core.Extensions;
+using MvvmCross;
+using Xunit;
+using static App4Sales.Tests.Device;
+
+namespace App4Sales.Tests
+{
+    /// <summary>Customers: the list, the relation card and its actions, location, notes, new and edited customers, business cards, credit cards and the offline queues.</summary>
+    [Collection("Server")]
+    public class CustomerTests
+    {
+        private readonly ServerFixture _server;
+
+        public CustomerTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static ISettingsService Settings => Mvx.IoCProvider.Resolve<ISettingsService>();
+
+        private static ICustomerService Customers => Mvx.IoCProvider.Resolve<ICustomerService>();
+
+        private void Start(bool online = true)
+        {
+            Launch(Seeded(_server));
+            Screen<MainView>();
+            ActivityThread.Do(() => Settings.ConnectionSettings.OnlineMode = online);
+        }
+
+        private CustomersView OpenCustomers(bool online = true)
+        {
+            Start(online);
+            Item("lstNavigation", 3);
+            var view = Screen<CustomersView>();
+            Until(() => Texts("list").Contains("Corner Shop") ? "loaded" : null);
+            return view;
+        }
+
+        /// <summary>Opens the details of the customer on that row of the list (0 Shop One, 1 Beach Store, 2 Corner Shop).</summary>
+        private CustomerDetailsView OpenDetails(int row, bool online = true)
+        {
+            OpenCustomers(online);
+            Item("list", row);
+            return Screen<CustomerDetailsView>();
+        }
+
+        private static string[] Names() => Until(() => Texts("list").Length > 0 ? ActivityThread.FindViews("customerName").Select(v => ((TextView)v).Text).ToArray() : null);
+
+        private static void Search(string text) => ActivityThread.Do(() =>
+            ((Android.Support.V7.Widget.SearchView)ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_search")).ActionView).SetQuery(text, submit: true));
+
+        private static void Menu(string id) => ActivityThread.Do(() => ActivityThread.Top.OnOptionsItemSelected(ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/" + id))));
+
+        /// <summary>The new-customer form's inputs in order, as the device numbers them (@0 name, @1 address, @12/@13 passwords, @16 last name...).</summary>
+        private static View[] Inputs() => OnMainThread(() => All(ActivityThread.FindView("customerFormContent")).Where(v => v is EditText || v is CompoundButton || v is Spinner).ToArray());
+
+        private static System.Collections.Generic.IEnumerable<View> All(View view) => view is ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
+
+        /// <summary>Taps the icon of the relation card's action at that position (0 Creditcard, 1 Orders).</summary>
+        private static void Action(int index)
+        {
+            Until(() => Texts("item_detail_actions_container") is { Length: 2 } t ? t : null);
+            ActivityThread.Do(() => ActivityThread.Tap(All(ActivityThread.FindView("item_detail_actions_container")).OfType<ImageButton>().ElementAt(index)));
+        }
+
+        private static void Fill(params (int Input, string Text)[] values)
+        {
+            var inputs = Until(() => Inputs() is { Length: > 16 } all ? all : null);
+            ActivityThread.Do(() => Array.ForEach(values, v => ((EditText)inputs[v.Input]).Text = v.Text));
+        }
+
+        private static string[] Intents()
+        {
+            lock (ActivityThread.ExternalIntents)
+            {
+                return ActivityThread.ExternalIntents.Select(i => $"{i.Data} {i.MimeType}".Trim()).ToArray();
+            }
+        }
+
+        [Fact]
+        public void TheListCountsTheCustomersAndTheSearchMatchesCodeNameAddressOrContactSortedByName()
+        {
+            OpenCustomers();
+            Assert.Equal("Customers".Translate() + " - 3", Text("toolbar_title"));
+
+            Search("shop");
+            Assert.Equal(new[] { "Corner Shop", "Shop One" }, Until(() => Names() is { Length: 2 } n ? n : null));
+            Search("oostende");
+            Assert.Equal(new[] { "Beach Store" }, Until(() => Names() is { Length: 1 } n ? n : null));
+            Search("ann smit");
+            Assert.Equal(new[] { "Shop One" }, Until(() => Names() is { Length: 1 } n && n[0] != "Beach Store" ? n : null));
+            Assert.Equal("Customers".Translate() + " - 1", Text("toolbar_title"));
+
+            Item("list", 0);
+            Screen<CustomerDetailsView>();
+            Assert.Equal("C001", Until(() => Text("customerCode") is { Length: > 0 } t ? t : null));
+        }
+
+        [Fact]
+        public void TheRelationCardShowsTheCommandsActionsAndFieldsAndOfflineOnlyTheLocalCustomer()
+        {
+            OpenDetails(1);
+            Assert.Equal(new[] { "Creditcard", "Orders" }, Until(() => Texts("item_detail_actions_container") is { Length: 2 } t ? t : null));
+            Tap("extraHeader");
+            Assert.Equal(new[] { "Code", "C002", "VisitAddress", "Zeedijk 5, Oostende", "DeliveryAddress", "Havenlaan 2, Oostende", "Orders", "0" }, Texts("extraFields"));
+            Assert.Equal("Jan Peeters", Text("contactName"));
+
+            OpenDetails(1, online: false);
+            Assert.Equal("OfflineModeEnabled".Translate(), Until(() => Text("message") is { Length: > 0 } t ? t : null));
+            Assert.Equal(("Beach Store", "Jan Peeters"), (Text("customerName"), Text("contactName")));
+            Assert.Empty(Texts("item_detail_actions_container"));
+        }
+
+        [Fact]
+        public void ARelationActionOpensTheListItsCommandReturnsAndANullResponseIsABackofficeError()
+        {
+            var details = OpenDetails(0);
+            Action(1);
+            Assert.NotNull(Screen<FlexibleListView>());
+
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            Assert.NotNull(Screen<CustomerDetailsView>());
+            var handle = typeof(A4SViewModelBase<Ixrono.App4Sales.Client.Models.Customer, bool>).GetMethod("HandleFlexibleCommand", BindingFlags.NonPublic | BindingFlags.Instance);
+            ActivityThread.Do(() => handle.Invoke(details.ViewModel, new object[] { null, null, null, null }));
+            Assert.Equal("BackofficeError".Translate(), Answer("alert"));
+        }
+
+        [Fact]
+        public void TheLocationShowsTheCustomerAndNavigateHandsTheAddressToANavigationApp()
+        {
+            OpenDetails(0);
+            Tap("locationHeader");
+            Tap("navigate");
+            Assert.Contains("google.navigation:q=52.09,5.12(Main st 1, Utrecht)", Until(() => Intents() is { Length: > 0 } i ? i : null));
+        }
+
+        [Fact]
+        public void NearbyCustomersAreThoseWithinTheSetDistanceOfTheDeviceAndACustomerWithoutCoordinatesHasNone()
+        {
+            Android.Locations.LocationManager.DevicePosition = new Android.Locations.Location { Latitude = 52.09, Longitude = 5.12 };
+            try
+            {
+                OpenCustomers();
+                ActivityThread.Do(() => Settings.GeneralSettings.DistanceForNearbyCustomers = 1);
+                Menu("menu_nearbyCustomersLocationButton");
+                var nearby = Screen<NearbyCustomersView>();
+                Assert.Equal(new[] { "Shop One" }, Until(() => nearby.ViewModel.LocationsMap == null ? null : Markers()));
+
+                ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+                ActivityThread.Do(() => Settings.GeneralSettings.DistanceForNearbyCustomers = 10);
+                Menu("menu_nearbyCustomersLocationButton");
+                Assert.Equal(new[] { "Shop One", "Beach Store" }, Until(() => Markers() is { Length: 2 } m ? m : null));
+            }
+            finally
+            {
+                Android.Locations.LocationManager.DevicePosition = null;
+            }
+
+            OpenDetails(2);
+            Tap("locationHeader");
+            Tap("nearby");
+            Assert.NotNull(Until(() => Acr.UserDialogs.UserDialogs.Toasts.ToList().FirstOrDefault(t => t == "CustomerNoValidLocation".Translate())));
+        }
+
+        private static string[] Markers() => OnMainThread(() => ((Mapsui.UI.Android.MapControl)ActivityThread.FindView("map"))?.Markers.Select(m => (string)m["Label"]).ToArray());
+
+        [Fact]
+        public void TheDashboardOpensInAPdfAppOrInTheWebView()
+        {
+            OpenDetails(0);
+            Until(() => Texts("item_detail_actions_container") is { Length: 2 } t ? t : null);
+            ActivityThread.Do(() => Settings.GeneralSettings.UseExternalPdfViewer = true);
+            Menu("menu_customerDashboard");
+            Assert.EndsWith("Customers/Dashboards/C001.pdf application/pdf", Until(() => Intents().LastOrDefault()));
+
+            ActivityThread.Do(() => Settings.GeneralSettings.UseExternalPdfViewer = false);
+            Menu("menu_customerDashboard");
+            Assert.EndsWith("C001.pdf", Until(() => (ActivityThread.Top as WebView)?.Url));
+        }
+
+        [Fact]
+        public void ANoteIsSentAndKeptAndOfflineItIsQueuedUntilSentFromTheConnectionSettings()
+        {
+            OpenDetails(0);
+            Tap("notesHeader");
+            Tap("addNote");
+            Screen<AddCustomerNoteView>();
+            Type("Subject", "Visit");
+            Type("Message", "Bring the samples");
+            Tap("saveButton");
+            Screen<CustomerDetailsView>();
+            Assert.Contains("Bring the samples", Until(() => Texts("notes") is { } t && t.Contains("Bring the samples") ? t : null));
+            Assert.Equal(0, Customers.GetOfflineCustomerNotesCount());
+
+            ActivityThread.Do(() => Settings.ConnectionSettings.OnlineMode = false);
+            Tap("addNote");
+            Screen<AddCustomerNoteView>();
+            Type("Subject", "Call");
+            Type("Message", "Called back");
+            Tap("saveButton");
+            Until(() => Customers.GetOfflineCustomerNotesCount() == 1 ? "queued" : null);
+
+            ActivityThread.Do(() => Settings.ConnectionSettings.OnlineMode = true);
+            Item("lstNavigation", 8);
+            Screen<SettingsView>();
+            Assert.Equal("SendToBackoffice".Translate(1), Until(() => Text("SendOfflineCustomerNotes")));
+            Tap("SendOfflineCustomerNotes");
+            Assert.Equal("SendToBackoffice".Translate(0), Until(() => Text("SendOfflineCustomerNotes") == "SendToBackoffice".Translate(0) ? Text("SendOfflineCustomerNotes") : null));
+            Assert.Equal(0, Customers.GetOfflineCustomerNotesCount());
+        }
+
+        [Fact]
+        public void ANewCustomerIsSentAndOpensWithItsCodeAndTheFormListsEmptyMandatoryFieldsAndUnequalPasswords()
+        {
+            Start();
+            Item("lstNavigation", 4);
+            Screen<AddNewCustomerView>();
+            Fill((12, "one"), (13, "two"));
+            Tap("saveButton");
+            Assert.Equal(string.Join("\r\n", "Name", "Address", "PasswordDoesNotMatch".Translate(), "Last name"), Answer("alert"));
+
+            Fill((0, "Harbour Sports"), (1, "Kadestraat 12"), (13, "one"), (16, "de Vries"));
+            Tap("saveButton");
+            Screen<CustomerDetailsView>();
+            Assert.Equal("Harbour Sports", Until(() => Text("customerName") is { Length: > 0 } t ? t : null));
+            Assert.StartsWith("N", Text("customerCode"));
+            Assert.Contains(Customers.LoadCustomersAsync().Result, c => c.Name == "Harbour Sports");
+        }
+
+        [Fact]
+        public void EditingACustomerShowsItsValuesAndSavesThemUnderItsCode()
+        {
+            OpenDetails(0);
+            Until(() => Texts("item_detail_actions_container") is { Length: 2 } t ? t : null);
+            Menu("menu_edit");
+            Screen<AddNewCustomerView>();
+            Assert.Equal(("Shop One", "Main st 1", "Smit"), OnMainThread(() => Inputs() is { } i ? (((EditText)i[0]).Text, ((EditText)i[1]).Text, ((EditText)i[16]).Text) : default));
+
+            Fill((0, "Shop One Utrecht"));
+            Tap("saveButton");
+            Screen<CustomerDetailsView>();
+            Assert.Equal("Shop One Utrecht", Customers.GetCustomerByCode("C001").Result.Name);
+        }
+
+        /// <summary>Takes a picture of the card with the new-customer form's camera and gives the check screen.</summary>
+        private BusinessCardCheckView PhotographCard(string picture)
+        {
+            Start();
+            Item("lstNavigation", 4);
+            Screen<AddNewCustomerView>();
+            Menu("menu_camera");
+            Screen<TakePictureView>();
+            Android.Hardware.Camera.Shown = picture;
+            Tap("takePictureButton");
+            return Until(() => ActivityThread.Top as BusinessCardCheckView ?? (Acr.UserDialogs.UserDialogs.Open.ToList().Any(d => d.Kind == "alert") ? (BusinessCardCheckView)null : null), 60);
+        }
+
+        [Fact]
+        public void ABusinessCardsReadLinesFillTheFormFieldsTheyWereAssignedTo()
+        {
+            var check = PhotographCard(Path.Combine(AppContext.BaseDirectory, "BusinessCard.png"));
+            Assert.Contains("Harbour Sports B.V.", Until(() => Texts("ocrFields") is { Length: > 8 } t ? t : null));
+            Tap("saveButton");
+
+            Screen<AddNewCustomerView>();
+            var inputs = Until(() => Inputs() is { Length: > 16 } all && ((EditText)all[0]).Text.Length > 0 ? all : null);
+            Assert.Equal(new[] { "Harbour Sports B.V.", "Kadestraat 12", "3011 AB", "anna@harboursports.nl", "+31 10 123 4567" },
+                OnMainThread(() => new[] { 0, 1, 2, 17, 18 }.Select(i => ((EditText)inputs[i]).Text).ToArray()));
+        }
+
+        [Fact]
+        public void EachReadTypeIsOfferedItsFieldUnknownOrHiddenOnesNoneAndABlankCardHasNoResults()
+        {
+            var check = PhotographCard(Path.Combine(AppContext.BaseDirectory, "BusinessCard.png"));
+            var fields = Until(() => check.ViewModel.Fields is { Count: > 8 } f ? f : null);
+            string Target(string text) => fields.Single(f => f.TextValue == text).SelectedValue.Name;
+            Assert.Equal(("Name (Customer)", "E-mail (MainContactPerson)", "Postal code (VisitAddress)"), (Target("Harbour Sports B.V."), Target("anna@harboursports.nl"), Target("3011 AB")));
+            Assert.Equal(new[] { "...", "...", "..." }, new[] { Target("Sales Manager"), Target("Rotterdam"), Target("www.harboursports.nl") });
+
+            PhotographCard(Path.Combine(AppContext.BaseDirectory, "BlankCard.png"));
+            Assert.Equal("Erroranalyzer".Translate() + "\r\n" + "ErrorNoAnalyzedResults".Translate(), Answer("alert"));
+        }
+
+        [Fact]
+        public void ACreditCardNeedsANameAndNumberIsShownMaskedAndIsRemoved()
+        {
+            OpenDetails(0);
+            Action(0);
+            Assert.NotNull(Screen<CreditCardView>());
+            Tap("fillManual");
+            Screen<CreditCardFormView>();
+            Tap("saveButton");
+            Assert.Equal("NameMustBeFilledIn".Translate(), Answer("alert"));
+            Type("Name", "Ann Smit");
+            Tap("saveButton");
+            Assert.Equal("CreditCardNumberMustBeFilledIn".Translate(), Answer("alert"));
+
+            Type("CreditCardNumber", "4111 1111 1111 1111");
+            Type("CvcCode", "123");
+            Tap("saveButton");
+            Screen<CreditCardView>();
+            Assert.Equal("**** **** **** 1111", Until(() => Text("creditCardNumber") is { Length: > 0 } t ? t : null));
+
+            Tap("removeCreditCard");
+            Answer("confirm");
+            Assert.NotNull(Until(() => OnMainThread(() => ActivityThread.FindView("linearLayout").Visibility) == ViewStates.Visible ? "removed" : null));
+        }
+
+        [Fact]
+        public void CustomersCreatedOfflineAreListedDeletedAndSentFromTheConnectionSettings()
+        {
+            Start(online: false);
+            foreach (var name in new[] { "Harbour Sports", "Dune Surf" })
+            {
+                Item("lstNavigation", 4);
+                Screen<AddNewCustomerView>();
+                Fill((0, name), (1, "Kadestraat 12"), (16, "de Vries"));
+                Tap("saveButton");
+                Screen<CustomerDetailsView>();
+            }
+
+            Item("lstNavigation", 8);
+            Screen<SettingsView>();
+            Assert.Equal("ShowNumberOf".Translate(2), Until(() => Text("ShowOfflineNewCustomers")));
+            Tap("ShowOfflineNewCustomers");
+            Screen<OfflineNewCustomersView>();
+            Until(() => Texts("offlineCustomerList") is { Length: > 0 } t ? t : null);
+            ActivityThread.Do(() => ActivityThread.Hold(((ViewGroup)ActivityThread.FindView("offlineCustomerList")).Children[1]));
+            Answer("confirm");
+            Until(() => Customers.GetOfflineNewCustomersCount() == 1 ? "deleted" : null);
+
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            ActivityThread.Do(() => Settings.ConnectionSettings.OnlineMode = true);
+            Screen<SettingsView>();
+            Tap("SendOfflineNewCustomers");
+            Until(() => Customers.GetOfflineNewCustomersCount() == 0 ? "sent" : null);
+            Assert.Contains(Customers.LoadCustomersAsync().Result, c => c.Code.StartsWith("N"));
+        }
+    }
+}
