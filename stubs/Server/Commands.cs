@@ -30,6 +30,9 @@ namespace Server
                 "OptA4SGetCustomerOrders" => CustomerOrders(parameters.GetValueOrDefault("Search")),
                 "OptA4SGetOrdersForCustomer" => OrdersForCustomer(id),
                 "OptA4SGetOrderLinesForOrder" => OrderLines(parameters.GetValueOrDefault("OrderNr")),
+                "OptA4SGetCustomerCard" => CustomerCard(id),
+                // The orders this device sent, which the app lists from its own files.
+                "OptA4SGetDeviceOrders" => new CommandResponse { Layout = FlexibleLayout.OfflineHistoryCustomers },
                 _ => null
             };
             return response == null
@@ -63,10 +66,25 @@ namespace Server
                 },
                 Actions = new List<CommandAction>
                 {
-                    new CommandAction { Description = "Orders", Command = "OptA4SGetOrdersForCustomer", CommandType = "1", CommandParameters = new Dictionary<string, string> { ["id"] = id } }
+                    new CommandAction { Description = "Orders", Command = "OptA4SGetOrdersForCustomer", CommandType = "1", CommandParameters = new Dictionary<string, string> { ["id"] = id } },
+                    new CommandAction { Description = "Customer card", Command = "OptA4SGetCustomerCard", CommandType = "1", CommandParameters = new Dictionary<string, string> { ["id"] = id } }
                 },
                 Attachments = new List<Attachment>()
             };
+        }
+
+        /// <summary>The customer's card: its fields and its dashboard, where it has one.</summary>
+        private CommandResponse CustomerCard(string id)
+        {
+            var card = Relation(id);
+            if (card != null)
+            {
+                var dashboard = _data.File64("dashboards", (string)CustomerByGuid(id)["Code"] + ".pdf");
+                card.Attachments = dashboard.Length == 0 ? card.Attachments : new List<Attachment> { new Attachment { Description = "Dashboard", FileName = "Dashboard.pdf", ContentAsBase64 = dashboard } };
+                card.Actions = null;
+            }
+
+            return card;
         }
 
         /// <summary>The customers that have orders, their name or code matching the search text.</summary>
@@ -74,7 +92,8 @@ namespace Server
         {
             Layout = FlexibleLayout.HistoryByCustomer,
             Title = "OrderHistory",
-            Source = _data.List("Customers")
+            Source = (string.IsNullOrWhiteSpace(search) ? new[] { new CommandEntity { Name = "Sent from this device", Description = "Sent from this device", Command = "OptA4SGetDeviceOrders", CommandType = "1" } } : new CommandEntity[0])
+                .Concat(_data.List("Customers")
                 .Where(c => OrdersOf(c).Any())
                 .Where(c => string.IsNullOrWhiteSpace(search) || $"{c["Name"]} {c["Code"]}".Contains(search, StringComparison.OrdinalIgnoreCase))
                 .Select(c => new CommandEntity
@@ -85,7 +104,7 @@ namespace Server
                     Command = "OptA4SGetOrdersForCustomer",
                     CommandType = "1",
                     CommandParameters = new Dictionary<string, string> { ["id"] = (string)c["CustomerGuid"] }
-                }).ToList()
+                })).ToList()
         };
 
         private CommandResponse OrdersForCustomer(string id)
@@ -137,7 +156,7 @@ namespace Server
                 Layout = FlexibleLayout.DocumentHistoryLines,
                 Source = lines,
                 Totals = new CommandTotals { SubTotal = subTotal, Total = subTotal },
-                Attachments = new List<Attachment>()
+                Attachments = (order["Attachments"]?.AsArray() ?? new JsonArray()).Select(a => new Attachment { Description = (string)a["Description"], FileName = (string)a["FileName"], ContentAsBase64 = _data.File64("attachments", (string)a["FileName"]) }).ToList()
             };
         }
     }

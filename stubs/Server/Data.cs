@@ -26,12 +26,13 @@ namespace Server
         {
             _folder = folder;
             Commands = new Commands(this);
+            Orders = List("Orders").Select(x => x.DeepClone()).ToList();
         }
 
         public Commands Commands { get; }
 
-        /// <summary>The orders the app sent, each with the order number it was given.</summary>
-        public List<JsonNode> Orders { get; } = new List<JsonNode>();
+        /// <summary>The orders of data/Orders.json and those the app sent, each with the order number it was given.</summary>
+        public List<JsonNode> Orders { get; }
 
         public Dictionary<string, List<JsonNode>> Received { get; } = new Dictionary<string, List<JsonNode>>();
 
@@ -71,6 +72,9 @@ namespace Server
         }
 
         private string Base64(string file) => File.Exists(file) ? Convert.ToBase64String(File.ReadAllBytes(file)) : string.Empty;
+
+        /// <summary>A file of data/attachments, or of data/dashboards for a customer's dashboard, as Base64.</summary>
+        public string File64(string folder, string fileName) => Base64(Path.Combine(_folder, folder, Path.GetFileName(fileName ?? "-")));
 
         public JsonNode UserProfile() => new JsonObject
         {
@@ -309,6 +313,14 @@ namespace Server
 
             Keep("CreditCard", card);
             return new CreditCardResponse { CreditCard = new CreditCardLite { Number = number.Substring(number.Length - 4), Validity = $"{(int)card["ValidityMonth"]:00}/{(int)card["ValidityYear"]:00}" } };
+        }
+
+        public JsonArray Kept(string kind)
+        {
+            lock (Received)
+            {
+                return new JsonArray(Received.GetValueOrDefault(kind, new List<JsonNode>()).Select(x => x.DeepClone()).ToArray());
+            }
         }
 
         public IResult Keep(string kind, JsonNode body)

@@ -80,6 +80,8 @@ api.MapPost("/SendCreditCard", async (HttpRequest request) => data.CreditCard(aw
 api.MapPost("/OcrAnalyze", async (HttpRequest request) => data.Ocr(await Body(request)));
 api.MapPost("/LogFiles", async (HttpRequest request) => data.Keep("LogFiles", await Body(request)));
 api.MapPost("/UploadFiles", async (HttpRequest request) => data.Keep("UploadFiles", await Body(request)));
+// What the app was sent to post (LogFiles, UploadFiles, CustomerNote, CreditCard...), for a person to read.
+api.MapGet("/Received/{kind}", (string kind) => Json(data.Kept(kind)));
 
 api.MapHub<App4SalesHub>("/App4SalesHub");
 // Sends one command (FullSync, ReadLogFiles, ReadOrders, Unlock...) to the devices of a user; the body is an optional JSON array of its parameters.

@@ -65,15 +65,6 @@ namespace App4Sales.Tests
         /// <summary>The new-customer form's inputs in order, as the device numbers them (@0 name, @1 address, @12/@13 passwords, @16 last name...).</summary>
         private static View[] Inputs() => OnMainThread(() => All(ActivityThread.FindView("customerFormContent")).Where(v => v is EditText || v is CompoundButton || v is Spinner).ToArray());
 
-        private static System.Collections.Generic.IEnumerable<View> All(View view) => view is ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
-
-        /// <summary>Taps the icon of the relation card's action at that position (0 Creditcard, 1 Orders).</summary>
-        private static void Action(int index)
-        {
-            Until(() => Texts("item_detail_actions_container") is { Length: 2 } t ? t : null);
-            ActivityThread.Do(() => ActivityThread.Tap(All(ActivityThread.FindView("item_detail_actions_container")).OfType<ImageButton>().ElementAt(index)));
-        }
-
         private static void Fill(params (int Input, string Text)[] values)
         {
             var inputs = Until(() => Inputs() is { Length: > 16 } all ? all : null);
@@ -111,7 +102,7 @@ namespace App4Sales.Tests
         public void TheRelationCardShowsTheCommandsActionsAndFieldsAndOfflineOnlyTheLocalCustomer()
         {
             OpenDetails(1);
-            Assert.Equal(new[] { "Creditcard", "Orders" }, Until(() => Texts("item_detail_actions_container") is { Length: 2 } t ? t : null));
+            Assert.Equal(new[] { "Creditcard", "Orders", "Customer card" }, Until(() => Texts("item_detail_actions_container") is { Length: 3 } t ? t : null));
             Tap("extraHeader");
             Assert.Equal(new[] { "Code", "C002", "VisitAddress", "Zeedijk 5, Oostende", "DeliveryAddress", "Havenlaan 2, Oostende", "Orders", "0" }, Texts("extraFields"));
             Assert.Equal("Jan Peeters", Text("contactName"));
@@ -179,7 +170,7 @@ namespace App4Sales.Tests
         public void TheDashboardOpensInAPdfAppOrInTheWebView()
         {
             OpenDetails(0);
-            Until(() => Texts("item_detail_actions_container") is { Length: 2 } t ? t : null);
+            Until(() => Texts("item_detail_actions_container") is { Length: 3 } t ? t : null);
             ActivityThread.Do(() => Settings.GeneralSettings.UseExternalPdfViewer = true);
             Menu("menu_customerDashboard");
             Assert.EndsWith("Customers/Dashboards/C001.pdf application/pdf", Until(() => Intents().LastOrDefault()));
@@ -241,16 +232,16 @@ namespace App4Sales.Tests
         [Fact]
         public void EditingACustomerShowsItsValuesAndSavesThemUnderItsCode()
         {
-            OpenDetails(0);
-            Until(() => Texts("item_detail_actions_container") is { Length: 2 } t ? t : null);
+            OpenDetails(1);
+            Until(() => Texts("item_detail_actions_container") is { Length: 3 } t ? t : null);
             Menu("menu_edit");
             Screen<AddNewCustomerView>();
-            Assert.Equal(("Shop One", "Main st 1", "Smit"), OnMainThread(() => Inputs() is { } i ? (((EditText)i[0]).Text, ((EditText)i[1]).Text, ((EditText)i[16]).Text) : default));
+            Assert.Equal(("Beach Store", "Zeedijk 5", "Peeters"), OnMainThread(() => Inputs() is { } i ? (((EditText)i[0]).Text, ((EditText)i[1]).Text, ((EditText)i[16]).Text) : default));
 
-            Fill((0, "Shop One Utrecht"));
+            Fill((0, "Beach Store Oostende"));
             Tap("saveButton");
             Screen<CustomerDetailsView>();
-            Assert.Equal("Shop One Utrecht", Customers.GetCustomerByCode("C001").Result.Name);
+            Assert.Equal("Beach Store Oostende", Customers.GetCustomerByCode("C002").Result.Name);
         }
 
         /// <summary>Takes a picture of the card with the new-customer form's camera and gives the check screen.</summary>

@@ -49,6 +49,27 @@ namespace App4Sales.Tests
             return value;
         }
 
+        /// <summary>Waits on the test's own thread until the app's services give what the test expects; they may wait for the main thread.</summary>
+        public static bool Eventually(Func<bool> condition, int seconds = 30)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition() && DateTime.Now < end)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+
+            return condition();
+        }
+
+        /// <summary>Taps the icon of the relation card's action at that position (0 Creditcard, 1 Orders, 2 Customer card).</summary>
+        public static void Action(int index)
+        {
+            Until(() => Texts("item_detail_actions_container") is { Length: 3 } t ? t : null);
+            ActivityThread.Do(() => ActivityThread.Tap(All(ActivityThread.FindView("item_detail_actions_container")).OfType<ImageButton>().ElementAt(index)));
+        }
+
+        public static System.Collections.Generic.IEnumerable<Android.Views.View> All(Android.Views.View view) => view is Android.Views.ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
+
         public static T OnMainThread<T>(Func<T> read)
         {
             T value = default;
@@ -78,11 +99,7 @@ namespace App4Sales.Tests
         });
 
         /// <summary>The texts of the text views in and under the view with that id, in the order of the tree.</summary>
-        public static string[] Texts(string id) => OnMainThread(() =>
-        {
-            System.Collections.Generic.IEnumerable<Android.Views.View> All(Android.Views.View view) => view is Android.Views.ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
-            return ActivityThread.FindView(id) is { } root ? All(root).OfType<TextView>().Select(t => t.Text).ToArray() : new string[0];
-        });
+        public static string[] Texts(string id) => OnMainThread(() => ActivityThread.FindView(id) is { } root ? All(root).OfType<TextView>().Select(t => t.Text).ToArray() : new string[0]);
 
         public static string Text(string id, int index = 0) => OnMainThread(() => (ActivityThread.FindViews(id).ElementAtOrDefault(index) as TextView)?.Text);
 

@@ -268,6 +268,11 @@ namespace MvvmCross.Binding
                     TargetProperty.SetValue(_target, ToTargetType(value, TargetProperty.PropertyType));
                 }
             }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                // As MvvmCross does, a target that throws is logged and the binding goes on.
+                System.Diagnostics.Trace.WriteLine($"MvxBind: problem seen during binding execution for {TargetProperty?.Name} - {e.InnerException}");
+            }
             finally
             {
                 _updatingTarget = false;

@@ -224,13 +224,13 @@ namespace Ixrono.MvvmcrossEx.Core.Services
         }
 
         /// <summary>
-        /// The text of each file in a directory by its name.
+        /// The text of each file in a directory by its full path on the device.
         /// </summary>
         public Task<Dictionary<string, string>> GetFilesFromDirectoryAsync(string directory)
         {
-            return Task.Run(() => GetFileListFromDirectory(directory).ToDictionary(
-                name => name,
-                name => FileStore.TryReadTextFile(Path.Combine(GetFullDirectory(directory), name), out var text) ? text : null));
+            return Task.Run(() => FileStore.GetFilesIn(GetFullDirectory(directory)).ToDictionary(
+                path => path,
+                path => FileStore.TryReadTextFile(path, out var text) ? text : null));
         }
 
         public async Task<List<TObject>> GetFilesFromDirectoryAsync<TObject>(string directory) where TObject : class, new()
