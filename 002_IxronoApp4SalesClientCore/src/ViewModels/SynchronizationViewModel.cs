@@ -25,7 +25,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         private bool _isRunning;
 
         /// <summary>
-        /// The groups of a custom sync, each to be switched on or off before Synchronize.
+        /// The groups, each with its state; a custom sync switches them on or off before Synchronize.
         /// </summary>
         public SynchronizationSettings Settings { get; } = Mvx.IoCProvider.Resolve<SynchronizationSettings>();
 
@@ -74,6 +74,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 ProgressText = currentCount.HasValue && totalCount.HasValue
                     ? $"{syncInfo.Name.Translate()} {currentCount}/{totalCount}"
                     : $"{syncInfo.Name.Translate()} {status.ToString().Translate()}";
+                RaisePropertyChanged(() => Groups);
             }
 
             void OnError(SyncInfo syncInfo, Exception exception)
@@ -84,6 +85,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                     errors.Add(exception.Message);
                     ErrorText = string.Join(Environment.NewLine, errors);
                 }
+
+                RaisePropertyChanged(() => Groups);
             }
 
             try
