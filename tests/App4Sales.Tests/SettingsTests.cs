@@ -1,0 +1,269 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Acr.UserDialogs;
+using Android.App;
+using Android.Widget;
+using Ixrono.App4Sales.Client.Core.Interfaces;
+using Ixrono.App4Sales.Client.Core.ViewModels;
+using Ixrono.App4Sales.Client.Droid.Views;
+using Ixrono.MvvmcrossEx.Core.Extensions;
+using MvvmCross;
+using Xunit;
+using static App4Sales.Tests.Device;
+
+namespace App4Sales.Tests
+{
+    /// <summary>The settings tabs and their rules, the lock, the administrations, the reload choices and the registration's checks.</summary>
+    [Collection("Server")]
+    public class SettingsTests
+    {
+        private readonly ServerFixture _server;
+
+        public SettingsTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static ISettingsService Settings => Mvx.IoCProvider.Resolve<ISettingsService>();
+
+        private static IOrderService Orders => Mvx.IoCProvider.Resolve<IOrderService>();
+
+        private string Start()
+        {
+            var folder = Seeded(_server);
+            Launch(folder);
+            Screen<MainView>();
+            return folder;
+        }
+
+        private static void OpenTab(int tab)
+        {
+            if (ActivityThread.Top is not SettingsView)
+            {
+                Item("lstNavigation", 8);
+                Screen<SettingsView>();
+            }
+
+            Item("settingsTab", tab);
+        }
+
+        private static bool Checked(string id) => OnMainThread(() => ((CompoundButton)ActivityThread.FindView(id)).Checked);
+
+        private static string[] Menu() => Until(() => Texts("lstNavigation") is { Length: > 0 } t ? t : null);
+
+        [Fact]
+        public void ASettingIsSavedAtOnceReadAgainAfterARestartAndBackGoesHome()
+        {
+            var folder = Start();
+            OpenTab(1);
+            Assert.True(Checked("ShowStock"));
+            Tap("ShowStock");
+            OpenTab(2);
+            Type("Reference", "REF1");
+            OpenTab(3);
+            Type("DistanceForNearbyCustomers", "-5");
+            Assert.Equal("10", Text("DistanceForNearbyCustomers"));
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            Screen<MainView>();
+
+            Launch(folder);
+            Screen<MainView>();
+            Assert.Equal((false, "REF1", 10), OnMainThread(() => (Settings.CatalogSettings.ShowStock, Settings.OrderSettings.Reference, Settings.GeneralSettings.DistanceForNearbyCustomers)));
+        }
+
+        [Fact]
+        public void OfflineTheRealTimeJobsSaySoAndTheLanguageIsOnlyOneTheAppHasTextsIn()
+        {
+            Start();
+            OpenTab(0);
+            Tap("OnlineMode");
+            Assert.False(Checked("OnlineMode"));
+            OpenTab(3);
+            Assert.Equal(new[] { "en-GB" }, Texts("SelectedLanguage"));
+
+            Item("lstNavigation", 7);
+            Assert.Equal("OfflineModeEnabled".Translate(), Until(() => ActivityThread.Top is FlexibleListView && Text("message") is { Length: > 0 } t ? t : null));
+        }
+
+        [Fact]
+        public void OrderTypeSettingsNeedMultipleOrderTypesWhichStayWhileSeveralOrdersAreOpen()
+        {
+            Start();
+            OpenTab(1);
+            Tap("AddItemPerOrderType");
+            Assert.Equal("OnlyAllowedWithMultipleOrderTypes".Translate(), Answer("alert"));
+            Assert.False(Checked("AddItemPerOrderType"));
+
+            OpenTab(2);
+            Assert.Equal(new[] { "Order", "Quotation" }, Texts("DefaultOrderType"));
+            Tap("AllowMultipleOrderTypes");
+            var tee = Mvx.IoCProvider.Resolve<IItemService>().GetItemByCode("A100").Result;
+            var customer = Mvx.IoCProvider.Resolve<ICustomerService>().GetCustomerByCode("C002").Result;
+            ActivityThread.Do(async () =>
+            {
+                await Orders.ChangeCustomer(customer);
+                await Orders.AddOrderLine(tee, 1, null, null);
+                await Orders.ChangeOrCreateOrderType(Settings.OrderSettings.OrderTypes.First(t => t.Name == "Quotation"), customer);
+                await Orders.AddOrderLine(tee, 1, null, null);
+            });
+            Assert.True(Eventually(() => OnMainThread(() => Orders.Order.OrderLines.Count) == 1 && OnMainThread(() => Orders.Order.OrderType.Name) == "Quotation"));
+            Tap("AllowMultipleOrderTypes");
+            Assert.Equal("MultipleOrdersOpenError".Translate(), Answer("alert"));
+            Assert.True(Checked("AllowMultipleOrderTypes"));
+        }
+
+        /// <summary>Locks from the General tab with the password, confirmed.</summary>
+        private static void Lock(string password, string confirmation)
+        {
+            OpenTab(3);
+            Tap("LockApp4Sales");
+            Screen<LockApp4SalesView>();
+            Type("Password", password);
+            Type("ConfirmPassword", confirmation);
+            Tap("lockButton");
+        }
+
+        [Fact]
+        public void LockingNeedsAPasswordTwiceAndLeavesAShortMenuAndScreensThatRefuse()
+        {
+            Start();
+            Lock("", "");
+            Assert.Equal("PasswordNotFilledIn".Translate(), Answer("alert"));
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            Lock("abc", "abd");
+            Assert.Equal("PasswordDoesNotMatch".Translate(), Answer("alert"));
+            Type("ConfirmPassword", "abc");
+            Tap("lockButton");
+
+            Screen<MainView>();
+            Assert.Equal(new[] { "Home", "Order", "Catalogue", "Summer", "Unlock" }, Until(() => Menu() is { Length: 5 } m ? m : null));
+            Item("lstNavigation", 1);
+            Screen<OrderView>();
+            Tap("customerName");
+            Assert.Equal("App4SalesIsLocked".Translate(), Answer("alert"));
+        }
+
+        [Fact]
+        public void UnlockingTakesTheRightPasswordWhichTheServerCanShowAndGivesTheFullMenuBack()
+        {
+            Start();
+            Lock("abc", "abc");
+            Screen<MainView>();
+            Assert.Equal(5, Until(() => Menu() is { Length: 5 } m ? m : null).Length);
+
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                Assert.True(Eventually(() => client.PostAsync($"{_server.Url}/Rpc/rep/Unlock", null).Result.IsSuccessStatusCode));
+            }
+
+            Assert.Equal("UnlockPassword".Translate("abc"), Answer("alert"));
+            Item("lstNavigation", 4);
+            Screen<LockApp4SalesView>();
+            Type("Password", "xyz");
+            Tap("lockButton");
+            Assert.Equal("PasswordDoesNotMatch".Translate(), Answer("alert"));
+            Type("Password", "abc");
+            Tap("lockButton");
+            Assert.Equal(9, Until(() => ActivityThread.Top is not LockApp4SalesView && Menu() is { Length: 9 } m ? m : null).Length);
+        }
+
+        [Fact]
+        public void EachReloadChoiceOpensTheSynchronisationWithItsRequestAndACustomOneListsItsGroups()
+        {
+            Start();
+            SynchronizationView sync = null;
+            foreach (var (button, full, client) in new[] { ("fullRefreshButton", true, false), ("updateButton", true, true), ("customSyncButton", false, false) })
+            {
+                OpenTab(0);
+                Tap("LoadDataFromServer");
+                Screen<LoadDataFromServerView>();
+                Tap(button);
+                var previous = sync;
+                sync = Until(() => ActivityThread.Top is SynchronizationView s && s != previous ? s : null);
+                var request = (Ixrono.App4Sales.Client.Core.ViewModels.Requests.SynchronizationViewModelRequest)typeof(SynchronizationViewModel).GetField("_request", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sync.ViewModel);
+                Assert.Equal((full, client), (request.FullUpdate, request.UpdateClient));
+                if (full)
+                {
+                    Assert.Equal("LicenseExpired".Translate(), Until(() => Text("sync_error") is { Length: > 0 } t ? t : null));
+                    ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+                    Screen<SettingsView>();
+                }
+            }
+
+            Assert.Equal(11, Until(() => ActivityThread.FindViews("syncGroup") is { Count: > 0 } g ? g : null).Count);
+            Tap("syncGroup", 4);
+            Assert.True(Screen<SynchronizationView>().ViewModel.Settings.Customers.Activated);
+            Tap("sync_start");
+            Assert.Equal("LicenseExpired".Translate(), Until(() => Text("sync_error") is { Length: > 0 } t ? t : null));
+
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            Screen<SettingsView>();
+            OpenTab(0);
+            Tap("LoadDataFromServer");
+            Screen<LoadDataFromServerView>();
+            Tap("cancelButton");
+            Assert.NotNull(Screen<SettingsView>());
+        }
+
+        private static string[] Users() => Until(() => ActivityThread.FindViews("administrationUser").Select(v => ((TextView)v).Text).ToArray() is { Length: 2 } u ? u : null);
+
+        [Fact]
+        public void ASecondAdministrationIsAddedCheckedSwitchedToAndDeleted()
+        {
+            var folder = Start();
+            Tap("nav_administration");
+            Screen<AdministrationsView>();
+            ActivityThread.Do(() => ActivityThread.Top.OnOptionsItemSelected(ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_createNew"))));
+            Screen<EditAdministrationView>();
+            Tap("saveButton");
+            Assert.Equal("AdministrationNameMustBeFilledIn".Translate(), Answer("alert"));
+            Type("AdministrationName", _server.Url);
+            Tap("saveButton");
+            Assert.Equal("UsernameOrPasswordNotFilledIn".Translate(), Answer("alert"));
+            Type("Username", "manager");
+            Type("Password", "boss");
+            Tap("saveButton");
+            Assert.Equal("LicenseExpired".Translate(), Until(() => ActivityThread.Top is SynchronizationView && Text("sync_error") is { Length: > 0 } t ? t : null));
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            Screen<AdministrationsView>();
+            Assert.Equal("Demo - manager", Until(() => Text("nav_administration") == "Demo - manager" ? "Demo - manager" : null));
+
+            Item("recyclerView", Array.IndexOf(Users(), "rep"));
+            Screen<EditAdministrationView>();
+            Tap("saveButton");
+            Screen<MainView>();
+            Assert.Equal("Demo - rep", Until(() => Text("nav_administration") == "Demo - rep" ? "Demo - rep" : null));
+
+            var managerFolder = Directory.GetDirectories(folder).Single(d => d.EndsWith("manager"));
+            Tap("nav_administration");
+            Screen<AdministrationsView>();
+            Item("recyclerView", Array.IndexOf(Users(), "manager"));
+            Screen<EditAdministrationView>();
+            Tap("deleteButton");
+            Assert.Equal("DeleteAdministration".Translate("Demo"), Answer("confirm"));
+            Assert.True(Eventually(() => !Directory.Exists(managerFolder)));
+        }
+
+        [Fact]
+        public void TheRegistrationChecksItsFieldsTheAddressAndTheTerms()
+        {
+            Launch(Path.Combine(Path.GetTempPath(), "app4sales-" + Guid.NewGuid()));
+            Screen<LoginView>();
+            Tap("login_demo");
+            Screen<RegistrationView>();
+            Tap("registerButton");
+            Assert.Equal("RequestedFieldsError".Translate(), Answer("alert"));
+            Type("CompanyName", "Harbour Sports");
+            Type("YourName", "Anna de Vries");
+            Type("YourFunction", "Buyer");
+            Type("EmailAddress", "anna-at-harbour");
+            Tap("registerButton");
+            Assert.Equal("EmailAddressNotValid".Translate(), Answer("alert"));
+            Type("EmailAddress", "anna@harbour.test");
+            Tap("registerButton");
+            Assert.Equal("TAndCError".Translate(), Answer("alert"));
+        }
+    }
+}
