@@ -156,7 +156,9 @@ namespace Server
                 Layout = FlexibleLayout.DocumentHistoryLines,
                 Source = lines,
                 Totals = new CommandTotals { SubTotal = subTotal, Total = subTotal },
-                Attachments = (order["Attachments"]?.AsArray() ?? new JsonArray()).Select(a => new Attachment { Description = (string)a["Description"], FileName = (string)a["FileName"], ContentAsBase64 = _data.File64("attachments", (string)a["FileName"]) }).ToList()
+                // The documents of data/Orders.json, then the pictures the app sent with the order.
+                Attachments = (order["Documents"]?.AsArray() ?? new JsonArray()).Select(a => new Attachment { Description = (string)a["Description"], FileName = (string)a["FileName"], ContentAsBase64 = _data.File64("attachments", (string)a["FileName"]) })
+                    .Concat((order["Attachments"]?["Attachments"]?.AsArray() ?? new JsonArray()).Select((a, i) => new Attachment { Description = $"Picture {i + 1}", FileName = $"picture-{i + 1}.jpg", ContentAsBase64 = (string)a["Picture"] })).ToList()
             };
         }
     }

@@ -32,9 +32,15 @@ namespace App4Sales.Tests
             Screen<MainView>();
         }
 
-        /// <summary>Waits for the rows of the list on screen, each its description.</summary>
-        private static string[] Rows(int count) => Until(() => ActivityThread.Top is FlexibleListView && Texts("sourceList") is { } t && ActivityThread.FindViews("description").Count == count
-            ? ActivityThread.FindViews("description").Select(v => ((Android.Widget.TextView)v).Text).ToArray() : null);
+        /// <summary>Waits for the rows of the list on screen, each its description; other tests' orders may add customers after Shop One.</summary>
+        private static string[] Rows(Func<string[], bool> ready) => Until(() => ActivityThread.Top is FlexibleListView
+            && ActivityThread.FindViews("description").Select(v => ((Android.Widget.TextView)v).Text).ToArray() is { } rows && ready(rows) ? rows : null);
+
+        private static string[] Rows(int count) => Rows(rows => rows.Length == count);
+
+        private static string[] ShopOneOrders() => Rows(rows => rows.Length == 2 && rows[0] == "SO-0901");
+
+        private static string[] Customers() => Rows(rows => rows.Contains("Shop One")).Take(2).ToArray();
 
         private static void Search(string text) => ActivityThread.Do(() =>
             ((Android.Support.V7.Widget.SearchView)ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_search")).ActionView).SetQuery(text, submit: true));
@@ -44,9 +50,9 @@ namespace App4Sales.Tests
         {
             Start();
             Item("lstNavigation", 7);
-            Rows(2);
+            Customers();
             Item("sourceList", 1);
-            Rows(2);
+            ShopOneOrders();
             Item("sourceList", 0);
             Screen<OrderLinesView>();
         }
@@ -64,9 +70,9 @@ namespace App4Sales.Tests
         {
             Start();
             Item("lstNavigation", 7);
-            Assert.Equal(new[] { "Sent from this device", "Shop One" }, Rows(2));
+            Assert.Equal(new[] { "Sent from this device", "Shop One" }, Customers());
             Item("sourceList", 1);
-            Assert.Equal(new[] { "SO-0901", "SO-0902" }, Rows(2));
+            Assert.Equal(new[] { "SO-0901", "SO-0902" }, ShopOneOrders());
             Item("sourceList", 0);
 
             Screen<OrderLinesView>();
@@ -79,11 +85,11 @@ namespace App4Sales.Tests
         {
             Start();
             Item("lstNavigation", 7);
-            Rows(2);
-            Search("shop");
+            Customers();
+            Search("one");
             Assert.Equal(new[] { "Shop One" }, Rows(1));
             Item("sourceList", 0);
-            Rows(2);
+            ShopOneOrders();
             Search("samples");
             Assert.Equal(new[] { "SO-0902" }, Rows(1));
 
@@ -109,12 +115,12 @@ namespace App4Sales.Tests
             Assert.True(Eventually(() => Orders.GetStoredOrders(OrderStatus.Sent).Result.Count == 1));
 
             Item("lstNavigation", 7);
-            Rows(2);
+            Customers();
             Item("sourceList", 0);
             Assert.Equal(new[] { "Beach Store" }, Rows(1));
             Assert.Equal("OrdersWithCount".Translate(1), Text("lowerDescription"));
             Item("sourceList", 0);
-            Rows(1);
+            Rows(rows => rows.Length == 1 && rows[0] != "Beach Store");
             Assert.Equal(("Beach opening", "HistoryFor".Translate() + " Beach Store"), (Text("lowerDescription"), Text("toolbar_title")));
         }
 
@@ -130,9 +136,9 @@ namespace App4Sales.Tests
             Assert.Equal("Shop One", OnMainThread(() => Orders.Customer?.Name));
 
             Item("lstNavigation", 7);
-            Rows(2);
+            Customers();
             Item("sourceList", 1);
-            Rows(2);
+            ShopOneOrders();
             Item("sourceList", 1);
             Screen<OrderLinesView>();
             Until(() => Text("subTotal") is { Length: > 1 } t ? t : null);

@@ -249,7 +249,18 @@ namespace MvvmCross.Binding
                 return;
             }
 
-            var value = SourceValue();
+            object value;
+            try
+            {
+                value = SourceValue();
+            }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                // As MvvmCross does, a source that throws is logged and the target keeps its value.
+                System.Diagnostics.Trace.WriteLine($"MvxBind: problem seen reading {_description.SourcePath} - {e.InnerException}");
+                return;
+            }
+
             var targetType = _customTarget?.TargetType ?? TargetProperty?.PropertyType ?? typeof(object);
             if (Converter != null)
             {
