@@ -47,9 +47,6 @@ namespace App4Sales.Tests
         private static string[] Codes() => Until(() => ActivityThread.FindViews("itemCode").Where(Shown)
             .Select(v => ((TextView)v).Text).ToArray() is { Length: > 0 } codes ? codes : null);
 
-        private static void Search(string text) => ActivityThread.Do(() =>
-            ((Android.Support.V7.Widget.SearchView)ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_search")).ActionView).SetQuery(text, submit: true));
-
         private static string Quantity(int tile) => Text("quantity", tile);
 
         [Fact]

@@ -8,7 +8,6 @@ using Android.Widget;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Core.ViewModels;
 using Ixrono.App4Sales.Client.Droid.Views;
-using Ixrono.App4Sales.Client.Models.Responses;
 using Ixrono.MvvmcrossEx.Core.Extensions;
 using MvvmCross;
 using Xunit;
@@ -57,11 +56,6 @@ namespace App4Sales.Tests
 
         private static string[] Names() => Until(() => Texts("list").Length > 0 ? ActivityThread.FindViews("customerName").Select(v => ((TextView)v).Text).ToArray() : null);
 
-        private static void Search(string text) => ActivityThread.Do(() =>
-            ((Android.Support.V7.Widget.SearchView)ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_search")).ActionView).SetQuery(text, submit: true));
-
-        private static void Menu(string id) => ActivityThread.Do(() => ActivityThread.Top.OnOptionsItemSelected(ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/" + id))));
-
         /// <summary>The new-customer form's inputs in order, as the device numbers them (@0 name, @1 address, @12/@13 passwords, @16 last name...).</summary>
         private static View[] Inputs() => OnMainThread(() => All(ActivityThread.FindView("customerFormContent")).Where(v => v is EditText || v is CompoundButton || v is Spinner).ToArray());
 
@@ -69,14 +63,6 @@ namespace App4Sales.Tests
         {
             var inputs = Until(() => Inputs() is { Length: > 16 } all ? all : null);
             ActivityThread.Do(() => Array.ForEach(values, v => ((EditText)inputs[v.Input]).Text = v.Text));
-        }
-
-        private static string[] Intents()
-        {
-            lock (ActivityThread.ExternalIntents)
-            {
-                return ActivityThread.ExternalIntents.Select(i => $"{i.Data} {i.MimeType}".Trim()).ToArray();
-            }
         }
 
         [Fact]
@@ -244,8 +230,8 @@ namespace App4Sales.Tests
             Assert.Equal("Beach Store Oostende", Customers.GetCustomerByCode("C002").Result.Name);
         }
 
-        /// <summary>Takes a picture of the card with the new-customer form's camera and gives the check screen.</summary>
-        private BusinessCardCheckView PhotographCard(string picture)
+        /// <summary>Takes a picture of the card with the new-customer form's camera.</summary>
+        private void PhotographCard(string picture)
         {
             Start();
             Item("lstNavigation", 4);
@@ -254,13 +240,13 @@ namespace App4Sales.Tests
             Screen<TakePictureView>();
             Android.Hardware.Camera.Shown = picture;
             Tap("takePictureButton");
-            return Until(() => ActivityThread.Top as BusinessCardCheckView ?? (Acr.UserDialogs.UserDialogs.Open.ToList().Any(d => d.Kind == "alert") ? (BusinessCardCheckView)null : null), 60);
         }
 
         [Fact]
         public void ABusinessCardsReadLinesFillTheFormFieldsTheyWereAssignedTo()
         {
-            var check = PhotographCard(Path.Combine(AppContext.BaseDirectory, "BusinessCard.png"));
+            PhotographCard(Path.Combine(AppContext.BaseDirectory, "BusinessCard.png"));
+            Screen<BusinessCardCheckView>();
             Assert.Contains("Harbour Sports B.V.", Until(() => Texts("ocrFields") is { Length: > 8 } t ? t : null));
             Tap("saveButton");
 
@@ -273,7 +259,8 @@ namespace App4Sales.Tests
         [Fact]
         public void EachReadTypeIsOfferedItsFieldUnknownOrHiddenOnesNoneAndABlankCardHasNoResults()
         {
-            var check = PhotographCard(Path.Combine(AppContext.BaseDirectory, "BusinessCard.png"));
+            PhotographCard(Path.Combine(AppContext.BaseDirectory, "BusinessCard.png"));
+            var check = Screen<BusinessCardCheckView>();
             var fields = Until(() => check.ViewModel.Fields is { Count: > 8 } f ? f : null);
             string Target(string text) => fields.Single(f => f.TextValue == text).SelectedValue.Name;
             Assert.Equal(("Name (Customer)", "E-mail (MainContactPerson)", "Postal code (VisitAddress)"), (Target("Harbour Sports B.V."), Target("anna@harboursports.nl"), Target("3011 AB")));

@@ -61,6 +61,22 @@ namespace App4Sales.Tests
             return condition();
         }
 
+        /// <summary>Searches with the toolbar's search view, as a person types and submits.</summary>
+        public static void Search(string text) => ActivityThread.Do(() =>
+            ((Android.Support.V7.Widget.SearchView)ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_search")).ActionView).SetQuery(text, submit: true));
+
+        /// <summary>Taps the toolbar's menu item with that id, as the device's "menu ID".</summary>
+        public static void Menu(string id) => ActivityThread.Do(() => ActivityThread.Top.OnOptionsItemSelected(ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/" + id))));
+
+        /// <summary>What the app handed to other apps, each its data and type.</summary>
+        public static string[] Intents()
+        {
+            lock (ActivityThread.ExternalIntents)
+            {
+                return ActivityThread.ExternalIntents.Select(i => $"{i.Data} {i.MimeType}".Trim()).ToArray();
+            }
+        }
+
         /// <summary>Taps the icon of the relation card's action at that position (0 Creditcard, 1 Orders, 2 Customer card).</summary>
         public static void Action(int index)
         {

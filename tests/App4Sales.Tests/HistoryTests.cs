@@ -42,9 +42,6 @@ namespace App4Sales.Tests
 
         private static string[] Customers() => Rows(rows => rows.Contains("Shop One")).Take(2).ToArray();
 
-        private static void Search(string text) => ActivityThread.Do(() =>
-            ((Android.Support.V7.Widget.SearchView)ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_search")).ActionView).SetQuery(text, submit: true));
-
         /// <summary>Order history → Shop One → its order SO-0901.</summary>
         private void OpenHistoricOrder()
         {
@@ -55,14 +52,6 @@ namespace App4Sales.Tests
             ShopOneOrders();
             Item("sourceList", 0);
             Screen<OrderLinesView>();
-        }
-
-        private static string[] Intents()
-        {
-            lock (ActivityThread.ExternalIntents)
-            {
-                return ActivityThread.ExternalIntents.Select(i => $"{i.Data} {i.MimeType}").ToArray();
-            }
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace App4Sales.Tests
             ActivityThread.Do(() => ActivityThread.Dialogs.Last().Answer("2027-03-01"));
             Assert.Equal(new DateTime(2027, 3, 1), OnMainThread(() => Orders.Order.OrderDate));
 
-            ActivityThread.Do(() => ActivityThread.Top.OnOptionsItemSelected(ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_filter"))));
+            Menu("menu_filter");
             Item("sortOptions", 1);
             Assert.NotNull(Until(() => LineCodes().SequenceEqual(new[] { "A100", "B200" }) ? "by code" : null));
         }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Acr.UserDialogs;
 using Android.App;
 using Android.Widget;
 using Ixrono.App4Sales.Client.Core.Interfaces;
@@ -51,7 +50,7 @@ namespace App4Sales.Tests
 
         private static bool Checked(string id) => OnMainThread(() => ((CompoundButton)ActivityThread.FindView(id)).Checked);
 
-        private static string[] Menu() => Until(() => Texts("lstNavigation") is { Length: > 0 } t ? t : null);
+        private static string[] Entries() => Until(() => Texts("lstNavigation") is { Length: > 0 } t ? t : null);
 
         [Fact]
         public void ASettingIsSavedAtOnceReadAgainAfterARestartAndBackGoesHome()
@@ -138,7 +137,7 @@ namespace App4Sales.Tests
             Tap("lockButton");
 
             Screen<MainView>();
-            Assert.Equal(new[] { "Home", "Order", "Catalogue", "Summer", "Unlock" }, Until(() => Menu() is { Length: 5 } m ? m : null));
+            Assert.Equal(new[] { "Home", "Order", "Catalogue", "Summer", "Unlock" }, Until(() => Entries() is { Length: 5 } m ? m : null));
             Item("lstNavigation", 1);
             Screen<OrderView>();
             Tap("customerName");
@@ -151,7 +150,7 @@ namespace App4Sales.Tests
             Start();
             Lock("abc", "abc");
             Screen<MainView>();
-            Assert.Equal(5, Until(() => Menu() is { Length: 5 } m ? m : null).Length);
+            Assert.Equal(5, Until(() => Entries() is { Length: 5 } m ? m : null).Length);
 
             using (var client = new System.Net.Http.HttpClient())
             {
@@ -166,7 +165,7 @@ namespace App4Sales.Tests
             Assert.Equal("PasswordDoesNotMatch".Translate(), Answer("alert"));
             Type("Password", "abc");
             Tap("lockButton");
-            Assert.Equal(9, Until(() => ActivityThread.Top is not LockApp4SalesView && Menu() is { Length: 9 } m ? m : null).Length);
+            Assert.Equal(9, Until(() => ActivityThread.Top is not LockApp4SalesView && Entries() is { Length: 9 } m ? m : null).Length);
         }
 
         [Fact]
@@ -215,7 +214,7 @@ namespace App4Sales.Tests
             var folder = Start();
             Tap("nav_administration");
             Screen<AdministrationsView>();
-            ActivityThread.Do(() => ActivityThread.Top.OnOptionsItemSelected(ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_createNew"))));
+            Menu("menu_createNew");
             Screen<EditAdministrationView>();
             Tap("saveButton");
             Assert.Equal("AdministrationNameMustBeFilledIn".Translate(), Answer("alert"));

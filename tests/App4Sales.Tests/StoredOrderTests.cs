@@ -181,7 +181,7 @@ namespace App4Sales.Tests
             Assert.Equal(new[] { "Completed (1)", "Incomplete (0)", "Sent (0)", "Deleted (0)" }, Until(() => Texts("savedOrdersTabs") is { Length: 4 } t ? t : null));
             Assert.Equal("Beach Store", Until(() => Text("customerName") is { Length: > 0 } t ? t : null));
 
-            ActivityThread.Do(() => ActivityThread.Top.OnOptionsItemSelected(ActivityThread.Top.OptionsMenu.FindItem(ActivityThread.ResourceId("@id/menu_send"))));
+            Menu("menu_send");
             Assert.Equal("ConfirmSendCompletedOrders".Translate(), Answer("confirm"));
             Screen<SendOrdersProgressView>();
             Assert.Equal("Results".Translate(), Until(() => Text("progressTitle") == "Results".Translate() ? Text("progressTitle") : null));
