@@ -42,28 +42,15 @@ namespace MvvmCross.IoC
         public MvxPropertyInjectorOptions PropertyInjectorOptions { get; set; } = new MvxPropertyInjectorOptions();
     }
 
-    /// <summary>Which properties the container fills after construction: none, or those marked [MvxInject].</summary>
-    public class MvxPropertyInjectorOptions
-    {
-        public bool InjectIntoProperties { get; set; }
-
-        public static MvxPropertyInjectorOptions MvxInject => new MvxPropertyInjectorOptions { InjectIntoProperties = true };
-    }
-
-    [AttributeUsage(AttributeTargets.Property)]
-    public class MvxInjectAttribute : Attribute
-    {
-    }
-
-    /// <summary>Fills the writable [MvxInject] properties of an object from the container.</summary>
+    /// <summary>Fills an object's properties from the container (named by the app's linker list).</summary>
     public class MvxPropertyInjector
     {
-        public void Inject(object target, IMvxIoCProvider provider)
-        {
-            foreach (var property in target.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                         .Where(p => p.CanWrite && p.GetCustomAttribute<MvxInjectAttribute>() != null && provider.CanResolve(p.PropertyType)))
-                property.SetValue(target, provider.Resolve(property.PropertyType));
-        }
+    }
+
+    /// <summary>Which properties the container fills after construction (Setup asks for MvxInject; nothing here carries the attribute).</summary>
+    public class MvxPropertyInjectorOptions
+    {
+        public static MvxPropertyInjectorOptions MvxInject => new MvxPropertyInjectorOptions();
     }
 
     /// <summary>
@@ -107,10 +94,7 @@ namespace MvvmCross.IoC
                 if (!parameters.All(p => CanResolve(p.ParameterType) || p.HasDefaultValue))
                     continue;
                 var arguments = parameters.Select(p => CanResolve(p.ParameterType) ? Resolve(p.ParameterType) : p.DefaultValue).ToArray();
-                var result = constructor.Invoke(arguments);
-                if (Options.PropertyInjectorOptions?.InjectIntoProperties == true)
-                    new MvxPropertyInjector().Inject(result, this);
-                return result;
+                return constructor.Invoke(arguments);
             }
             throw new InvalidOperationException($"Failed to construct {type.FullName}: no constructor whose parameters resolve");
         }

@@ -14,8 +14,7 @@ namespace MvvmCross.Plugin.Messenger
 
     public enum MvxReference
     {
-        Weak,
-        Strong
+        Weak
     }
 
     /// <summary>Keeps a subscription alive; disposing it ends the subscription.</summary>

@@ -132,24 +132,6 @@ namespace MvvmCross.Localization
         string GetText(string entryKey, params object[] args);
     }
 
-    /// <summary>Texts of one namespace and type, from the registered IMvxTextProvider.</summary>
-    public class MvxLanguageBinder : IMvxLanguageBinder
-    {
-        private readonly string _namespaceName;
-        private readonly string _typeName;
-
-        public MvxLanguageBinder(string namespaceName = null, string typeName = null)
-        {
-            _namespaceName = namespaceName;
-            _typeName = typeName;
-        }
-
-        public virtual string GetText(string entryKey) =>
-            Mvx.IoCProvider.Resolve<IMvxTextProvider>().GetText(_namespaceName, _typeName, entryKey);
-
-        public virtual string GetText(string entryKey, params object[] args) => string.Format(GetText(entryKey), args);
-    }
-
     /// <summary>Binds a language binder to the text of the key given as the converter parameter.</summary>
     public class MvxLanguageConverter : MvxValueConverter
     {

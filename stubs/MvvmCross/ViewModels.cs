@@ -171,7 +171,6 @@ namespace MvvmCross.ViewModels
     public interface IMvxAppStart
     {
         Task StartAsync(object hint = null);
-        bool IsStarted { get; }
     }
 
     public abstract class MvxAppStart : IMvxAppStart
@@ -184,11 +183,9 @@ namespace MvvmCross.ViewModels
 
         protected IMvxApplication Application { get; }
         protected IMvxNavigationService NavigationService { get; }
-        public bool IsStarted { get; private set; }
 
         public async Task StartAsync(object hint = null)
         {
-            IsStarted = true;
             await NavigateToFirstViewModel(hint);
         }
 

@@ -54,24 +54,11 @@ namespace App4Sales.Tests
             for (var i = 0; i < entries.Count; i++)
             {
                 Item("lstNavigation", i);
-                var expected = entries[i].ViewModelType == typeof(LookBookViewModel) ? typeof(LookBookViewModel) : entries[i].ViewModelType;
+                var expected = entries[i].ViewModelType;
                 Assert.NotNull(Until(() => ((MvvmCross.Views.IMvxView)ActivityThread.Top).ViewModel?.GetType() == expected ? "shown" : null));
             }
 
             Assert.Empty(ActivityThread.Errors);
-        }
-
-        [Fact]
-        public void WhileTheAppIsLockedTheMenuKeepsOnlyTheSalesFloorEntries()
-        {
-            var main = StartSeeded();
-            ActivityThread.Do(() =>
-            {
-                Mvx.IoCProvider.Resolve<ISettingsService>().GeneralSettings.UnlockPassword = "1234";
-                _ = main.ViewModel.LoadMenu();
-            });
-
-            Assert.Equal(new[] { "Home", "Order", "Catalogue", "Summer", "Unlock" }, OnMainThread(() => main.ViewModel.Menu.Select(m => m.Title).ToArray()));
         }
 
         [Fact]

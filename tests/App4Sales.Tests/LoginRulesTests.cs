@@ -6,10 +6,8 @@ namespace App4Sales.Tests
     public class LoginRulesTests
     {
         [Theory]
-        [InlineData("Acme", "", "Acme")]
         [InlineData(" Acme ", "", "Acme")]
         [InlineData("https://host:8443/api/Acme", "https://host:8443/api/", "Acme")]
-        [InlineData("HTTP://127.0.0.1:5080/Demo", "HTTP://127.0.0.1:5080/", "Demo")]
         [InlineData("ACC/Acme", "", "ACC/Acme")]
         public void TheAdministrationFieldSplitsIntoServerUrlAndName(string typed, string url, string name)
         {

@@ -34,6 +34,7 @@ namespace App4Sales.Tests
                 (settings.AddScanButtonToMenu, settings.UseCameraScanner, settings.ContinuousScanning, settings.RetourScanning) = (true, camera, continuous, retour);
                 _ = main.ViewModel.LoadMenu();
             });
+            Until(() => main.ViewModel.Menu.Count() == 10 ? "scan entry" : null);
             Item("lstNavigation", 6);
             return Screen<TView>();
         }
@@ -94,6 +95,7 @@ namespace App4Sales.Tests
             OpenScan<ScanView>(camera: false, continuous: true, retour: true);
             var bag = Mvx.IoCProvider.Resolve<IItemService>().GetItemByCode("B200").Result;
             ActivityThread.Do(() => _ = Orders.AddOrderLine(bag, 18, null, null));
+            Until(() => Orders.GetOrderLine("B200")?.Quantity == 18 ? "added" : null);
 
             Scan("B200");
             Assert.Equal(12m, Until(() => Orders.GetOrderLine("B200")?.Quantity == 12 ? Orders.GetOrderLine("B200") : null)?.Quantity);

@@ -16,25 +16,40 @@ namespace App4Sales.Tests
 
         public string Url => Root.Value + "/Demo";
 
+        /// <summary>Starts the server on a free port, and on another if that one was taken before the server bound it.</summary>
         private static string Start()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var root = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
-            listener.Stop();
-            new Thread(() => typeof(Server.Data).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "--urls", root, "--Logging:LogLevel:Default=Warning" } })) { IsBackground = true }.Start();
-            using (var client = new HttpClient())
+            for (var attempt = 0; attempt < 3; attempt++)
             {
-                for (var i = 0; i < 100; i++)
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                var root = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+                listener.Stop();
+                var failed = false;
+                new Thread(() =>
                 {
                     try
                     {
-                        client.GetAsync(root + "/Demo/Authenticate").Wait();
-                        return root;
+                        typeof(Server.Data).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "--urls", root, "--Logging:LogLevel:Default=Warning" } });
                     }
-                    catch (AggregateException)
+                    catch (Exception)
                     {
-                        Thread.Sleep(100);
+                        failed = true;
+                    }
+                }) { IsBackground = true }.Start();
+                using (var client = new HttpClient())
+                {
+                    for (var i = 0; i < 300 && !failed; i++)
+                    {
+                        try
+                        {
+                            client.GetAsync(root + "/Demo/Authenticate").Wait();
+                            return root;
+                        }
+                        catch (AggregateException)
+                        {
+                            Thread.Sleep(100);
+                        }
                     }
                 }
             }

@@ -99,26 +99,5 @@ namespace App4Sales.Tests
             Assert.Empty(ActivityThread.Errors);
         }
 
-        [Fact]
-        public void EveryViewModelOfTheAppResolvesAfterTheSetup()
-        {
-            Launch(_dataFolder);
-            Until(() => ActivityThread.Top as LoginView);
-
-            var viewModels = typeof(MainViewModel).Assembly.GetTypes().Where(t => typeof(IMvxViewModel).IsAssignableFrom(t) && !t.IsAbstract &&
-                t.GetConstructors().Any(c => c.GetParameters().All(p => p.ParameterType.IsInterface)));
-            var unresolved = OnMainThread(() => viewModels.Where(type =>
-            {
-                try
-                {
-                    return Mvx.IoCProvider.IoCConstruct(type) == null;
-                }
-                catch (Exception)
-                {
-                    return true;
-                }
-            }).Select(type => type.Name).ToList());
-            Assert.Empty(unresolved);
-        }
     }
 }

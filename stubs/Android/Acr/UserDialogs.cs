@@ -10,9 +10,7 @@ namespace Acr.UserDialogs
     public enum MaskType
     {
         None,
-        Clear,
-        Black,
-        Gradient
+        Clear
     }
 
     public class AlertConfig

@@ -11,10 +11,7 @@ namespace Android.Graphics
     {
         public Color(int argb)
         {
-            Argb = argb;
         }
-
-        public int Argb { get; }
 
         public static Color Transparent => new Color(0);
     }
@@ -47,13 +44,7 @@ namespace Android.Graphics
 
     public class Matrix : Java.Lang.Object
     {
-        public float Rotation { get; private set; }
-
-        public bool PostRotate(float degrees)
-        {
-            Rotation += degrees;
-            return true;
-        }
+        public bool PostRotate(float degrees) => true;
     }
 
     /// <summary>An image: the file or bytes it came from, and its size.</summary>
@@ -174,7 +165,6 @@ namespace Android.Text
     public enum InputTypes
     {
         ClassText = 1,
-        ClassNumber = 2,
         NumberFlagDecimal = 8192,
         TextVariationPassword = 128
     }
@@ -237,7 +227,7 @@ namespace Android.Webkit
 
 namespace Android.Hardware
 {
-    /// <summary>The device's camera: it has none, so no picture comes back.</summary>
+    /// <summary>The device's one camera: it takes a picture of what it is shown (Shown), or a blank placeholder picture.</summary>
     public class Camera : Java.Lang.Object
     {
         public interface IAutoFocusCallback

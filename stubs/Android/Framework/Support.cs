@@ -280,9 +280,7 @@ namespace Android.Support.V7.App
     {
         public string Title { get; set; }
         public float Elevation { get; set; }
-        public bool DisplayHomeAsUpEnabled { get; private set; }
-
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUpEnabled = showHomeAsUp;
+        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { }
     }
 
     public class AppCompatActivity : Android.Support.V4.App.FragmentActivity

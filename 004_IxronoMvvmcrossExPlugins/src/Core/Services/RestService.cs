@@ -28,6 +28,7 @@ namespace Ixrono.MvvmcrossEx.Core.Services
     public class RestService : IRestService
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+        private static readonly SemaphoreSlim Callbacks = new SemaphoreSlim(1);
         private string _url;
         private string _username;
         private string _password;
@@ -85,7 +86,17 @@ namespace Ixrono.MvvmcrossEx.Core.Services
                 result.Error = ex;
             }
 
-            await onDownloaded(route, result);
+            // The callbacks run one at a time, as on the app's main thread, whatever thread the download ends on:
+            // callers count them without a lock.
+            await Callbacks.WaitAsync();
+            try
+            {
+                await onDownloaded(route, result);
+            }
+            finally
+            {
+                Callbacks.Release();
+            }
         }
 
         private static string Combine(string url, string route)

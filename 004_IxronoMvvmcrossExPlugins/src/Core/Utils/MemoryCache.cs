@@ -24,11 +24,6 @@ namespace Ixrono.MvvmcrossEx.Core.Utils
 
         public static T Retrieve<T>(string key, bool remove = false)
         {
-            if (key == null)
-            {
-                return default;
-            }
-
             object value;
             var found = remove ? Items.TryRemove(key, out value) : Items.TryGetValue(key, out value);
             return found && value is T typed ? typed : default;
@@ -36,7 +31,7 @@ namespace Ixrono.MvvmcrossEx.Core.Utils
 
         public static bool Remove(string key)
         {
-            return key != null && Items.TryRemove(key, out _);
+            return Items.TryRemove(key, out _);
         }
     }
 }
