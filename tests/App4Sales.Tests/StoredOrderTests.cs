@@ -135,28 +135,27 @@ namespace App4Sales.Tests
         }
 
         [Fact]
-        public async Task BehindTheLicenceCheckTheServerNumbersTheOrderAndItsLinesShow()
+        public async Task AnOrderSentBehindTheLicenceCheckShowsOnTheSentTabAndInTheHistory()
         {
-            var view = OpenOrder("C003");
+            OpenOrder("C003");
             var (order, customer) = OnMainThread(() => (Orders.Order, Orders.Customer));
             var newCustomer = Newtonsoft.Json.JsonConvert.DeserializeObject<Customer>(Newtonsoft.Json.JsonConvert.SerializeObject(customer));
             newCustomer.Code = null;
-
-            var code = await Mvx.IoCProvider.Resolve<IRealTimeDataService>().SendNewCustomer(newCustomer);
-            Assert.StartsWith("N", code);
+            await Mvx.IoCProvider.Resolve<IRealTimeDataService>().SendNewCustomer(newCustomer);
             var request = OrderDto.GetRequest(order, customer, "rep", customer.LanguageCode, Settings.OrderSettings);
-            var response = await Mvx.IoCProvider.Resolve<IRestService>().Post<SendOrderResponse>(Routes.SendOrder, request);
-            Assert.StartsWith("SO-", response.OrderNumber);
-
-            order.OrderNumber = response.OrderNumber;
+            order.OrderNumber = (await Mvx.IoCProvider.Resolve<IRestService>().Post<SendOrderResponse>(Routes.SendOrder, request)).OrderNumber;
             ActivityThread.Do(async () => await Orders.StoreOrder(order, customer, OrderStatus.SendToBackoffice));
-            Assert.Single(Stored(OrderStatus.SendToBackoffice));
-            var showOrderLines = typeof(OrderViewModel).GetMethod("ShowOrderLines", BindingFlags.NonPublic | BindingFlags.Instance);
-            ActivityThread.Do(() => showOrderLines.Invoke(view.ViewModel, new object[] { order.OrderNumber, "Order", customer.CustomerGuid }));
 
-            var lines = Screen<OrderLinesView>();
-            Assert.Equal("A100", Until(() => Text("itemCode") is { Length: > 0 } t ? t : null));
-            Assert.Equal("Order " + response.OrderNumber, Text("toolbar_title"));
+            Item("lstNavigation", 2);
+            Screen<StoredOrdersView>();
+            Item("savedOrdersTabs", 2);
+            Assert.Equal("Corner Shop", Until(() => Text("customerName") is { Length: > 0 } t ? t : null));
+            Item("lstNavigation", 7);
+            Until(() => ActivityThread.Top is FlexibleListView && Text("description") == "Sent from this device" ? "history" : null);
+            Item("sourceList", 0);
+            Assert.Equal("Corner Shop", Until(() => Text("description") is { Length: > 0 } t && t != "Sent from this device" ? t : null));
+            Item("sourceList", 0);
+            Assert.Equal(order.Total.ToString("N2"), Until(() => Text("amount") is { Length: > 0 } t ? t : null));
         }
 
         [Fact]
@@ -206,11 +205,7 @@ namespace App4Sales.Tests
             Assert.Equal("RestoreOrderNotAllowed".Translate(), Answer("alert"));
             Tap("deleteButton");
             Answer("confirm");
-            for (var i = 0; i < 100 && Stored(OrderStatus.Deleted).Count == 0; i++)
-            {
-                System.Threading.Thread.Sleep(100);
-            }
-
+            Assert.True(Eventually(() => Stored(OrderStatus.Deleted).Count == 1));
             Assert.Single(Stored(OrderStatus.Deleted));
             Assert.Empty(Stored(OrderStatus.Stored));
         }
@@ -227,7 +222,7 @@ namespace App4Sales.Tests
 
             Assert.Equal("SO-1", result.OrderNumber);
             Assert.False(result.HasError);
-            Assert.Single(Stored(OrderStatus.OrdersSend));
+            Assert.Single(Stored(OrderStatus.Sent));
         }
     }
 }

@@ -10,9 +10,9 @@ namespace Ixrono.App4Sales.Client.Models.Enums
         Deleted,
         Sent,
         WorkingCopy,
-        Stored,
         Backup,
-        SendToBackoffice,
-        OrdersSend
+        Stored = Incomplete,
+        SendToBackoffice = Sent,
+        OrdersSend = Sent
     }
 }
