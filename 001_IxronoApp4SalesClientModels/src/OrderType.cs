@@ -14,5 +14,12 @@ namespace Ixrono.App4Sales.Client.Models
         public int? PriceList { get; set; }
         public string Name { get; set; }
         public int Sequence { get; set; }
+
+        /// <summary>
+        /// Two order types with the same Id are the same order type, however often they are read from storage.
+        /// </summary>
+        public override bool Equals(object obj) => obj is OrderType other && other.Id == Id;
+
+        public override int GetHashCode() => Id.GetHashCode();
     }
 }

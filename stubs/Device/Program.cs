@@ -1,7 +1,7 @@
 // Stand-in for the Android device (host side): it starts the app's MainLauncher activity with its files in the data
 // folder, prints the screen as text after each step, and reads a person's actions from standard input:
-//   tap ID [N] | hold ID [N] | hold-item ID N | scan CODE | photo [FILE] | pick [FILE] | draw X,Y X,Y... | type ID TEXT | item ID N | menu ID | back | answer ok|cancel | quit
-// A field, switch or list without an id name is named @N (the N-th such on screen).
+//   tap ID [N] | hold ID [N] | hold-item ID N | scan CODE | photo [FILE] | pick [FILE] | draw X,Y X,Y... | type ID TEXT | item ID N [K] | menu ID | back | answer ok|cancel | quit
+// A field (a text that takes a tap too), switch or list without an id name is named @N (the N-th such on screen).
 // Usage: dotnet run --project stubs/Device -- DATA_FOLDER [--position LATITUDE,LONGITUDE]
 using System;
 using System.Collections.Generic;
@@ -50,6 +50,13 @@ while ((line = Console.ReadLine()) != null)
             view = ActivityThread.FindViews(words[1]).ElementAtOrDefault(nth);
         }
 
+        // "item ID N K": the N-th item of the K-th view with that id, as the rows' spinners of one list.
+        var position = words.Length > 2 ? words[2].Split(' ') : null;
+        if (words[0] == "item" && position?.Length > 1)
+        {
+            view = ActivityThread.FindViews(words[1]).ElementAtOrDefault(int.Parse(position[1]));
+        }
+
         var actionMode = ActivityThread.Top?.CurrentActionMode;
         var actionItem = words.Length > 1 ? actionMode?.Menu.FindItem(ActivityThread.ResourceId("@id/" + words[1])) : null;
         var menuItem = words.Length > 1 ? ActivityThread.Top?.OptionsMenu?.FindItem(ActivityThread.ResourceId("@id/" + words[1])) : null;
@@ -79,12 +86,12 @@ while ((line = Console.ReadLine()) != null)
                 ActivityThread.Hold(group.GetChildAt(int.Parse(words[2])));
                 break;
             case "item" when view is Mapsui.UI.Android.MapControl map:
-                map.Tap(map.Markers[int.Parse(words[2])]);
+                map.Tap(map.Markers[int.Parse(position[0])]);
                 break;
             case "item" when view is AdapterView list:
-                list.PerformItemClick(int.Parse(words[2]));
+                list.PerformItemClick(int.Parse(position[0]));
                 break;
-            case "item" when view is ViewGroup group && group.GetChildAt(int.Parse(words[2])) is { } child:
+            case "item" when view is ViewGroup group && group.GetChildAt(int.Parse(position[0])) is { } child:
                 Screen.All(child).FirstOrDefault(v => v.PerformClick());
                 break;
             case "scan" when words.Length > 1 && ZXing.Mobile.CameraPreviewView.Scanning?.Context == ActivityThread.Top:
@@ -130,9 +137,9 @@ static class Screen
 
     public static IEnumerable<View> All(View view) => view is ViewGroup group ? group.Children.SelectMany(All).Prepend(view) : new[] { view };
 
-    /// <summary>The fields, switches and lists on screen that have no id name, which the device names @0, @1...</summary>
+    /// <summary>The fields (a text that takes a tap too, as a date field), switches and lists on screen that have no id name, which the device names @0, @1...</summary>
     public static List<View> Inputs() => ActivityThread.Windows().Append(ActivityThread.Top?.ContentView).Where(v => v != null).SelectMany(All)
-        .Where(v => (v is EditText || v is CompoundButton || v is Spinner) && (v.Id == -1 || ActivityThread.ResourceName(v.Id) == null)).ToList();
+        .Where(v => (v is EditText || v is CompoundButton || v is Spinner || v is TextView { HasOnClickListeners: true } and not Button) && (v.Id == -1 || ActivityThread.ResourceName(v.Id) == null)).ToList();
 
     public static void Print()
     {

@@ -138,6 +138,17 @@ namespace App4Sales.Tests
                 ActivityThread.Do(() => Settings.GeneralSettings.DistanceForNearbyCustomers = 10);
                 Menu("menu_nearbyCustomersLocationButton");
                 Assert.Equal(new[] { "Shop One", "Beach Store" }, Until(() => Markers() is { Length: 2 } m ? m : null));
+
+                Android.Locations.LocationManager.DevicePosition = new Android.Locations.Location { Latitude = 53.80, Longitude = -1.55 };
+                ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+                Menu("menu_nearbyCustomersLocationButton");
+                Assert.Equal(new[] { "YourLocation".Translate() }, Until(() => Markers() is { Length: 1 } m && m[0] != "Shop One" ? m : null));
+                ActivityThread.Do(() =>
+                {
+                    var map = (Mapsui.UI.Android.MapControl)ActivityThread.FindView("map");
+                    map.Tap(map.Markers[0]);
+                });
+                Assert.Equal("YourLocation".Translate(), Answer("alert"));
             }
             finally
             {
@@ -208,11 +219,16 @@ namespace App4Sales.Tests
             Assert.Equal(string.Join("\r\n", "Name", "Address", "PasswordDoesNotMatch".Translate(), "Last name"), Answer("alert"));
 
             Fill((0, "Harbour Sports"), (1, "Kadestraat 12"), (13, "one"), (16, "de Vries"));
+            ActivityThread.Do(() => ActivityThread.Tap(Inputs()[11]));
+            ActivityThread.Do(() => ActivityThread.Tap(All(ActivityThread.FindView("customerFormContent")).OfType<TextView>().Single(v => v.HasOnClickListeners && v is not Button && v is not EditText)));
+            ActivityThread.Do(() => ActivityThread.Dialogs.Last().Answer("2027-01-15"));
             Tap("saveButton");
             Screen<CustomerDetailsView>();
             Assert.Equal("Harbour Sports", Until(() => Text("customerName") is { Length: > 0 } t ? t : null));
             Assert.StartsWith("N", Text("customerCode"));
-            Assert.Contains(Customers.LoadCustomersAsync().Result, c => c.Name == "Harbour Sports");
+            var saved = Newtonsoft.Json.JsonConvert.SerializeObject(Customers.GetCustomerByCode(Text("customerCode")).Result);
+            Assert.Matches("\"Newsletter\"[^}]*\"Value\":\"True\"", saved);
+            Assert.Matches("\"FirstVisit\"[^}]*\"Value\":\"20270115\"", saved);
         }
 
         [Fact]
@@ -316,14 +332,17 @@ namespace App4Sales.Tests
             Until(() => Texts("offlineCustomerList") is { Length: > 0 } t ? t : null);
             ActivityThread.Do(() => ActivityThread.Hold(((ViewGroup)ActivityThread.FindView("offlineCustomerList")).Children[1]));
             Answer("confirm");
-            Until(() => Customers.GetOfflineNewCustomersCount() == 1 ? "deleted" : null);
+            Assert.Equal("deleted", Until(() => Customers.GetOfflineNewCustomersCount() == 1 ? "deleted" : null));
 
             ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
-            ActivityThread.Do(() => Settings.ConnectionSettings.OnlineMode = true);
             Screen<SettingsView>();
             Tap("SendOfflineNewCustomers");
-            Until(() => Customers.GetOfflineNewCustomersCount() == 0 ? "sent" : null);
-            Assert.Contains(Customers.LoadCustomersAsync().Result, c => c.Code.StartsWith("N"));
+            Assert.Equal("OfflineModeEnabled".Translate(), Answer("alert"));
+            Assert.Empty(Acr.UserDialogs.UserDialogs.Open.ToList());
+            ActivityThread.Do(() => Settings.ConnectionSettings.OnlineMode = true);
+            Tap("SendOfflineNewCustomers");
+            Assert.Equal("sent", Until(() => Customers.GetOfflineNewCustomersCount() == 0 ? "sent" : null));
+            Assert.Single(Customers.LoadCustomersAsync().Result, c => c.Code.StartsWith("N"));
         }
     }
 }

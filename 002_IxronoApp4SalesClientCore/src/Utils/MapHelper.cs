@@ -23,9 +23,13 @@ namespace Ixrono.App4Sales.Client.Core.Utils
             return map;
         }
 
+        /// <summary>
+        /// One marker that stands for no customer: its Code is "-1", as the map taps read it.
+        /// </summary>
         public static MemoryLayer CreateLocation(string name, double longitude, double latitude)
         {
             var feature = new Feature { Geometry = new PointGeometry(SphericalMercator.FromLonLat(longitude, latitude)) };
+            feature["Code"] = "-1";
             feature["Label"] = name;
             return new MemoryLayer(name) { DataSource = new MemoryProvider(new[] { feature }) };
         }
@@ -40,7 +44,7 @@ namespace Ixrono.App4Sales.Client.Core.Utils
         /// </summary>
         public static List<Feature> GetFeatures(List<CustomerLite> customers)
         {
-            return (customers ?? new List<CustomerLite>())
+            return customers
                 .Where(x => x.Latitude != null && x.Longitude != null)
                 .Select(x =>
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Ixrono.App4Sales.Client.Core.Exceptions;
 using Ixrono.App4Sales.Client.Core.Extensions;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Models;
@@ -13,11 +14,21 @@ namespace Ixrono.App4Sales.Client.Core.Utils
     /// </summary>
     public static class NewCustomerHandler
     {
+        /// <summary>
+        /// In offline mode every customer would fail the same way, so the send stops after one message.
+        /// </summary>
         public static async Task SendOfflineCustomersToBackoffice(ICustomerService customerService, IRealTimeDataService realTimeDataService, Action<string> onError)
         {
-            foreach (var customer in await customerService.GetOfflineNewCustomers())
+            try
             {
-                await SendOfflineCustomerToBackoffice(customer, customerService, realTimeDataService, onError);
+                foreach (var customer in await customerService.GetOfflineNewCustomers())
+                {
+                    await Send(customer, customerService, realTimeDataService, onError);
+                }
+            }
+            catch (OfflineModeException)
+            {
+                onError?.Invoke("OfflineModeEnabled".Translate());
             }
         }
 
@@ -26,6 +37,19 @@ namespace Ixrono.App4Sales.Client.Core.Utils
         /// then stays offline and onError is told why.
         /// </summary>
         public static async Task<string> SendOfflineCustomerToBackoffice(Customer customer, ICustomerService customerService, IRealTimeDataService realTimeDataService, Action<string> onError)
+        {
+            try
+            {
+                return await Send(customer, customerService, realTimeDataService, onError);
+            }
+            catch (OfflineModeException)
+            {
+                onError?.Invoke("OfflineModeEnabled".Translate());
+                return null;
+            }
+        }
+
+        private static async Task<string> Send(Customer customer, ICustomerService customerService, IRealTimeDataService realTimeDataService, Action<string> onError)
         {
             try
             {
@@ -43,7 +67,7 @@ namespace Ixrono.App4Sales.Client.Core.Utils
             {
                 onError?.Invoke($"{customer.Name}: {ex.GetErrorMessage()}");
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is not OfflineModeException)
             {
                 onError?.Invoke($"{customer.Name}: {ex.Message}");
             }

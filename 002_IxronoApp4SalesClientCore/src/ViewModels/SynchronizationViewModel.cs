@@ -68,9 +68,12 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             var errors = new List<string>();
             var service = Mvx.IoCProvider.Resolve<ISynchronizationService>();
 
+            // A full sync or an update reports on settings of its own: each row is the group of the same name.
+            SyncInfo Row(SyncInfo syncInfo) => Groups.Find(g => g.Name == syncInfo.Name) ?? syncInfo;
+
             void OnUpdate(SyncInfo syncInfo, SyncStatus status, int? currentCount, int? totalCount)
             {
-                syncInfo.Status = status;
+                Row(syncInfo).Status = status;
                 ProgressText = currentCount.HasValue && totalCount.HasValue
                     ? $"{syncInfo.Name.Translate()} {currentCount}/{totalCount}"
                     : $"{syncInfo.Name.Translate()} {status.ToString().Translate()}";
@@ -79,7 +82,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
 
             void OnError(SyncInfo syncInfo, Exception exception)
             {
-                syncInfo.HasError = true;
+                Row(syncInfo).HasError = true;
                 lock (errors)
                 {
                     errors.Add(exception.Message);

@@ -147,7 +147,6 @@ namespace Android.Views
 
         public class TouchEventArgs : EventArgs
         {
-            public MotionEvent Event { get; set; }
             public bool Handled { get; set; }
         }
 
@@ -226,6 +225,8 @@ namespace Android.Views
             return true;
         }
 
+        public bool HasOnClickListeners => Click != null;
+
         /// <summary>A tap: Click handlers run when the view is enabled.</summary>
         public bool PerformClick()
         {
@@ -261,7 +262,7 @@ namespace Android.Views
 
         public virtual bool OnTouchEvent(MotionEvent e)
         {
-            var args = new TouchEventArgs { Event = e };
+            var args = new TouchEventArgs();
             Touch?.Invoke(this, args);
             return args.Handled || (_touchListener?.OnTouch(this, e) ?? false);
         }
@@ -308,16 +309,12 @@ namespace Android.Views
             {
             }
 
-            public int LeftMargin { get; set; }
             public int TopMargin { get; set; }
-            public int RightMargin { get; set; }
             public int BottomMargin { get; set; }
 
             public void SetMargins(int left, int top, int right, int bottom)
             {
-                LeftMargin = left;
                 TopMargin = top;
-                RightMargin = right;
                 BottomMargin = bottom;
             }
         }

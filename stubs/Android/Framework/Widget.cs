@@ -146,8 +146,10 @@ namespace Android.Widget
     {
         private bool _checked;
 
+        /// <summary>A tap toggles it, whether it was made in code or inflated from a layout.</summary>
         public CompoundButton(Context context) : base(context)
         {
+            Click += (sender, e) => Checked = !Checked;
         }
 
         public CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)

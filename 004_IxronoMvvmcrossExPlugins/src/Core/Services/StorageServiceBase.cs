@@ -41,9 +41,12 @@ namespace Ixrono.MvvmcrossEx.Core.Services
             return uniqueKey ?? typeof(TObject).Name;
         }
 
+        /// <summary>Stored objects are read back as they were written: a list or object a getter already holds is replaced, not filled.</summary>
+        private static readonly JsonSerializerSettings ReadSettings = new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace };
+
         private TObject Read<TObject>(string path)
         {
-            return FileStore.TryReadTextFile(path, out var json) ? JsonConvert.DeserializeObject<TObject>(json) : default;
+            return FileStore.TryReadTextFile(path, out var json) ? JsonConvert.DeserializeObject<TObject>(json, ReadSettings) : default;
         }
 
         private void Write(string path, object value)
@@ -236,7 +239,7 @@ namespace Ixrono.MvvmcrossEx.Core.Services
         public async Task<List<TObject>> GetFilesFromDirectoryAsync<TObject>(string directory) where TObject : class, new()
         {
             var files = await GetFilesFromDirectoryAsync(directory);
-            return files.Values.Select(JsonConvert.DeserializeObject<TObject>).Where(x => x != null).ToList();
+            return files.Values.Select(json => JsonConvert.DeserializeObject<TObject>(json, ReadSettings)).Where(x => x != null).ToList();
         }
 
         public void CreateDirectory(string directory)
