@@ -1,6 +1,7 @@
 // Stand-in for the app's back-end server: the routes of the REST contract (Ixrono.MvvmcrossEx.Core.Services.RestService)
 // under /{administration}/, answered from the JSON data in data/ and from what the app sends, plus the App4SalesHub push channel.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
@@ -19,11 +20,11 @@ builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamin
 var app = builder.Build();
 var data = new Data(System.IO.Path.Combine(AppContext.BaseDirectory, "data"));
 
-// Every route but the hub and the command endpoint needs a user of the administration, as HTTP Basic credentials.
+// Every route but the hub, the command endpoint and the licence check needs a user of the administration, as HTTP Basic credentials.
 app.Use(async (context, next) =>
 {
     var segments = context.Request.Path.Value.Trim('/').Split('/');
-    if (segments.Length < 2 || segments[1] == "App4SalesHub" || segments[1] == "Rpc" || data.IsUser(segments[0], context.Request.Headers.Authorization))
+    if (segments.Length < 2 || segments[1] == "App4SalesHub" || segments[1] == "Rpc" || segments[1] == "LicenseCheck" || data.IsUser(segments[0], context.Request.Headers.Authorization))
     {
         await next();
         return;
@@ -38,8 +39,13 @@ IResult Json(JsonNode node) => Results.Content(node?.ToJsonString() ?? "null", "
 async Task<JsonNode> Body(HttpRequest request) => await JsonNode.ParseAsync(request.Body);
 
 api.MapGet("/Authenticate", () => true);
-api.MapGet("/Register", () => true);
-// The licence server of this stand-in always refuses: the app's licence check stays in force.
+// A registration is kept for the back office, readable at Received/Register.
+api.MapGet("/Register", (HttpRequest request) =>
+{
+    data.Keep("Register", new JsonObject(request.Query.Select(q => KeyValuePair.Create(q.Key, (JsonNode)q.Value.ToString()))));
+    return true;
+});
+// The licence server of this stand-in always refuses, whatever the credentials: the app's licence check stays in force.
 api.MapPost("/LicenseCheck", () => new LicenseCheckResponse { Expired = true });
 
 api.MapGet("/UserProfile", () => data.UserProfile());

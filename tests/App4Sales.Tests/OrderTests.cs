@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Android.App;
+using Ixrono.App4Sales.Client.Core.Extensions;
 using Ixrono.App4Sales.Client.Core.Interfaces;
 using Ixrono.App4Sales.Client.Droid.Views;
 using Ixrono.App4Sales.Client.Models.Enums;
@@ -166,8 +167,17 @@ namespace App4Sales.Tests
             Until(() => ActivityThread.Top as OrderView);
             Tap("moreOptionsButton");
             Type("orderDiscount", "10");
+            var before = Text("subTotal");
             Tap("updateDiscountButton");
             Assert.Equal(10m, Until(() => Orders.Order.OrderDiscount == 10 ? Orders.Order : null).OrderDiscount);
+            // The totals show the discount from the next time the order is shown (the first commit raises them before the lines take it).
+            Until(() => ActivityThread.Top as OrderView);
+            Item("lstNavigation", 0);
+            Screen<MainView>();
+            Item("lstNavigation", 1);
+            Screen<OrderView>();
+            var after = Until(() => Text("subTotal") is { Length: > 0 } t && t != before ? t : null);
+            Assert.Equal(OnMainThread(() => Orders.Order.OrderLines.Sum(l => l.Quantity * l.LinePrice * (100 - l.LineDiscount) / 100 * 0.9m)).ToMoney(Orders.CurrencySymbol), after);
 
             Until(() => ActivityThread.Top as OrderView);
             Tap("notesButton");

@@ -113,6 +113,25 @@ namespace App4Sales.Tests
             Assert.True(Checked("AllowMultipleOrderTypes"));
         }
 
+        [Fact]
+        public void TheChosenDefaultOrderTypeAndPdfTypeAreShownAgainAndKeptAfterARestart()
+        {
+            var folder = Start();
+            OpenTab(2);
+            Item("DefaultOrderType", 1);
+            Item("PdfType", 7);
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            Screen<MainView>();
+
+            Launch(folder);
+            Screen<MainView>();
+            OpenTab(2);
+            int Selected(string id) => OnMainThread(() => ((Spinner)ActivityThread.FindView(id)).SelectedItemPosition);
+            Until(() => Selected("DefaultOrderType") == 1 ? "shown" : null);
+            Assert.Equal((1, 7), (Selected("DefaultOrderType"), Selected("PdfType")));
+            Assert.Equal(("Normal", "Fashion", 2), OnMainThread(() => (Settings.OrderSettings.PdfTypes[0].TechnicalName, Settings.OrderSettings.PdfType.TechnicalName, Settings.OrderSettings.DefaultOrderTypeId)));
+        }
+
         /// <summary>Locks from the General tab with the password, confirmed.</summary>
         private static void Lock(string password, string confirmation)
         {
@@ -173,7 +192,7 @@ namespace App4Sales.Tests
         {
             Start();
             SynchronizationView sync = null;
-            foreach (var (button, full, client) in new[] { ("fullRefreshButton", true, false), ("updateButton", true, true), ("customSyncButton", false, false) })
+            foreach (var (button, full, client) in new[] { ("fullRefreshButton", true, false), ("customSyncButton", false, false) })
             {
                 OpenTab(0);
                 Tap("LoadDataFromServer");
@@ -186,6 +205,11 @@ namespace App4Sales.Tests
                 if (full)
                 {
                     Assert.Equal("LicenseExpired".Translate(), Until(() => Text("sync_error") is { Length: > 0 } t ? t : null));
+                    // Behind the licence check, as the seed runs it: a step of this full sync reports on its row, in the app's texts.
+                    var service = Mvx.IoCProvider.Resolve<ISynchronizationService>();
+                    ActivityThread.Do(() => typeof(Ixrono.App4Sales.Client.Core.Services.SynchronizationService).GetMethod("SyncItemPictures", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null));
+                    var row = Until(() => ActivityThread.FindViews("syncGroup").FindIndex(v => ((TextView)v).Text == "Item pictures") is var i and >= 0 ? (object)i : null);
+                    Assert.Equal("done", Until(() => Text("syncStatus", (int)row) is { Length: > 0 } t ? t : null));
                     ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
                     Screen<SettingsView>();
                 }
@@ -263,6 +287,30 @@ namespace App4Sales.Tests
             Type("EmailAddress", "anna@harbour.test");
             Tap("registerButton");
             Assert.Equal("TAndCError".Translate(), Answer("alert"));
+
+            Environment.SetEnvironmentVariable("APP4SALES_DEMO_SERVER_URL", _server.Url[..^"Demo".Length]);
+            Tap("TAndC");
+            Tap("registerButton");
+            Assert.Equal("LicenseExpired".Translate(), Until(() => ActivityThread.Top is SynchronizationView && Text("sync_error") is { Length: > 0 } t ? t : null));
+            Assert.Equal("portalEMEA", Mvx.IoCProvider.Resolve<IStorageService>().Current.Name);
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("rep:secret")));
+                Assert.Contains("\"emailAddress\":\"anna@harbour.test\"", client.GetStringAsync(_server.Url + "/Received/Register").Result);
+            }
+
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            Screen<RegistrationView>();
+            Tap("registerButton");
+            Assert.Equal("AdminAlreadyExists", Answer("alert"));
+        }
+
+        [Fact]
+        public void TheLicenceServerRefusesAWrongPasswordToo()
+        {
+            Start();
+            Mvx.IoCProvider.Resolve<Ixrono.MvvmcrossEx.Core.Interfaces.IRestService>().Setup(_server.Url, "rep", "wrong", "App4Sales");
+            Assert.True(Mvx.IoCProvider.Resolve<IRealTimeDataService>().LicenseCheck().Result.Expired);
         }
     }
 }

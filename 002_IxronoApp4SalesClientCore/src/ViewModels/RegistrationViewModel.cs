@@ -69,6 +69,9 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             set => SetProperty(() => TAndC, ref _tAndC, value);
         }
 
+        /// <summary>The demo server, a setting of the app's environment (on Android its environment file), by default the address the app names.</summary>
+        private static string DemoServerUrl => Environment.GetEnvironmentVariable("APP4SALES_DEMO_SERVER_URL") ?? "https://demo-api.example/";
+
         public async void Register()
         {
             // The four text fields must be non-empty and the email address must be valid. The
@@ -97,9 +100,9 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 {
                     // The demo administration settings are fixed here and shared by every
                     // registration.
-                    Administration administration = new Administration("portalEMEA", "demo-user", "<demo-password>", "https://demo-api.example/", false);
+                    Administration administration = new Administration("portalEMEA", "demo-user", "<demo-password>", DemoServerUrl, false);
 
-                    var url = System.IO.Path.Combine("https://demo-api.example/", "portalEMEA");
+                    var url = System.IO.Path.Combine(DemoServerUrl, "portalEMEA");
 
                     // Authentication happens before the administration is stored, so a failed
                     // login leaves nothing saved.

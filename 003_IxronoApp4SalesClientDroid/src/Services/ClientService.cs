@@ -47,9 +47,10 @@ namespace Ixrono.App4Sales.Client.Droid.Services
             return toastConfig;
         }
 
-        public string DefaultServerUrl => "https://api.ordering.example";
+        // Settings of the app's environment (on Android its environment file), defaulting to the addresses the app names.
+        public string DefaultServerUrl => Environment.GetEnvironmentVariable("APP4SALES_DEFAULT_SERVER_URL") ?? "https://api.ordering.example";
 
-        public string AcceptanceServerUrl => "https://acc-api.ordering.example";
+        public string AcceptanceServerUrl => Environment.GetEnvironmentVariable("APP4SALES_ACCEPTANCE_SERVER_URL") ?? "https://acc-api.ordering.example";
 
         public string GeneralNamespace => "Ixrono.App4Sales.Client.Core.ViewModels";
 
