@@ -122,7 +122,7 @@ namespace App4Sales.Tests
             Tap("changeContact");
             Screen<OrderChangeContactView>();
             Item("contactPersons", 1);
-            Assert.Equal("Els Maes", Until(() => ActivityThread.Top is OrderView ? Text("contactPerson") : null));
+            Assert.Equal("Els Maes", Until(() => ActivityThread.Top is OrderView && Text("contactPerson") == "Els Maes" ? "Els Maes" : null));
 
             Tap("moreOptionsButton");
             Tap("changeContact");
@@ -133,7 +133,7 @@ namespace App4Sales.Tests
             Assert.Equal("ContactPersonMandatory".Translate(), Answer("alert"));
             Type("LastName", "Jansen");
             Tap("saveButton");
-            Assert.Equal("Piet Jansen", Until(() => ActivityThread.Top is OrderView ? Text("contactPerson") : null));
+            Assert.Equal("Piet Jansen", Until(() => ActivityThread.Top is OrderView && Text("contactPerson") == "Piet Jansen" ? "Piet Jansen" : null));
 
             Tap("moreOptionsButton");
             Tap("changeDeliveryAddress");
@@ -146,7 +146,7 @@ namespace App4Sales.Tests
             Item("CountryValue", OnMainThread(() => ((MvvmCross.Platforms.Android.Binding.Views.MvxSpinner)ActivityThread.FindView("CountryValue")).ItemsSource
                 .Cast<Ixrono.App4Sales.Client.Models.Country>().ToList().FindIndex(c => c.IsoCode == "BE")));
             Tap("saveButton");
-            Assert.Equal("Dorpstraat 1, Brugge, Belgium", Until(() => ActivityThread.Top is OrderView ? Text("deliveryAddress") : null));
+            Assert.Equal("Dorpstraat 1, Brugge, Belgium", Until(() => ActivityThread.Top is OrderView && Text("deliveryAddress") == "Dorpstraat 1, Brugge, Belgium" ? "Dorpstraat 1, Brugge, Belgium" : null));
         }
 
         [Fact]

@@ -209,7 +209,7 @@ namespace App4Sales.Tests
                     var service = Mvx.IoCProvider.Resolve<ISynchronizationService>();
                     ActivityThread.Do(() => typeof(Ixrono.App4Sales.Client.Core.Services.SynchronizationService).GetMethod("SyncItemPictures", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null));
                     var row = Until(() => ActivityThread.FindViews("syncGroup").FindIndex(v => ((TextView)v).Text == "Item pictures") is var i and >= 0 ? (object)i : null);
-                    Assert.Equal("done", Until(() => Text("syncStatus", (int)row) is { Length: > 0 } t ? t : null));
+                    Assert.Equal("done", Until(() => Text("syncStatus", (int)row) is "done" ? "done" : null));
                     ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
                     Screen<SettingsView>();
                 }
