@@ -159,7 +159,7 @@ namespace App4Sales.Tests
 
             var customer = Mvx.IoCProvider.Resolve<ICustomerService>().GetCustomerByCode("C002").Result;
             ActivityThread.Do(async () => await Orders.ChangeCustomer(customer));
-            Until(() => ActivityThread.Top as OrderView);
+            Until(() => ActivityThread.Top is OrderView && Orders.Customer != null ? "chosen" : null);
             Tap("moreOptionsButton");
             Tap("loadPrices");
             Assert.Equal(12.1m, Until(() => Orders.GetOrderLine("A100").LinePrice == 12.1m ? Orders.GetOrderLine("A100") : null).LinePrice);

@@ -107,6 +107,7 @@ namespace App4Sales.Tests
 
             var customer = Mvx.IoCProvider.Resolve<ICustomerService>().GetCustomerByCode("C002").Result;
             ActivityThread.Do(async () => await Orders.ChangeCustomer(customer));
+            Until(() => Orders.Customer != null ? "chosen" : null);
             ActivityThread.Do(() => Settings.UserSettings.YourReferenceMandatory = true);
             Assert.Equal("YourReferenceMandatory".Translate(), Store("completeButton"));
             ActivityThread.Do(() => (Settings.UserSettings.YourReferenceMandatory, Settings.UserSettings.NotesMandatory) = (false, true));
@@ -145,6 +146,7 @@ namespace App4Sales.Tests
             var request = OrderDto.GetRequest(order, customer, "rep", customer.LanguageCode, Settings.OrderSettings);
             order.OrderNumber = (await Mvx.IoCProvider.Resolve<IRestService>().Post<SendOrderResponse>(Routes.SendOrder, request)).OrderNumber;
             ActivityThread.Do(async () => await Orders.StoreOrder(order, customer, OrderStatus.SendToBackoffice));
+            Assert.True(Eventually(() => Stored(OrderStatus.Sent).Count == 1));
 
             Item("lstNavigation", 2);
             Screen<StoredOrdersView>();
@@ -194,6 +196,7 @@ namespace App4Sales.Tests
             Store("incompleteButton");
             var tee = Mvx.IoCProvider.Resolve<IItemService>().GetItemByCode("A100").Result;
             ActivityThread.Do(async () => await Orders.AddOrderLine(tee, 5, null, null));
+            Until(() => Orders.GetOrderLine("A100") != null ? "added" : null);
             Item("lstNavigation", 2);
             Screen<StoredOrdersView>();
             Item("savedOrdersTabs", 1);
@@ -216,6 +219,7 @@ namespace App4Sales.Tests
             OpenOrder();
             var stored = OnMainThread(() => new StoredOrder(Orders.Order, Orders.Customer, OrderStatus.Completed));
             ActivityThread.Do(async () => await Orders.StoreOrder(stored.Order, stored.Customer, OrderStatus.Completed));
+            Assert.True(Eventually(() => Stored(OrderStatus.Completed).Count == 1));
             stored.Order.OrderNumber = "SO-1";
 
             var result = await SendOrderHandler.SendOrder(stored);
