@@ -168,6 +168,7 @@ namespace App4Sales.Tests
             OpenCatalogue();
             var customer = Mvx.IoCProvider.Resolve<ICustomerService>().GetCustomerByCode("C001").Result;
             ActivityThread.Do(() => _ = Orders.ChangeCustomer(customer));
+            Until(() => Orders.Customer?.Code == "C001" ? "chosen" : null);
 
             Tap("plus", 1);
             Assert.Equal("AddOutstandingItemToOrder".Translate("B200"), Answer("confirm", ok: false));

@@ -121,6 +121,7 @@ namespace App4Sales.Tests
             Tap("moreOptionsButton");
             Tap("changeContact");
             Screen<OrderChangeContactView>();
+            Until(() => Texts("contactPersons").Contains("Els Maes") ? "listed" : null);
             Item("contactPersons", 1);
             Assert.Equal("Els Maes", Until(() => ActivityThread.Top is OrderView && Text("contactPerson") == "Els Maes" ? "Els Maes" : null));
 

@@ -85,7 +85,7 @@ namespace App4Sales.Tests
         {
             OpenOrder();
             Store("completeButton");
-            Assert.Single(Stored(OrderStatus.Completed));
+            Assert.True(Eventually(() => Stored(OrderStatus.Completed).Count == 1));
             Assert.Empty(OnMainThread(() => Orders.Order.OrderLines));
 
             var tee = Mvx.IoCProvider.Resolve<IItemService>().GetItemByCode("A100").Result;
@@ -96,7 +96,7 @@ namespace App4Sales.Tests
                 await Orders.AddOrderLine(tee, 1, null, null);
             });
             Store("incompleteButton");
-            Assert.Single(Stored(OrderStatus.Stored));
+            Assert.True(Eventually(() => Stored(OrderStatus.Stored).Count == 1));
         }
 
         [Fact]
