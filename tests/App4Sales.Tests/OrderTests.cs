@@ -85,7 +85,7 @@ namespace App4Sales.Tests
         {
             OpenOrder();
             Tap("itemCode", 1);
-            Assert.Equal("2", Until(() => ActivityThread.Top is AddToOrderView ? Text("quantityField") : null));
+            Assert.Equal("2", Until(() => ActivityThread.Top is AddToOrderView && Text("quantityField") == "2" ? "2" : null));
             ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
             Screen<OrderView>();
 
