@@ -42,12 +42,12 @@ namespace MvvmCross.IoC
         public MvxPropertyInjectorOptions PropertyInjectorOptions { get; set; } = new MvxPropertyInjectorOptions();
     }
 
-    /// <summary>Fills an object's properties from the container (named by the app's linker list).</summary>
+    /// <summary>Named by the app's linker list; this container fills no properties.</summary>
     public class MvxPropertyInjector
     {
     }
 
-    /// <summary>Which properties the container fills after construction (Setup asks for MvxInject; nothing here carries the attribute).</summary>
+    /// <summary>The option Setup asks for; nothing in the app is marked for injection, so no property is filled.</summary>
     public class MvxPropertyInjectorOptions
     {
         public static MvxPropertyInjectorOptions MvxInject => new MvxPropertyInjectorOptions();
