@@ -40,13 +40,9 @@ namespace Ixrono.App4Sales.Client.Core
                 return;
             }
 
-            // When the cache already holds data this returns without navigating to any screen.
-            if (!storageService.IsCacheEmpty)
-            {
-                return;
-            }
-
-            // The loading dialog is disposed when the refresh ends, including when it throws.
+            // The cache is filled only when it is empty; the loading dialog is disposed when the
+            // refresh ends, including when it throws.
+            if (storageService.IsCacheEmpty)
             using (UserDialogs.Instance.Loading(
                 "LoadingAdministrationData".Translate()))
             {

@@ -45,19 +45,24 @@ namespace Ixrono.App4Sales.Client.Core.Comparers
                 return true;
             }
 
+            if (x.Value == null || y.Value == null)
+            {
+                return false;
+            }
+
             return x.Value.Any(e => y.Value.Any(g => g == e));
         }
 
         public int GetHashCode(ItemClassLite obj)
         {
-            // Null, nonzero ItemClass and empty Value all hash to 0, so Equals alone separates
-            // them.
-            if (obj == null || obj.ItemClass != 0 || !obj.Value.Any())
+            // Equal items may hold different Value lists that overlap, so only the ItemClass is
+            // hashed; Equals separates the rest.
+            if (obj == null)
             {
                 return 0;
             }
 
-            return $"{obj.ItemClass}{string.Join(",", obj.Value)}".GetHashCode();
+            return obj.ItemClass.GetHashCode();
         }
     }
 }

@@ -86,14 +86,13 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
 				switch (fieldDef.EntityType?.ToLowerInvariant())
 				{
 					case "visitaddress":
-						fieldDef.DefaultValue = customer.Visit.GetValue(fieldDef.UniqueName);
+						fieldDef.DefaultValue = customer.Visit?.GetValue(fieldDef.UniqueName);
 						break;
 					case "deliveryaddress":
-						fieldDef.DefaultValue = customer.Delivery.GetValue(fieldDef.UniqueName);
+						fieldDef.DefaultValue = customer.Delivery?.GetValue(fieldDef.UniqueName);
 						break;
 					case "maincontactperson":
-						// Throws when the customer has no main contact person.
-						fieldDef.DefaultValue = customer.MainContactPerson.GetValue(fieldDef.UniqueName);
+						fieldDef.DefaultValue = customer.MainContactPerson?.GetValue(fieldDef.UniqueName);
 						break;
 					default:
 						fieldDef.DefaultValue = customer.GetValue(fieldDef.UniqueName);

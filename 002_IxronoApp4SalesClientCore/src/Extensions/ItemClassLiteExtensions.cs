@@ -18,7 +18,7 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
             // when no mood picture filter has made a copy first.
             List<T> tmpItems = source;
 
-            if (moodPictureFilters != null)
+            if (moodPictureFilters?.Count > 0)
                 tmpItems = ApplyFilters(tmpItems, moodPictureFilters).ToList();
 
             if (linkedItems != null)
@@ -28,7 +28,7 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
                 List<T> tmpLinkedItems = source.Where(x => linkedItems.Any(y => y.ItemCode == x.ItemCode)).ToList();
                 // With mood picture filters, linked items are added to the matches. Without them,
                 // only linked items remain.
-                if (moodPictureFilters != null)
+                if (moodPictureFilters?.Count > 0)
                     tmpItems.AddRange(tmpLinkedItems);
                 else
                     tmpItems = tmpLinkedItems;

@@ -124,8 +124,6 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
             }
             else if (price.HasValue && (orderLine.CustomPrice == null || price != orderLine.CustomPrice))
             {
-                // AddChangeFlag replaces the whole status on an Added line, so an added line loses
-                // its Added flag here.
                 orderLine.AddChangeFlag(ChangeStatus.ManualPrice);
                 orderLine.CustomPrice = price;
             }
@@ -152,9 +150,9 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
             if (orderLine == null)
                 return;
 
-            // Added is never combined with other flags. Setting Added, or any flag on an Added
-            // line, replaces the whole status.
-            if (orderLine.ChangeStatus.HasFlag(ChangeStatus.Added) || newStatus == ChangeStatus.Added)
+            // Setting Added replaces the whole status; any other flag is added to it, so an Added
+            // line stays Added.
+            if (newStatus == ChangeStatus.Added)
             {
                 orderLine.ChangeStatus = newStatus;
                 return;

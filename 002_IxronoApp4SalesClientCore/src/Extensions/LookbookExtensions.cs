@@ -81,14 +81,20 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
 
             foreach (int subEditionId in edition.SubEditions)
             {
-                // Sub-editions already in the cache, valid or not, are skipped here. Valid
-                // sub-editions are still reached through their own entry.
+                // A sub-edition already found valid makes this edition valid; one that is invalid or
+                // still in progress is skipped.
+                if (validatedEditions.TryGetValue(subEditionId, out bool? subValid) && subValid == true)
+                {
+                    validatedEditions.AddOrUpdate(edition.EditionId, true);
+                    return true;
+                }
+
                 if (!validatedEditions.ContainsKey(subEditionId))
                 {
                     Edition subEdition = editions.FirstOrDefault(x => x.EditionId == subEditionId);
                     if (subEdition?.ValidateFilters(editions, validMoodPictureIds, validatedEditions) == true)
                     {
-                        validatedEditions.AddOrUpdate(subEditionId, true);
+                        validatedEditions.AddOrUpdate(edition.EditionId, true);
                         return true;
                     }
                 }
@@ -133,7 +139,7 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
                         continue;
                     }
 
-                    if (moodPicture.LinkedItems.Any(x => filteredItems.Any(y => y.ItemCode == x.ItemCode)))
+                    if (moodPicture.LinkedItems?.Any(x => filteredItems.Any(y => y.ItemCode == x.ItemCode)) == true)
                     {
                         validatedMoodPictures.Add(moodPicture);
                         continue;

@@ -89,8 +89,16 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
             {
                 log.Error(message: @"error while sending the order", exception: exception);
                 // Reads the message as a JSON ErrorMessage and shows its Message field when
-                // present, otherwise the raw text.
-                string messageToShow = JsonConvert.DeserializeObject<ErrorMessage>(exception.Message)?.Message ?? exception.Message;
+                // present, otherwise the raw text, which is also shown when it is no JSON.
+                string messageToShow;
+                try
+                {
+                    messageToShow = JsonConvert.DeserializeObject<ErrorMessage>(exception.Message)?.Message ?? exception.Message;
+                }
+                catch (JsonException)
+                {
+                    messageToShow = exception.Message;
+                }
                 order.ErrorMessage = "UnknownError".Translate() + "\r\n\r\n" + "ExtraInfo".Translate() + "\r\n" + messageToShow;
             }
         }

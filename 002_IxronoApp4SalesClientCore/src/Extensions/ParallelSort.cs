@@ -84,13 +84,12 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
         public T[] Items { get; set; }
 
         /// <summary>
-        /// A null key sorts first, but two null keys each report -1, so the order between them is
-        /// not consistent.
+        /// A null key sorts first; two null keys are equal.
         /// </summary>
         public int CompareTo(SortWrapper<T> other)
         {
             if (Key == null)
-                return -1;
+                return other.Key == null ? 0 : -1;
             if (other.Key == null)
                 return 1;
             return Key.CompareTo(other.Key);

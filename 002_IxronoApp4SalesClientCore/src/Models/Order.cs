@@ -75,7 +75,7 @@ namespace Ixrono.App4Sales.Client.Core.Models
         public decimal SubTotal => OrderLines.Sum(x => x.Price * x.Quantity);
 
         [JsonIgnore]
-        public decimal Vat => Total - SubTotal;
+        public decimal Vat => Total - SubTotal - (ShippingCosts != null && ShippingCosts.MinimumFranco > SubTotal ? ShippingCosts.Cost : 0);
 
         [JsonIgnore]
         public decimal Total
@@ -104,7 +104,7 @@ namespace Ixrono.App4Sales.Client.Core.Models
                     // Shipping VAT uses the lowest VAT percentage among lines that have an item,
                     // or 0 when there is none.
                     var vat = OrderLines?.Where(x => x.Item != null).OrderBy(x => x.Item.VatPercentage).FirstOrDefault()?.Item.VatPercentage;
-                    var vatAmount = vat ?? 0;
+                    var vatAmount = customer == null || customer.VatLiable ? vat ?? 0 : 0;
                     // Example: cost 5 at 9% gives 5 × 109 / 100 − 5 = 0.45.
                     var shippingCost = ShippingCosts.Cost * (100 + vatAmount) / 100 - ShippingCosts.Cost;
                     total += shippingCost;

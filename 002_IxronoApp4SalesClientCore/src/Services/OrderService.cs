@@ -477,7 +477,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
 
         public decimal CalculateVat(Order order, Customer customer, decimal? shippingCosts = null)
         {
-            if (Customer != null && !customer.VatLiable)
+            if (customer != null && !customer.VatLiable)
             {
                 return 0M;
             }
@@ -977,6 +977,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
                     LineNumber = newOrder.OrderLines.Count + 1
                 });
                 Orders.List.Add(newOrder);
+                SaveChanges(true);
                 return;
             }
 

@@ -183,6 +183,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
             OrderSettings.ShowAmountOfItemsInstead = app4CustomersSettings.ShowAmountOfItemsInstead;
             await _storageService.StoreObjectAsync(OrderSettings);
 
+            _app4CustomersSettings = app4CustomersSettings;
             await _storageService.StoreObjectAsync(app4CustomersSettings);
         }
     }

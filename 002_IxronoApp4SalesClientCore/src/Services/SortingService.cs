@@ -39,6 +39,9 @@ namespace Ixrono.App4Sales.Client.Core.Services
 
         public SortOption SelectedOption { get; private set; }
 
+        // The screen that SelectedOption belongs to.
+        private Type _selectedType;
+
         public SortingService()
 		{
 			_sortingDirection = SortDirection.Ascending;
@@ -65,6 +68,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
 			if (result == null)
 			{
 				option.Ascending = SortDirection.Ascending;
+				_sortingDirection = option.Ascending;
 
 				_sortOptions.Add(new TypeSortOption()
 				{
@@ -87,6 +91,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
 			}
 
 			SelectedOption = option;
+			_selectedType = viewModel;
 
 			// The whole list for all screens is written back under one key, so one entry per
 			// view-model type is kept.
@@ -104,12 +109,13 @@ namespace Ixrono.App4Sales.Client.Core.Services
 		{
 			List<OrderLine> values = null;
 
-            // SelectedOption stays set once it has a value, so storage is read here only on the
-            // first sort after construction.
-            if (SelectedOption == null)
+            // SelectedOption stays set while the same screen sorts, so storage is read here only
+            // on the first sort of a screen.
+            if (SelectedOption == null || _selectedType != typeofViewModel)
                 SelectedOption =
                     SortOptions?.FirstOrDefault(x => x.SortingType == typeofViewModel && x.SortOption.Selected)
                         ?.SortOption;
+            _selectedType = typeofViewModel;
 
             if (SelectedOption == null)
             {
@@ -154,10 +160,11 @@ namespace Ixrono.App4Sales.Client.Core.Services
         {
             List<ItemViewModel> values = null;
 
-            if (SelectedOption == null)
+            if (SelectedOption == null || _selectedType != typeofViewModel)
                 SelectedOption =
                     SortOptions?.FirstOrDefault(x => x.SortingType == typeofViewModel && x.SortOption.Selected)
                         ?.SortOption;
+            _selectedType = typeofViewModel;
 
             // Product lists fall back to item code when nothing has been chosen for this screen.
             if (SelectedOption == null)
@@ -319,12 +326,13 @@ namespace Ixrono.App4Sales.Client.Core.Services
 
             public override int Compare(IGrouping<string, T> x, IGrouping<string, T> y)
             {
-                if (x.Key.Length > y.Key.Length)
+                // A missing code counts as an empty one.
+                if ((x.Key?.Length ?? 0) > (y.Key?.Length ?? 0))
                     return 1;
-                if (x.Key.Length < y.Key.Length)
+                if ((x.Key?.Length ?? 0) < (y.Key?.Length ?? 0))
                     return -1;
 
-                return x.Key.CompareTo(y.Key);
+                return string.Compare(x.Key, y.Key);
             }
             #endregion
         }

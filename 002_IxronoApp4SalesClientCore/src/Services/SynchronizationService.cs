@@ -15,6 +15,7 @@ using Ixrono.MvvmcrossEx.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Ixrono.App4Sales.Client.Core.Services
@@ -236,7 +237,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
             }
 
              // Codes are lower-cased for case-insensitive matching. If the server returns no
-             // codes, or the call fails, the local item codes are used, so nothing is dropped.
+             // codes, or the call fails, the local item codes are counted and nothing is dropped.
              var activeItemCodes = activeItemCodesResult?.Count > 0 ? new HashSet<string>(activeItemCodesResult.Select(x => x.ToLower())) : new HashSet<string>(localItems.Select(x => x.ItemCodeToLower));
 
 
@@ -258,10 +259,10 @@ namespace Ixrono.App4Sales.Client.Core.Services
                     _onUpdate?.Invoke(_synchronizationSettings.FreeFields, SyncStatus.Saving, activeItemCodes.Count, activeItemCodes.Count);
 
                     //remove all items that are not found in the active codes
-                    if (items.RemoveAll(x => !activeItemCodes.Contains(x.ItemCode)) > 0)
+                    if (localItems.RemoveAll(x => !activeItemCodes.Contains(x.ItemCodeToLower)) > 0)
                     {
                         _storageService.ClearDirectory(Folder.Items);
-                        await storage.StoreItems(items);
+                        await storage.StoreItems(localItems);
                     }
 
                     _onUpdate?.Invoke(_synchronizationSettings.Items, SyncStatus.Finished, activeItemCodes.Count, activeItemCodes.Count);
@@ -291,7 +292,8 @@ namespace Ixrono.App4Sales.Client.Core.Services
                 items.CalculateExclVatPrices();
                 items = await MergeList(async () => localItems, items);
                 // Filtering after the merge also removes local items that are no longer active.
-                items.RemoveAll(x => !activeItemCodes.Contains(x.ItemCodeToLower));
+                if (activeItemCodesResult?.Count > 0)
+                    items.RemoveAll(x => !activeItemCodes.Contains(x.ItemCodeToLower));
 
                 // Free fields follow the activation of items.
                 _synchronizationSettings.FreeFields.Activated = _synchronizationSettings.Items.Activated;
@@ -637,7 +639,8 @@ namespace Ixrono.App4Sales.Client.Core.Services
                             skip += response.Count;
                             onUpdate?.Invoke(syncInfo, SyncStatus.InProgress, skip, count);
 
-                            if (skip >= count)
+                            // Without a count, pages are asked until one comes back empty.
+                            if (count > 0 && skip >= count)
                             {
                                 break;
                             }
@@ -683,11 +686,11 @@ namespace Ixrono.App4Sales.Client.Core.Services
                 // counter in the callback.
                 _restService.DownloadData($"{route}/{x.Hash}", async (usedRoute, data) =>
                 {
-                    currentCount++;
+                    Interlocked.Increment(ref currentCount);
                     // Every callback counts, including failed ones, so the wait below can end.
                     // Failed pictures are left out of the result and the sync info, so they are
                     // tried again next sync.
-                    downloaded++;
+                    Interlocked.Increment(ref downloaded);
 
                     if (string.IsNullOrEmpty(data.Error?.Message) && data?.Result?.Length > 0 &&
                         await _storageService.StoreFileAsync(folderName, x.UniqueId, data.Result, ".jpg"))

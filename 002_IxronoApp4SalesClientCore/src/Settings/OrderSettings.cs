@@ -34,6 +34,8 @@ namespace Ixrono.App4Sales.Client.Core.Settings
         private bool _alwaysOpenOrderAfterCustomerSelected;
         private bool _useDeliveryDate;
         private PdfType _pdfType;
+        // Stored as chosen, not as the property reads while multiple order types are off.
+        [JsonProperty(nameof(SendOrderTypesSeparate))]
         private bool _sendOrderTypesSeparate = true;
 
         [JsonIgnore]
@@ -199,6 +201,7 @@ namespace Ixrono.App4Sales.Client.Core.Settings
             set { _pdfType = PdfTypes?.FirstOrDefault(x => x.TechnicalName == value?.TechnicalName); RaisePropertyChanged(() => PdfType); }
         }
 
+        [JsonIgnore]
         public bool SendOrderTypesSeparate
         {
             // Reads false whenever multiple order types are disallowed, whatever value is stored.

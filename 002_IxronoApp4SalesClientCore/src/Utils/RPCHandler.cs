@@ -124,7 +124,7 @@ namespace Ixrono.App4Sales.Client.Core.Utils
 
         public async Task ReadOrdersSingle(object value)
         {
-            foreach (var kvp in await ReadOrderFiles(value))
+            foreach (var kvp in await ReadOrderFiles(value) ?? new Dictionary<string, string>())
             {
                 try
                 {

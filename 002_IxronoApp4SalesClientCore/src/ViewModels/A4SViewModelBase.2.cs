@@ -150,7 +150,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             await ShowViewModel<AdministrationsViewModel>();
         }
 
-        private volatile int _loadingDialogsCount = 0;
+        private int _loadingDialogsCount = 0;
 
         #region Navigation
 
@@ -428,7 +428,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             ViewIsBusy = true;
             // Each call increments the count once, and the poller below decrements it once, so
             // overlapping dialogs keep ViewIsBusy true until the last one is gone.
-            _loadingDialogsCount++;
+            System.Threading.Interlocked.Increment(ref _loadingDialogsCount);
 
             var dialog = base.ShowLoadingDialog(text, args);
 
@@ -441,7 +441,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 {
                     await Task.Delay(200);
                 }
-                _loadingDialogsCount--;
+                System.Threading.Interlocked.Decrement(ref _loadingDialogsCount);
                 // Uses <= 0 rather than == 0, so the flag still clears if the count ever drops
                 // below zero.
                 if(_loadingDialogsCount <= 0)

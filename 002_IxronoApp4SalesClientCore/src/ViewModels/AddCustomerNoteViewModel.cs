@@ -64,6 +64,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             set { SetProperty(ref _message, value); }
         }
 
+        private Guid? _internalNoteId;
+
         private DateTime _date = DateTime.Now;
         public DateTime Date
         {
@@ -160,7 +162,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 SalesRep = StorageService.Current.Username,
                 LastUpdated = DateTime.Now,
                 CustomerGuid = Customer.CustomerGuid,
-                InternalNoteId = Guid.NewGuid()
+                // A retry keeps the id of the first try, so its offline copy is overwritten.
+                InternalNoteId = _internalNoteId ??= Guid.NewGuid()
             };
 
             return note;

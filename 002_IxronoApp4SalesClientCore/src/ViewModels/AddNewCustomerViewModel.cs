@@ -82,10 +82,10 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             {
                 if (obj)
                 {
-                    if(_editCustomer != null)
+                    if(_editCustomer != null && !_isEditMode)
                     {
-                        // On confirmed discard, the customer being edited is deleted from the new
-                        // customers store.
+                        // On confirmed discard, a new customer whose send failed is deleted from the
+                        // new customers store; an edited customer keeps its stored values.
                         await _customerService.DeleteNewCustomer(_editCustomer.CustomerGuid);
                     }
                     await NavigationService.Close(this);
@@ -338,10 +338,11 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 foreach (var section in _newCustomerGroups)
                 {
                     // A field matches only when both UniqueName and EntityType are equal; the
-                    // comparison is case-sensitive, unlike IsEquals elsewhere.
+                    // comparison is case-sensitive, unlike IsEquals elsewhere. A customer field
+                    // may have no EntityType.
                     var valueToSet = section.Fields.FirstOrDefault(x =>
                     x.UniqueName.Equals(ocrSelection.SelectedValue.UniqueName) &&
-                    x.EntityType.Equals(ocrSelection.SelectedValue.EntityName));
+                    string.Equals(x.EntityType, ocrSelection.SelectedValue.EntityName));
 
                     // Blank OCR text never overwrites a field's default value.
                     if (valueToSet != null && !string.IsNullOrWhiteSpace(ocrSelection.TextValue))

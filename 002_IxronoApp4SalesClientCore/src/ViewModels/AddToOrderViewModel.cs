@@ -312,8 +312,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         }
 
         /// <summary>
-        /// Rounds up to the next multiple of the package size when deviating is not allowed; with
-        /// package size 6, quantity 8 gives 8 + 6 - 2 = 12.
+        /// Rounds away from zero to the next multiple of the package size when deviating is not
+        /// allowed; with package size 6, quantity 8 gives 8 - 2 + 6 = 12 and -8 gives -12.
         /// </summary>
         protected virtual decimal GetQuantity(OrderLine orderLine)
         {
@@ -323,7 +323,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 decimal extra = Quantity % Item.PurchasePackageSize;
                 if (extra != 0)
                 {
-                    return Quantity + Item.PurchasePackageSize - extra;
+                    return Quantity - extra + Math.Sign(Quantity) * Item.PurchasePackageSize;
                 }
             }
 

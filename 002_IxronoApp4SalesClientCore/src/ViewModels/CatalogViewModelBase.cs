@@ -253,8 +253,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         /// <param name="shouldRefreshSource">Indicates if we need to refresh the Source</param>
         public async void Refresh(bool shouldRefreshSource)
         {
-            // async void means a caller cannot await this, and errors from the prepare step are
-            // not passed back to the caller.
+            // async void means a caller cannot await this, so errors from the prepare step are
+            // shown here.
             await Task.Run(async () =>
             {
                 using (ShowLoadingDialog())
@@ -262,7 +262,16 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                     // Items are cleared before loading, so the view shows nothing while the
                     // loading dialog is up.
                     Items = null;
-                    await PrepareSource(shouldRefreshSource);
+                    try
+                    {
+                        await PrepareSource(shouldRefreshSource);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        Log.Error("Could not load the catalog", ex);
+                        ShowError("CouldNotLoadCatalog".Translate() + "\r\n\r\n" + ex.Message);
+                        return;
+                    }
                     List<ItemViewModel> filterdItems = null;
                     if (FilterTopEnabled) // only when top filter is enabled the it can fail and shows items don't match the filter
                     {
@@ -462,5 +471,18 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             _topFilterItemCodes = null;
             _shouldRefresh = true;
 		}
+
+        /// <summary>
+        /// The services outlive this screen, so its handlers go when its view is finished.
+        /// </summary>
+        public override void ViewDestroy(bool viewFinishing = true)
+        {
+            if (viewFinishing)
+            {
+                OrderService.CustomerChanged -= ShouldRefreshCatalog;
+                SettingsService.SettingsChanged -= ShouldRefreshCatalog;
+            }
+            base.ViewDestroy(viewFinishing);
+        }
     }
 }

@@ -124,6 +124,12 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                     return;
                 }
 
+                if (SelectedMonth == null || SelectedYear == null)
+                {
+                    ShowError("RequestedFieldsError".Translate());
+                    return;
+                }
+
                 CreditCardResponse creditCardData = null;
                 // The dialog is disposed before the result is examined, so error messages do not
                 // appear behind it.

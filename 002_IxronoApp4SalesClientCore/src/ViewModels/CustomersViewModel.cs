@@ -158,14 +158,30 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 //start search
                 BottomText = $"\"{SearchText}\"";
                 _cancellationToken = new CancellationTokenSource();
+                var token = _cancellationToken.Token;
                 // The filter is case-insensitive and matches code, name, both addresses or contact
                 // name. Results are sorted by name, unlike the unfiltered list.
-                Customers = await Task.Run(() => _localList?
+                List<CustomerLite> customers;
+                try
+                {
+                    customers = await Task.Run(() => _localList?
                     .Where(x => x.Code.ContainsIgnoreCase(SearchText) || x.Name.ContainsIgnoreCase(SearchText)
                                                                           || x.VisitAddress.ContainsIgnoreCase(SearchText)
                                                                           || x.DeliveryAddress.ContainsIgnoreCase(SearchText)
                                                                           || x.ContactFullName.ContainsIgnoreCase(SearchText))
-                    .OrderBy(x => x.Name).ToList(), _cancellationToken.Token);
+                    .OrderBy(x => x.Name).ToList(), token);
+                }
+                catch (OperationCanceledException)
+                {
+                    return;
+                }
+
+                // A newer search has started meanwhile: its results are shown, not these.
+                if (token.IsCancellationRequested)
+                {
+                    return;
+                }
+                Customers = customers;
 
                 RaisePropertyChanged(() => Title);
             }

@@ -114,7 +114,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             }
             catch (NotUniqueException)
             {
-                this.ShowError("AdminAlreadyExists");
+                this.ShowError("AdminAlreadyExists".Translate());
                 return;
             }
 

@@ -187,8 +187,9 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             {
                 if (confirm)
                 {
-                    InstructionsCleared = true;
+                    // Cleared after the setter, which resets the flag when the text changes.
                     Instruction = null;
+                    InstructionsCleared = true;
                 }
             });
         }

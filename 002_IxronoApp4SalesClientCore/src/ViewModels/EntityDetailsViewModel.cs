@@ -25,7 +25,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         public List<Attachment> Attachments { get => _attachments; set { SetProperty(ref _attachments, value); RaisePropertyChanged(()=>AttachmentsLabel); } }
         /// <summary>
         /// Exactly one attachment shows its description; any other count, including zero, shows the
-        /// count. Throws when Attachments is null.
+        /// count.
         /// </summary>
         public string AttachmentsLabel
         {
@@ -40,10 +40,10 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         public override void Prepare(FlexibleDetailsViewModelRequest parameter)
         {
             Title = parameter.Title;
-            // A missing cache entry leaves Fields and Attachments null.
+            // A missing cache entry leaves Fields null and no attachments.
             var item = MemoryCache.Retrieve<CommandResponse>(parameter.SourceId);
             Fields = item?.Fields;
-            Attachments = item?.Attachments;
+            Attachments = item?.Attachments ?? new List<Attachment>();
         }
 
         public async Task OpenAttachmentList()

@@ -272,7 +272,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             var storedOrders = await OrderService.GetStoredOrders(OrderStatus.Sent);
             
             var orders = storedOrders?
-                .Where(x => x.Customer.CustomerGuid == sourceId)
+                .Where(x => x.Customer?.CustomerGuid == sourceId)
                 .Select(x => new CommandEntity
                 {
                     LowerDescription = x.Order.YourReference,

@@ -98,6 +98,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             set
             {
                 SetProperty(() => this.FreeFields, ref _freeFields, value);
+                // The caption of other free fields is worked out again.
+                _freeFieldsCaption = null;
                 RaisePropertyChanged(() => this.FreeFieldsCaption);
                 RaisePropertyChanged(() => this.HasFreeFields);
             }
@@ -117,9 +119,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         {
             get
             {
-                // The caption is cached once it is non-blank and is not reset when FreeFields
-                // changes, so a later item can show the first item's caption. A caption in the
-                // current UI language wins over DefaultCaption.
+                // The caption is cached once it is non-blank until FreeFields changes. A caption
+                // in the current UI language wins over DefaultCaption.
                 if (string.IsNullOrWhiteSpace(_freeFieldsCaption))
                 {
                     _freeFieldsCaption = FreeFields?.Captions?.FirstOrDefault(x => x.LanguageCode == _textProvider?.CurrentLanguage?.Id)?.Value;
@@ -345,12 +346,12 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 else
                 {
                     // Runs on a pool thread and sets bound properties from there. If the server
-                    // returns nothing, offline stock is used instead. Item is read when the task
+                    // returns nothing or fails, offline stock is used instead. Item is read when the task
                     // runs, so a switch to another item in the meantime fetches the new item's
                     // stock.
                     Task.Run(async () =>
                   {
-                      var itemStock = (await _realTimeDataService.GetStockForItems(new List<string>() { Item?.ItemCode }, SettingsService.CatalogSettings.ShowStockAmount, OrderService.Order?.OrderType?.Id, SettingsService.UserSettings.DefaultWarehouse, OrderService.Order?.OrderDate))?.FirstOrDefault();
+                      var itemStock = (await _realTimeDataService.GetStockForItems(new List<string>() { Item?.ItemCode }, SettingsService.CatalogSettings.ShowStockAmount, OrderService.Order?.OrderType?.Id, SettingsService.UserSettings.DefaultWarehouse, OrderService.Order?.OrderDate).ContinueWith(t => t.Status == TaskStatus.RanToCompletion ? t.Result : null))?.FirstOrDefault();
                       StockInformation = itemStock?.StockValues ?? ItemService.GetOfflineStock(Item, SettingsService.CatalogSettings.ShowStockAmount);
                       LoadingStock = false;
                   });
@@ -365,11 +366,11 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 }
                 else
                 {
-                    // Same fallback as stock: offline delivery dates when the server gives none.
-                    // Failures in this task are not observed.
+                    // Same fallback as stock: offline delivery dates when the server gives none or
+                    // fails.
                     Task.Run(async () =>
                     {
-                        var deliveryDate = (await _realTimeDataService.GetDeliveryDates(new List<string>() { Item?.ItemCode }))?.FirstOrDefault();
+                        var deliveryDate = (await _realTimeDataService.GetDeliveryDates(new List<string>() { Item?.ItemCode }).ContinueWith(t => t.Status == TaskStatus.RanToCompletion ? t.Result : null))?.FirstOrDefault();
                         DeliveryDates = deliveryDate?.DeliveryDates ?? ItemService.GetOfflineDeliveryDate(Item);
                     });
                 }

@@ -83,7 +83,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                     }
                     catch (NotUniqueException)
                     {
-                        ShowError("AdminAlreadyExists");
+                        ShowError(TextSource.GetText("AdminAlreadyExists"));
                         return;
                     }
 

@@ -219,7 +219,8 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         void SetDefaultValues()
         {
             // With no default every typed value is reset, and the date falls back to the current
-            // time; the last setter run determines Value, here null from DropdownValue.
+            // time; the last setter run determines Value, so a yes/no or date field sets its own
+            // shown value last.
             if (string.IsNullOrWhiteSpace(FieldDefinition?.DefaultValue))
             {
                 TextValue =  null;
@@ -232,6 +233,10 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 GenderValue = null;
                  VatLiableValue = null;
                 DropdownValue = null;
+                if (Type == NewCustomerFieldType.Boolean)
+                    BooleanValue = false;
+                else if (Type == NewCustomerFieldType.Date)
+                    DateValue = DateTime.Now;
                 return;
             }
 

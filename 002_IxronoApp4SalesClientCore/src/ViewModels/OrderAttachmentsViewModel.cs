@@ -19,9 +19,9 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
 
         public void Init()
         {
-            // Edits go into the order's own list when it has one; a new empty list is used when
-            // the order has none.
-            Attachments = OrderService.Order.Attachments ?? new List<Attachment>();
+            // Edits go into a copy of the order's list, or a new empty list when the order has
+            // none, so a cancel leaves the order as it was.
+            Attachments = new List<Attachment>(OrderService.Order.Attachments ?? new List<Attachment>());
         }
 
         public void Done()

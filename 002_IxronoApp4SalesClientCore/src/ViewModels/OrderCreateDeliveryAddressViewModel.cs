@@ -58,13 +58,12 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         }
         public string Country
         {
-            // Throws when no country is picked, and Save reads it, so a country must be chosen
-            // before saving.
-            get => CountryValue.Value;
+            // Null when no country is picked, like any other line left empty.
+            get => CountryValue?.Value;
         }
         public string IsoCode
         {
-            get => CountryValue.IsoCode;
+            get => CountryValue?.IsoCode;
         }
         /// <summary>
         /// Fetched from storage on every read of the property.

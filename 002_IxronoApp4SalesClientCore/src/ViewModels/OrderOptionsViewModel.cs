@@ -83,7 +83,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                         }
                         if (!ok)
                         {
-                            ShowError("CouldNotDeleteOrder".Translate(_order.OrderType.Name));
+                            ShowError("CouldNotDeleteOrder".Translate(_order.OrderType?.Name));
                         }
                         else
                         {

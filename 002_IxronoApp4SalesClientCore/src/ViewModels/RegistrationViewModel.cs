@@ -116,7 +116,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                     }
                     catch (NotUniqueException)
                     {
-                        ShowError("AdminAlreadyExists");
+                        ShowError("AdminAlreadyExists".Translate());
                         return;
                     }
 

@@ -572,10 +572,13 @@ namespace Ixrono.App4Sales.Client.Core.Services.Storage
         /// <inheritdoc />
         public async Task<bool> SaveAdministrationsObject()
         {
-            // Current must not be null here. The connections are reconfigured with its credentials
-            // before saving.
-            _restService.Setup(Url, Current.Username, Current.Password, "App4Sales");
-            RPCHandler.Instance.Setup(Url, Current.Username);
+            // The connections are reconfigured with the current credentials, if there is a
+            // current administration, before saving.
+            if (Current != null)
+            {
+                _restService.Setup(Url, Current.Username, Current.Password, "App4Sales");
+                RPCHandler.Instance.Setup(Url, Current.Username);
+            }
 
             // The current administration comes first, then the rest by name. The list is replaced
             // by a new collection, so handlers attached to the old instance no longer see changes.
