@@ -12,6 +12,7 @@ namespace Ixrono.App4Sales.Client.Droid.Bindings
     public class EmailLinkBinding : MvxAndroidTargetBinding
     {
         private readonly TextView _textView;
+        private EventHandler _onClick;
 
         public EmailLinkBinding(TextView textView)
             : base(textView)
@@ -22,6 +23,8 @@ namespace Ixrono.App4Sales.Client.Droid.Bindings
         protected override void SetValueImpl(object target, object value)
         {
             _textView.Text = "";
+            // The handler of an earlier value goes with its text.
+            _textView.Click -= _onClick;
 
             // A null or blank value leaves the view empty because the text was cleared above.
             if (!string.IsNullOrWhiteSpace(value?.ToString()))
@@ -39,14 +42,14 @@ namespace Ixrono.App4Sales.Client.Droid.Bindings
 #pragma warning restore CS0618 // Type or member is obsolete
                 }
 
-                // Handlers pile up with each non-blank value, and every one of them opens its own
-                // captured address.
-                _textView.Click += (sender, e) =>
+                // One handler opens the current address.
+                _onClick = (sender, e) =>
                 {
                     var email = new Android.Content.Intent(Android.Content.Intent.ActionView);
                     email.SetData(Android.Net.Uri.Parse($"mailto:{value}"));
                     MvvmCross.Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity.StartActivity(email);
                 };
+                _textView.Click += _onClick;
             }
         }
 

@@ -19,6 +19,7 @@ namespace Ixrono.App4Sales.Client.Droid.Bindings
     public class PhoneLinkBinding : MvxAndroidTargetBinding
     {
         private string _value;
+        private EventHandler _onClick;
         private readonly TextView _textView;
         public PhoneLinkBinding(TextView textView) : base(textView)
         {
@@ -27,12 +28,14 @@ namespace Ixrono.App4Sales.Client.Droid.Bindings
 
         /// <summary>
         /// Only string values are handled; any other value type, including null, leaves the current
-        /// text and click handlers untouched.
+        /// text and click handler untouched.
         /// </summary>
         protected override void SetValueImpl(object target, object value)
         {
             if (value is string)
             {
+                // The handler of an earlier number goes with its text.
+                _textView.Click -= _onClick;
                 if (!string.IsNullOrWhiteSpace(value.ToString()))
                 {
                     // Kept so the permission callback can place the call once access is granted,
@@ -52,9 +55,8 @@ namespace Ixrono.App4Sales.Client.Droid.Bindings
 #pragma warning restore CS0618 // Type or member is obsolete
                     }
 
-                    // A new handler is added on every non-blank value, so earlier handlers still
-                    // fire with the numbers they captured.
-                    _textView.Click += (sender, e) =>
+                    // One handler calls the current number.
+                    _onClick = (sender, e) =>
                     {
                         // Check if we're running on Android 6.0 or higher
                         if (Build.VERSION.SdkInt > BuildVersionCodes.LollipopMr1)
@@ -76,11 +78,17 @@ namespace Ixrono.App4Sales.Client.Droid.Bindings
                                 ActivityCompat.RequestPermissions(Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity, new[] { Manifest.Permission.CallPhone }, 666);
                             }
                         }
+                        else
+                        {
+                            // Before Android 6.0 the permission is granted at install.
+                            MakeTheCall(value.ToString());
+                        }
                     };
+                    _textView.Click += _onClick;
                 }
                 else
                 {
-                    // Blank input clears the text but leaves any earlier click handlers attached.
+                    // Blank input clears the text and has no click handler.
                     _textView.Text = "";
                 }
             }

@@ -37,7 +37,8 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
 
 			try
 			{
-				var newIndex = start + 1;
+				// The caret goes after the inserted text, or stays at start after a deletion.
+				var newIndex = start + lengthAfter;
 				string result = text.ToString();
 
                 var decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;

@@ -34,7 +34,9 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
 			{
 				if (this.EnterKeyPressed != null)
 				{                    
-					this.EnterKeyPressed.Execute(null);
+					// The key's down and up both arrive here; the command runs once, on the down.
+					if (e.Event.Action == Android.Views.KeyEventActions.Down)
+						this.EnterKeyPressed.Execute(null);
 					e.Handled = true;
 				}
 			}

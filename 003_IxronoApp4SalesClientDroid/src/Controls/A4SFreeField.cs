@@ -181,8 +181,7 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
 		void CollapseText(object sender, System.EventArgs e)
 		{
 			AlignRight = false;
-			// Throws if Value was never set, because _originalValue is then null.
-			if (_originalValue.Equals(_value.Text))
+			if (string.Equals(_originalValue, _value.Text))
 				return;
 			
 			_value.Text = _originalValue;

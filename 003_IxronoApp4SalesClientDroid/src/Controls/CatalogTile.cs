@@ -139,9 +139,21 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
                 // shows the quantity it returns.
                 _plusButton.Click += async (s, e) => { QuantityValue = await ItemViewModel.UpdateQuantity(); };
                 _minusButton.Click += async (s, e) => { QuantityValue = await ItemViewModel.SubstractQuantity(); };
+
+                // One subscription per tile, which checks the item code of whichever model is
+                // bound at that moment.
+                Mvx.IoCProvider.Resolve<IOrderService>().ItemQuantityChanged += (sender, e) => 
+                {
+                    if (ItemViewModel.ItemCode == e)
+                    {
+                        QuantityValue = ItemViewModel.GetQuantity();
+                    }
+                };
             }
 
             _header.Visibility = ViewStates.Visible;
+            _itemCodeLabel.Visibility = ViewStates.Visible;
+            _descriptionLabel.Visibility = ViewStates.Visible;
             _footer.Visibility = ItemViewModel.PlusMinusButtonsVisible ? ViewStates.Visible : ViewStates.Gone;
             _buttonFooter.Visibility = ItemViewModel.MultiOrderTypesButtonVisible ? ViewStates.Visible : ViewStates.Gone;
             _stockIndicator.Visibility = _settingsService.CatalogSettings.StockIndicatorVisibleInCatalog ? ViewStates.Visible : ViewStates.Gone;
@@ -160,15 +172,6 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
             _descriptionLabel.Text = ItemViewModel.Description;
             QuantityValue = ItemViewModel.GetQuantity();
 
-            // A new subscription is added on every bind and never removed, and each one checks the
-            // item code of whichever model is bound at that moment.
-            Mvx.IoCProvider.Resolve<IOrderService>().ItemQuantityChanged += (sender, e) => 
-            {
-                if (ItemViewModel.ItemCode == e)
-                {
-                    QuantityValue = ItemViewModel.GetQuantity();
-                }
-            };
         }
 
         /// <summary>

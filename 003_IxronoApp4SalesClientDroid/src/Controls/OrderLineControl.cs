@@ -301,13 +301,14 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
          }
 
          var tableRowViews = new List<View>();
-         for (int i = 0; i < properties.Count; i++)
+         // One turn past the last header flushes the last pair.
+         for (int i = 0; i <= properties.Count; i++)
          {
             try
             {
-               var orderHeader = properties[i];
+               var orderHeader = i < properties.Count ? properties[i] : null;
 
-               if (_controls.ContainsKey(orderHeader.Name))
+               if (orderHeader != null && _controls.ContainsKey(orderHeader.Name))
                   continue;
 
                // Each collected label/value pair is moved into a new row of the nested table when
@@ -322,7 +323,7 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
                   tableRowViews.Clear();
                }
 
-               if (i == properties.Count - 1)
+               if (i == properties.Count)
                   break;
 
                var labelControl = TableRow.GetTextView(Alignment.Start, orderHeader.Name.Translate(), Resource.Layout.item_order_line_row_info, false);

@@ -186,8 +186,9 @@ namespace Ixrono.App4Sales.Client.Droid.Extensions
 
             var result = Bitmap.CreateScaledBitmap(bitmap, width, height, true);
             // The source bitmap is recycled here, so callers lose it even when compression later
-            // fails.
-            bitmap.Recycle();
+            // fails; one already of this size is the result itself and is kept.
+            if (result != bitmap)
+                bitmap.Recycle();
             return result;
         }
     }
@@ -219,9 +220,8 @@ namespace Ixrono.App4Sales.Client.Droid.Extensions
         public static string ToDisplayText(this Mapsui.Providers.IFeature feature, string fieldKey)
         {
             var match = feature.Fields.FirstOrDefault(x => x.IsEquals(fieldKey));
-            // The field lookup above is unused; a feature without a "Name" value throws on
-            // ToString.
-            return feature[fieldKey].ToString();
+            // The field lookup above is unused; a feature without a "Name" value gives no text.
+            return feature[fieldKey]?.ToString();
         }
     }
 
@@ -412,8 +412,7 @@ namespace Ixrono.App4Sales.Client.Droid.Extensions
             }
             else if (isNumeric)
             {
-                // Sets only the decimal flag, without a number class bit.
-                textField.InputType = InputTypes.NumberFlagDecimal;
+                textField.InputType = InputTypes.ClassNumber | InputTypes.NumberFlagDecimal;
             }
 
             return textField;

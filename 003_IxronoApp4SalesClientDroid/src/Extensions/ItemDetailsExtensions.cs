@@ -53,10 +53,8 @@ namespace Ixrono.App4Sales.Client.Droid.Extensions
                     imageView.SetBackgroundResource(thumbnails.Count == 0 ? Resource.Drawable.ImageSelectSelector : Resource.Drawable.ImageSelectDefaultSelector);
                     imageView.Click += (sender, e) => {
                         
-                        // The index comes from the unfiltered URL list while the thumbnail list
-                        // skips blank URLs, so the two only line up when no blank URL comes before
-                        // the clicked one; duplicate URLs always select the first match.
-                        thumbnails.SetSelectedThumbnail(thumbnailUrls.IndexOf(imageView.ImageUrl));
+                        // The index is the clicked view's place in the thumbnail list.
+                        thumbnails.SetSelectedThumbnail(thumbnails.IndexOf(imageView));
                         viewModel.ThumbnailSelected(imageUrl);
                     };
                     thumbnails.Add(imageView);

@@ -30,6 +30,13 @@ namespace Ixrono.App4Sales.Client.Droid.Fragments
         #endregion
 
         /// <summary>
+        /// Used by the system when it recreates the fragment; the chosen date is then dropped.
+        /// </summary>
+        public DatePickerFragment()
+        {
+        }
+
+        /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="currentSelectedDate">Currently selected date</param>

@@ -39,9 +39,9 @@ namespace Ixrono.App4Sales.Client.Droid.Fragments
             set
             {
                 _stockInformation = value;
-                // Unlike the free fields tab there is no Activity null check, so a value arriving
-                // while the fragment is detached throws.
-                Activity.CreateStockInformation(value);
+                // A value arriving while the fragment is detached is shown by the binding made
+                // when it is attached again.
+                Activity?.CreateStockInformation(value);
             }
         }
 
@@ -51,7 +51,7 @@ namespace Ixrono.App4Sales.Client.Droid.Fragments
             set
             {
                 _deliveryDates = value;
-                Activity.CreateNextDeliveryDates(value);
+                Activity?.CreateNextDeliveryDates(value);
             }
         }
 

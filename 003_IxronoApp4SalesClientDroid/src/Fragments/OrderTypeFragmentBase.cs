@@ -109,6 +109,9 @@ namespace Ixrono.App4Sales.Client.Droid.Fragments
 
             OrderLinesLayout = view.FindViewById<RecyclerView>(Resource.Id.OrderLinesRecyclerView);
             OrderLinesLayout.SetLayoutManager(linearLayoutManager);
+            // A view made again for this fragment shows the adapter that it kept.
+            if (Adapter != null)
+                OrderLinesLayout.SetAdapter(Adapter);
 
             return view;
         }

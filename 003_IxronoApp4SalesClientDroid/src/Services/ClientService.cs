@@ -179,7 +179,7 @@ namespace Ixrono.App4Sales.Client.Droid.Services
 
         public void ShowWebPage(string url)
         {
-            // The web view is created and loaded but not added to a layout here.
+            // The web view is loaded and shown in a dialog over the current screen.
             WebView webView = new WebView(Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity)
             {
                 Settings =
@@ -193,6 +193,10 @@ namespace Ixrono.App4Sales.Client.Droid.Services
 
             webView.SetWebChromeClient(new WebChromeClient());
             webView.LoadUrl(url);
+
+            var dialog = new Android.App.Dialog(Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity);
+            dialog.SetContentView(webView);
+            dialog.Show();
         }
 
         public string GetServerUrl(string url)

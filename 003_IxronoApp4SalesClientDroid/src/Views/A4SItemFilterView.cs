@@ -105,11 +105,10 @@ namespace Ixrono.App4Sales.Client.Droid.Views
                 .For(x => x.Text)
                 .To(v => v.ItemFiltersViewModel.ClearText);
 
-            // Unlike the recycler view binding, no converter is applied here, so the raw
-            // HasFilters value goes to Visibility.
             BindingSet.Bind(btnNoFilters)
                 .For(x => x.Visibility)
-                .To(v => v.ItemFiltersViewModel.HasFilters);
+                .To(v => v.ItemFiltersViewModel.HasFilters)
+                .WithConversion("Visibility");
 
             BindingSet.Bind(noFilterTextView)
                 .For(x => x.Text)

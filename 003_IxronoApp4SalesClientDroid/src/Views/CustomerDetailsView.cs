@@ -84,9 +84,13 @@ namespace Ixrono.App4Sales.Client.Droid.Views
         public override void OnConfigurationChanged(Configuration newConfig)
         {
             // The activity handles rotation itself and is not recreated, so the layout is inflated
-            // again here and the menu and order buttons are built again for the new width.
+            // again here and the menu, map, action icons and order buttons are set up again for
+            // the new width.
             SetContentView(Resource.Layout.customer_details_view);
             LoadMenu();
+            LoadMapTouchEvent();
+            LocationMap = ViewModel.LocationMap;
+            CreateActionButtons();
             base.OnConfigurationChanged(newConfig);
             CreateOrderTypeButtons();
         }   
@@ -143,7 +147,7 @@ namespace Ixrono.App4Sales.Client.Droid.Views
 
                 // Once the slot count is passed, every later action goes to the sheet, so the
                 // order of Actions decides which ones stay visible.
-                if (amountIconsDp < amountIcons)
+                if (amountIconsDp <= amountIcons)
                 {
                     moreActions.Add(action);
                 }

@@ -104,10 +104,6 @@ namespace Ixrono.App4Sales.Client.Droid.Views
         {
             base.OnResume();
 
-            // The binding can set Matrix straight away, and LoadMatrix reads _headersLayout, so
-            // with a stored matrix that field may still be unset on the first resume.
-            BindingSet.Bind(this).For(v => v.Matrix).To(vm => vm.Matrix);
-
             // These must match the dp sizes in the layouts. For example, at density 2.0 the child
             // column is 220 px wide and rows are 188 px high.
             _childWidth = this.DpToPx(110);
@@ -136,6 +132,10 @@ namespace Ixrono.App4Sales.Client.Droid.Views
                 var paddingPx = this.DpToPx(12);
                 this.FindViewById<ImageButton>(Resource.Id.infoButton).SetPadding(paddingPx, paddingPx, paddingPx, paddingPx);
             }
+
+            // The binding can set Matrix straight away, and LoadMatrix reads the layouts, so it is
+            // made after they are looked up.
+            BindingSet.Bind(this).For(v => v.Matrix).To(vm => vm.Matrix);
         }
 
         /// <summary>
@@ -322,8 +322,11 @@ namespace Ixrono.App4Sales.Client.Droid.Views
         {
             var childPosition = 0;
             var firstVisiblePosition = ((recyclerView.GetLayoutManager()) as LinearLayoutManager).FindFirstVisibleItemPosition();
-            // Throws if the list has no visible row; OnTouchEvent only catches Java exceptions.
-            var firstVisibleView = recyclerView.FindViewHolderForAdapterPosition(firstVisiblePosition).ItemView;
+            // A list with no visible row has no view at the touch.
+            var firstVisibleView = recyclerView.FindViewHolderForAdapterPosition(firstVisiblePosition)?.ItemView;
+            positionInArea = 0;
+            if (firstVisibleView == null)
+                return null;
             var viewY = firstVisibleView.GetY();
 
             positionInArea = e.RawY - _headerHeight - viewY;

@@ -54,17 +54,19 @@ namespace Ixrono.App4Sales.Client.Droid.Views
             _frameLayout = FindViewById<FrameLayout>(Resource.Id.frameLayout);
             _frameLayout.Click += (sender, e) =>
             {
-                // Tapping the preview requests an autofocus; the result callback is ignored.
-                _camera.AutoFocus(this);
+                // Tapping the preview requests an autofocus, when a camera is open; the result
+                // callback is ignored.
+                _camera?.AutoFocus(this);
             };
 
             _takePictureButton = FindViewById<ImageButton>(Resource.Id.takePictureButton);
             _takePictureButton.Click += delegate
             {
                 // The preview is restarted first, since the camera stops previewing after each
-                // capture and taking a picture needs a running preview.
-                _camera.StartPreview();
-                _camera.TakePicture(null, null, this);
+                // capture and taking a picture needs a running preview. Without an open camera
+                // the tap does nothing.
+                _camera?.StartPreview();
+                _camera?.TakePicture(null, null, this);
             };
 
             // Without the camera permission the preview is not set up here; the request code 12

@@ -317,7 +317,8 @@ namespace Ixrono.App4Sales.Client.Droid.Views
                 {
                     OutsideTouchable = true
                 };
-                popupWindow.ShowAtLocation(popupView, GravityFlags.NoGravity, popupXPosition,
+                // The anchor gives the window that the popup is shown on.
+                popupWindow.ShowAtLocation(anchorView, GravityFlags.NoGravity, popupXPosition,
                             popupLocation[1] + anchorView.Height);
                 // The popup is shown at an absolute location first and then shown again as a
                 // drop-down. Any failure, such as a missing anchor, is logged rather than thrown.

@@ -36,10 +36,10 @@ namespace Ixrono.App4Sales.Client.Droid.Views
                 // loaded.
                 var webView = CreateWebView();
 
-                // Local files are handed as a query parameter to the bundled PDF viewer page, and
-                // the path is appended without encoding. Remote URLs load directly.
+                // Local files are handed as an encoded query parameter to the bundled PDF viewer
+                // page. Remote URLs load directly.
                 if (ViewModel.IsLocalFile)
-                    webView.LoadUrl("file:///android_asset/PdfViewer/index.html?file=" + _url);
+                    webView.LoadUrl("file:///android_asset/PdfViewer/index.html?file=" + System.Uri.EscapeDataString(_url));
                 else
                     webView.LoadUrl(_url);
             }

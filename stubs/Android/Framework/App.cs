@@ -456,6 +456,8 @@ namespace Android.App
         /// <summary>The dialog's own views, if it has any.</summary>
         public View ContentView { get; protected set; }
 
+        public void SetContentView(View view) => ContentView = view;
+
         public virtual void Show()
         {
             lock (ActivityThread.Dialogs)

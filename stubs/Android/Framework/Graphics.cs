@@ -165,6 +165,7 @@ namespace Android.Text
     public enum InputTypes
     {
         ClassText = 1,
+        ClassNumber = 2,
         NumberFlagDecimal = 8192,
         TextVariationPassword = 128
     }

@@ -70,6 +70,13 @@ namespace Android.Views
 
     public class KeyEvent : Java.Lang.Object
     {
+        public KeyEventActions Action { get; set; }
+    }
+
+    public enum KeyEventActions
+    {
+        Down = 0,
+        Up = 1
     }
 
     public class MotionEvent : Java.Lang.Object
@@ -163,6 +170,7 @@ namespace Android.Views
         public class KeyEventArgs : EventArgs
         {
             public Keycode KeyCode { get; set; }
+            public KeyEvent Event { get; set; }
             public bool Handled { get; set; }
         }
 

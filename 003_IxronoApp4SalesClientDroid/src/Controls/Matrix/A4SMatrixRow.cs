@@ -32,8 +32,8 @@ namespace Ixrono.App4Sales.Client.Droid.Controls.Matrix
 
                 var index = 0;
 
-                // Items beyond numberOfCells find no cell and are skipped.
-                foreach (var item in _items)
+                // Items beyond numberOfCells find no cell and are skipped; a null list fills none.
+                foreach (var item in _items ?? new List<Item>())
                 {
                     var cell = this.FindViewById<A4SMatrixCell>(index);
                     if (cell != null)
