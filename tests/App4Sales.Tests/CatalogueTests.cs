@@ -199,6 +199,15 @@ namespace App4Sales.Tests
             var line = Until(() => Orders.GetOrderLine("A100"));
             Assert.Equal((3m, 9.50m, 10m, "gift wrap"), (line.Quantity, line.LinePrice, line.LineDiscount, line.Instruction));
             Assert.NotNull(Until(() => ActivityThread.Top is CatalogView ? "closed" : null));
+
+            // Kept to whole packages, a return rounds away from zero too.
+            ActivityThread.Do(() => (Settings.CatalogSettings.DontDeviateFromPackageSize, Settings.UserSettings.NegativeOrderLinesAllowed) = (true, true));
+            Tap("buttonFooterAction", 1);
+            Screen<AddToOrderView>();
+            Type("quantityField", "-8");
+            System.Threading.Thread.Sleep(1100);
+            Tap("doneButton");
+            Assert.Equal(-12m, Until(() => Orders.GetOrderLine("B200")).Quantity);
         }
 
         [Fact]

@@ -324,6 +324,14 @@ namespace App4Sales.Tests
                 Screen<CustomerDetailsView>();
             }
 
+            // A yes/no left alone is sent as shown; leaving an edit of the customer keeps it.
+            Assert.Matches("\"Newsletter\"[^}]*\"Value\":\"False\"", Newtonsoft.Json.JsonConvert.SerializeObject(Customers.GetOfflineNewCustomers().Result.Single(c => c.Name == "Dune Surf")));
+            Menu("menu_edit");
+            Screen<AddNewCustomerView>();
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            Answer("confirm");
+            Screen<CustomerDetailsView>();
+
             Item("lstNavigation", 8);
             Screen<SettingsView>();
             Assert.Equal("ShowNumberOf".Translate(2), Until(() => Text("ShowOfflineNewCustomers")));

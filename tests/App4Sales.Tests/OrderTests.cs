@@ -94,6 +94,23 @@ namespace App4Sales.Tests
             Tap("itemCode", 1);
             var mode = OnMainThread(() => ActivityThread.Top.CurrentActionMode);
             Assert.Equal("2 " + "Selected".Translate(), mode.Title);
+
+            // Editing both, their shared instruction is cleared.
+            ActivityThread.Do(() => Orders.Order.OrderLines.ForEach(l => l.Instruction = "gift wrap"));
+            ActivityThread.Do(() => mode.Click(mode.Menu.FindItem(ActivityThread.ResourceId("@id/edit"))));
+            Screen<EditMultiOrderLinesView>();
+            Until(() => Text("instruction") == "gift wrap" ? "shown" : null);
+            Tap("clearInstructions");
+            Answer("confirm");
+            System.Threading.Thread.Sleep(1100);
+            Tap("doneButton");
+            Assert.NotNull(Until(() => Orders.Order.OrderLines.All(l => l.Instruction == null) ? "cleared" : null));
+
+            Screen<OrderView>();
+            ActivityThread.Do(() => ActivityThread.Hold(ActivityThread.FindViews("itemCode")[0]));
+            System.Threading.Thread.Sleep(1100);
+            Tap("itemCode", 1);
+            mode = OnMainThread(() => ActivityThread.Top.CurrentActionMode);
             ActivityThread.Do(() => mode.Click(mode.Menu.FindItem(ActivityThread.ResourceId("@id/delete"))));
             Assert.Equal("RemoveOrderLines".Translate(), Answer("confirm"));
             Assert.NotNull(Until(() => Orders.Order.OrderLines.Count == 0 ? "deleted" : null));
@@ -221,6 +238,19 @@ namespace App4Sales.Tests
             Assert.Equal("CancelAttachments".Translate(), Answer("confirm", ok: false));
             Tap("doneButton");
             Assert.Equal(2, Until(() => Orders.Order.Attachments?.Count == 2 ? Orders.Order.Attachments : null).Count);
+
+            // A cancel leaves the order's own list as it was.
+            Screen<OrderView>();
+            Tap("moreOptionsButton");
+            Tap("addAttachments");
+            Screen<OrderAttachmentsView>();
+            Tap("addButton");
+            ActivityThread.Do(() => ActivityThread.ReturnResult(Path.Combine(AppContext.BaseDirectory, "blank.jpg")));
+            Until(() => OnMainThread(() => ((Android.Views.ViewGroup)ActivityThread.FindView("flexboxLayout")).ChildCount) == 3 ? "added" : null);
+            ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
+            Answer("confirm");
+            Screen<OrderView>();
+            Assert.Equal(2, Orders.Order.Attachments.Count);
         }
 
         [Fact]

@@ -302,7 +302,7 @@ namespace App4Sales.Tests
             ActivityThread.Do(() => ActivityThread.Top.OnBackPressed());
             Screen<RegistrationView>();
             Tap("registerButton");
-            Assert.Equal("AdminAlreadyExists", Answer("alert"));
+            Assert.Equal("AdminAlreadyExists".Translate(), Answer("alert"));
         }
 
         [Fact]

@@ -262,7 +262,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
 
         protected async Task AddSingleOrderType(OrderLine orderLine)
         {
-            if (CheckInvalidQuantity(GetQuantity(_orderLine)))
+            if (CheckInvalidQuantity(GetQuantity(orderLine)))
             {
                 ShowError("NegativeOrderLinesNotAllowed".Translate());
                 return;

@@ -167,7 +167,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             // quantity.
             if (Quantity < 0 && CheckInvalidQuantity(Quantity))
             {
-                ShowError("NegativeOrderLinesNotAllowed");
+                ShowError("NegativeOrderLinesNotAllowed".Translate());
                 return;
             }
 
