@@ -58,6 +58,7 @@ namespace App4Sales.Tests
             OpenOrder("C001");
 
             Assert.Equal(new[] { "B200", "A100" }, LineCodes());
+            Assert.Contains("Total", Texts("propertiesTable"));
             Assert.Equal(("Shop One", "Dock 3, Utrecht", "Ann Smit"), (Text("customerName"), Text("deliveryAddress"), Text("contactPerson")));
             Assert.Equal(new[] { "Order" }, Texts("orderTypeTabs"));
             // 6 x 21.60 / 1.21 and 2 x 10.89 on price list 1, less the customer's 5%; above the NL franco value of 100 but below
