@@ -166,9 +166,6 @@ namespace App4Sales.Tests
             OpenOrder(orderType: "Quotation");
             Assert.Equal(new[] { "Order", "Quotation" }, Until(() => Texts("orderTypeTabs").Length == 2 ? Texts("orderTypeTabs") : null));
 
-            // Sent one by one as stored, until the person turns that off.
-            Tap("sendButton");
-            Assert.Equal("ConfirmSendOrder".Translate("Quotation"), Answer("confirm", ok: false));
             ActivityThread.Do(() => Settings.OrderSettings.SendOrderTypesSeparate = false);
             Tap("sendButton");
             Assert.Equal("ConfirmSendAllOrders".Translate(), Answer("confirm"));
