@@ -31,6 +31,7 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
         ImageView _addToBasketButton;
 
         Item _item;
+        EventHandler<string> _itemQuantityChanged;
 
         public A4SMatrixCell(Context context, LayoutInflater inflater, MatrixViewModel parent) : this(context, null, inflater, parent)
         {
@@ -76,13 +77,14 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
 
             // A quantity change from the order service for this item code is passed back through
             // the view model so the header and row totals refresh too.
-            Mvx.IoCProvider.Resolve<Core.Interfaces.IOrderService>().ItemQuantityChanged += (sender, e) =>
+            _itemQuantityChanged = (sender, e) =>
             {
                 if (Item != null && Item.ItemCode == e)
                 {
                     _viewModel.RaiseQuantityChanged(Item);
                 }
             };
+            Mvx.IoCProvider.Resolve<Core.Interfaces.IOrderService>().ItemQuantityChanged += _itemQuantityChanged;
 
             _separator = FindViewById<View>(Resource.Id.LeftBorder);
             _quantityField = FindViewById<TextView>(Resource.Id.Quantity);
@@ -226,6 +228,23 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
                 // Sets zero and raises QuantityChanged so the row and column totals drop too.
                 SetQuantity(0);
             }
+        }
+
+        /// <summary>
+        /// The app-wide order service outlives the cell, so the cell listens to it only while it is
+        /// shown.
+        /// </summary>
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            Mvx.IoCProvider.Resolve<Core.Interfaces.IOrderService>().ItemQuantityChanged -= _itemQuantityChanged;
+            Mvx.IoCProvider.Resolve<Core.Interfaces.IOrderService>().ItemQuantityChanged += _itemQuantityChanged;
+        }
+
+        protected override void OnDetachedFromWindow()
+        {
+            Mvx.IoCProvider.Resolve<Core.Interfaces.IOrderService>().ItemQuantityChanged -= _itemQuantityChanged;
+            base.OnDetachedFromWindow();
         }
     }
 

@@ -50,11 +50,31 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
          BindClickEvents();
          // A change event reloads every row whose current line has the changed item code. Rows
          // showing other lines ignore it.
-         Mvx.IoCProvider.Resolve<IOrderService>().OrderLineChanged += (sender, e) =>
+         _orderLineChanged = (sender, e) =>
          {
             if (Item?.ItemCode == e)
                LoadData();
          };
+         Mvx.IoCProvider.Resolve<IOrderService>().OrderLineChanged += _orderLineChanged;
+      }
+
+      private readonly System.EventHandler<string> _orderLineChanged;
+
+      /// <summary>
+      /// The app-wide order service outlives the row, so the row listens to it only while it is
+      /// shown.
+      /// </summary>
+      protected override void OnAttachedToWindow()
+      {
+         base.OnAttachedToWindow();
+         Mvx.IoCProvider.Resolve<IOrderService>().OrderLineChanged -= _orderLineChanged;
+         Mvx.IoCProvider.Resolve<IOrderService>().OrderLineChanged += _orderLineChanged;
+      }
+
+      protected override void OnDetachedFromWindow()
+      {
+         Mvx.IoCProvider.Resolve<IOrderService>().OrderLineChanged -= _orderLineChanged;
+         base.OnDetachedFromWindow();
       }
 
       protected int UnselectedBackgroundColor { get; set; }

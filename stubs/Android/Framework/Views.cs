@@ -268,6 +268,10 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) { }
 
+        protected virtual void OnAttachedToWindow() { }
+
+        protected virtual void OnDetachedFromWindow() { }
+
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             var args = new TouchEventArgs();
