@@ -87,19 +87,32 @@ namespace Ixrono.App4Sales.Client.Droid.Views
         {
             _camera?.StopPreview();
             _camera?.Release();
-            // Marks the camera as released so OnResume knows to reconnect before restarting the
-            // preview.
+            // Marks the camera as released, as OnPause does.
             _cameraReleased = true;
 
             base.OnDestroy();
+        }
+
+        protected override void OnPause()
+        {
+            // The camera is released while the screen is away, so other apps can use it; OnResume
+            // opens it again.
+            _camera?.StopPreview();
+            _camera?.Release();
+            _cameraReleased = _camera != null;
+            _camera = null;
+
+            base.OnPause();
         }
 
         protected override void OnResume()
         {
             if (_cameraReleased)
             {
-                _camera.Reconnect();
-                _camera.StartPreview();
+                // A released camera cannot be used again, so a new one is opened with its own
+                // preview.
+                _frameLayout.RemoveAllViews();
+                SetCameraPreview();
                 _cameraReleased = false;
             }
             base.OnResume();

@@ -265,7 +265,6 @@ namespace Android.Hardware
         }
 
         public void Release() { }
-        public void Reconnect() { }
         public void SetDisplayOrientation(int degrees) { }
         public void SetPreviewDisplay(ISurfaceHolder holder) { }
     }
