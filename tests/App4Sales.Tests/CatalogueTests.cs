@@ -57,6 +57,7 @@ namespace App4Sales.Tests
             Assert.Equal(new[] { "A100", "B200", "TSHIRT", "Z0" }, Codes());
             Assert.Equal("Catalogue - 4", Text("toolbar_title"));
             Assert.Equal("€ 10.89", Text("price", 0));
+            Assert.Equal("T-shirt", Text("description", 2));
             Assert.Empty(ActivityThread.Errors);
         }
 

@@ -97,7 +97,7 @@ namespace Ixrono.App4Sales.Client.Core.Extensions
             {
                 MatrixParentId = obj.MatrixParentId,
                 ItemCode = matrix.Code,
-                CatalogDescription = settings.HideMatrixDescription
+                Description = settings.HideMatrixDescription
                     ? ""
                     : string.IsNullOrEmpty(matrix.Description)
                         ? obj.CatalogDescription
