@@ -98,7 +98,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             set
             {
                 SetProperty(() => this.FreeFields, ref _freeFields, value);
-                // The caption of other free fields is worked out again.
+                // The caption of new free fields is worked out again.
                 _freeFieldsCaption = null;
                 RaisePropertyChanged(() => this.FreeFieldsCaption);
                 RaisePropertyChanged(() => this.HasFreeFields);
@@ -346,9 +346,9 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 else
                 {
                     // Runs on a pool thread and sets bound properties from there. If the server
-                    // returns nothing or fails, offline stock is used instead. Item is read when the task
-                    // runs, so a switch to another item in the meantime fetches the new item's
-                    // stock.
+                    // returns nothing or fails, offline stock is used instead. Item is read when
+                    // the task runs, so a switch to another item in the meantime fetches the new
+                    // item's stock.
                     Task.Run(async () =>
                   {
                       var itemStock = (await _realTimeDataService.GetStockForItems(new List<string>() { Item?.ItemCode }, SettingsService.CatalogSettings.ShowStockAmount, OrderService.Order?.OrderType?.Id, SettingsService.UserSettings.DefaultWarehouse, OrderService.Order?.OrderDate).ContinueWith(t => t.Status == TaskStatus.RanToCompletion ? t.Result : null))?.FirstOrDefault();

@@ -171,7 +171,6 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
             _itemCodeLabel.Text = ItemViewModel.ItemCode;
             _descriptionLabel.Text = ItemViewModel.Description;
             QuantityValue = ItemViewModel.GetQuantity();
-
         }
 
         /// <summary>

@@ -194,7 +194,7 @@ namespace Ixrono.App4Sales.Client.Droid.Services
             webView.SetWebChromeClient(new WebChromeClient());
             webView.LoadUrl(url);
 
-            var dialog = new Android.App.Dialog(Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity);
+            var dialog = new Android.App.Dialog(webView.Context);
             dialog.SetContentView(webView);
             dialog.Show();
         }
