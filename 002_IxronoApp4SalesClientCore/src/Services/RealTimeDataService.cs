@@ -36,6 +36,9 @@ namespace Ixrono.App4Sales.Client.Core.Services
         private readonly IRestService _restService;
         private readonly IStorageService _storageService;
         private readonly ISettingsService _settingsService;
+        private readonly object _requestTimeoutLock = new object();
+        private int _tempRequestTimeoutCalls;
+        private int _oldRequestTimeout;
 
         public RealTimeDataService()
         {
@@ -466,12 +469,17 @@ namespace Ixrono.App4Sales.Client.Core.Services
             request.AppVersion = _appInfo.AppVersion;
             request.Platform = _appInfo.Platform.ToString();
             request.AppId = "App4Sales";
-            // RequestTimeout is shared state on the REST service. It is restored in the finally
-            // block, so a failed call still puts it back. Timeouts of 1000 ms or less are ignored.
-            var oldRequestTimeout = _restService.RequestTimeout;
+            // RequestTimeout is shared state on the REST service. The value from before the first of
+            // overlapping calls is restored in the finally block when the last one ends, so a failed
+            // call still puts it back. Timeouts of 1000 ms or less are ignored.
             if (tempRequestTimeout > 1000)
             {
-                _restService.RequestTimeout = tempRequestTimeout;
+                lock (_requestTimeoutLock)
+                {
+                    if (_tempRequestTimeoutCalls++ == 0)
+                        _oldRequestTimeout = _restService.RequestTimeout;
+                    _restService.RequestTimeout = tempRequestTimeout;
+                }
             }
 
             try
@@ -483,7 +491,11 @@ namespace Ixrono.App4Sales.Client.Core.Services
             {
                 if (tempRequestTimeout > 1000)
                 {
-                    _restService.RequestTimeout = oldRequestTimeout;
+                    lock (_requestTimeoutLock)
+                    {
+                        if (--_tempRequestTimeoutCalls == 0)
+                            _restService.RequestTimeout = _oldRequestTimeout;
+                    }
                 }
             }
         }
@@ -506,10 +518,14 @@ namespace Ixrono.App4Sales.Client.Core.Services
                 parameters.Add(new RestParam("AppId", "App4Sales"));
             }
 
-            var oldRequestTimeout = _restService.RequestTimeout;
             if (tempRequestTimeout > 1000)
             {
-                _restService.RequestTimeout = tempRequestTimeout;
+                lock (_requestTimeoutLock)
+                {
+                    if (_tempRequestTimeoutCalls++ == 0)
+                        _oldRequestTimeout = _restService.RequestTimeout;
+                    _restService.RequestTimeout = tempRequestTimeout;
+                }
             }
 
             try
@@ -521,7 +537,11 @@ namespace Ixrono.App4Sales.Client.Core.Services
             {
                 if (tempRequestTimeout > 1000)
                 {
-                    _restService.RequestTimeout = oldRequestTimeout;
+                    lock (_requestTimeoutLock)
+                    {
+                        if (--_tempRequestTimeoutCalls == 0)
+                            _restService.RequestTimeout = _oldRequestTimeout;
+                    }
                 }
             }
         }

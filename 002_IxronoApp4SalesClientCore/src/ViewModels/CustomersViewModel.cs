@@ -221,6 +221,9 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             }
 
             LocationsMap = MapHelper.CreateMap();
+            // The task adds to the map of this call, so a load that ends after a newer call adds
+            // nothing to the new map.
+            var map = LocationsMap;
 
             if (DeviceLocation != null)
             {
@@ -239,13 +242,13 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                     else
                         memoryLayer = MapHelper.CreateLocation("YourLocation".Translate(), DeviceLocation.Longitude, DeviceLocation.Latitude);
 
-                    LocationsMap.Layers.Add(memoryLayer);
+                    map.Layers.Add(memoryLayer);
 
                     if (memoryLayer.Envelope != null)
                     {
                         // Home centres on the layer's envelope at resolution index 9, so the map
                         // needs at least ten resolutions.
-                        LocationsMap.Home = x => x.NavigateTo(memoryLayer.Envelope.Centroid, LocationsMap.Resolutions[9]); //Zoom to one Level lower, so you get more info
+                        map.Home = x => x.NavigateTo(memoryLayer.Envelope.Centroid, map.Resolutions[9]); //Zoom to one Level lower, so you get more info
                     }
                 });
 #pragma warning restore CS4014

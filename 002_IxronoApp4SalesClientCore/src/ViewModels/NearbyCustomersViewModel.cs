@@ -151,6 +151,9 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
             {
                 return;
             }
+            // The map of this call is kept, so a load that ends after a newer call adds nothing to
+            // the new map.
+            var map = LocationsMap;
             var distanceFromDevice = SettingsService.GeneralSettings.DistanceForNearbyCustomers;
             MemoryLayer memLayer;
 
@@ -167,7 +170,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 memLayer = MapHelper.CreateLocation("YourLocation".Translate(), currentLocation.Longitude, currentLocation.Latitude);
             }
 
-            LocationsMap.Layers.Add(memLayer);
+            map.Layers.Add(memLayer);
             if (memLayer.Envelope.Centroid != null)
             {
                 // A smaller search distance picks a higher resolution index, i.e. zooming in
@@ -175,19 +178,19 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 // offers at least eleven resolutions.
                 if (distanceFromDevice < 50)
                 {
-                    LocationsMap.Home = x => x.NavigateTo(memLayer.Envelope.Centroid, LocationsMap.Resolutions[10]);
+                    map.Home = x => x.NavigateTo(memLayer.Envelope.Centroid, map.Resolutions[10]);
                 }
                 else if (distanceFromDevice < 100)
                 {
-                    LocationsMap.Home = x => x.NavigateTo(memLayer.Envelope.Centroid, LocationsMap.Resolutions[8]);
+                    map.Home = x => x.NavigateTo(memLayer.Envelope.Centroid, map.Resolutions[8]);
                 }
                 else if (distanceFromDevice < 200)
                 {
-                    LocationsMap.Home = x => x.NavigateTo(memLayer.Envelope.Centroid, LocationsMap.Resolutions[6]);
+                    map.Home = x => x.NavigateTo(memLayer.Envelope.Centroid, map.Resolutions[6]);
                 }
                 else
                 {
-                    LocationsMap.Home = x => x.NavigateTo(memLayer.Envelope.Centroid, LocationsMap.Resolutions[5]);
+                    map.Home = x => x.NavigateTo(memLayer.Envelope.Centroid, map.Resolutions[5]);
                 }
             }
         }

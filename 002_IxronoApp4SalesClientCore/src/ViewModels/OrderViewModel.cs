@@ -249,8 +249,11 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
 
         public async Task StoreOrder()
         {
-            // This assumes a current order exists. Unlike SendOrder, there is no null check here.
             var order = CurrentViewModel?.Order;
+            if (order == null)
+            {
+                return;
+            }
 
             string errorMessage = order.PrepareAndValidate(OrderService.Customer);
 

@@ -255,12 +255,9 @@ namespace Ixrono.App4Sales.Client.Droid.Views
         /// </summary>
         private void TrackScrollPosition(Android.Support.V7.Widget.LinearLayoutManager layoutManager)
         {
-            new Task(() =>
-            {
-                var firstVisibleIndex = layoutManager.FindFirstCompletelyVisibleItemPosition();
-                if (firstVisibleIndex > 0)
-                    _currentScrollIndex = firstVisibleIndex;
-            }).Start();
+            var firstVisibleIndex = layoutManager.FindFirstCompletelyVisibleItemPosition();
+            if (firstVisibleIndex > 0)
+                _currentScrollIndex = firstVisibleIndex;
         }
     }
 }
