@@ -15,7 +15,6 @@ using Ixrono.MvvmcrossEx.Core;
 using Ixrono.MvvmcrossEx.Models;
 using System;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using System.Timers;
 using static Android.Views.ViewGroup;
 using Logger = Ixrono.App4Sales.Client.Core.Logger;
