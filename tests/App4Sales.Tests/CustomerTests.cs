@@ -202,7 +202,7 @@ namespace App4Sales.Tests
             ActivityThread.Do(() => Settings.ConnectionSettings.OnlineMode = true);
             Item("lstNavigation", 8);
             Screen<SettingsView>();
-            Assert.Equal("SendToBackoffice".Translate(1), Until(() => Text("SendOfflineCustomerNotes")));
+            Assert.Equal("SendToBackoffice".Translate(1), Until(() => Text("SendOfflineCustomerNotes") is { Length: > 0 } t ? t : null));
             Tap("SendOfflineCustomerNotes");
             Assert.Equal("SendToBackoffice".Translate(0), Until(() => Text("SendOfflineCustomerNotes") == "SendToBackoffice".Translate(0) ? Text("SendOfflineCustomerNotes") : null));
             Assert.Equal(0, Customers.GetOfflineCustomerNotesCount());
@@ -334,7 +334,7 @@ namespace App4Sales.Tests
 
             Item("lstNavigation", 8);
             Screen<SettingsView>();
-            Assert.Equal("ShowNumberOf".Translate(2), Until(() => Text("ShowOfflineNewCustomers")));
+            Assert.Equal("ShowNumberOf".Translate(2), Until(() => Text("ShowOfflineNewCustomers") is { Length: > 0 } t ? t : null));
             Tap("ShowOfflineNewCustomers");
             Screen<OfflineNewCustomersView>();
             Until(() => Texts("offlineCustomerList") is { Length: > 0 } t ? t : null);
