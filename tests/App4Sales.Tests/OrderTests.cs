@@ -107,7 +107,8 @@ namespace App4Sales.Tests
             Tap("doneButton");
             Assert.NotNull(Until(() => Orders.Order.OrderLines.All(l => l.Instruction == null) ? "cleared" : null));
 
-            Screen<OrderView>();
+            // The list's refresh after the edit ends the first selection; the next one starts after it.
+            Until(() => ActivityThread.Top is OrderView { CurrentActionMode: null } view ? view : null);
             ActivityThread.Do(() => ActivityThread.Hold(ActivityThread.FindViews("itemCode")[0]));
             System.Threading.Thread.Sleep(1100);
             Tap("itemCode", 1);
