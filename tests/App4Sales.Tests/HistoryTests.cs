@@ -110,7 +110,8 @@ namespace App4Sales.Tests
             Assert.Equal("OrdersWithCount".Translate(1), Text("lowerDescription"));
             Item("sourceList", 0);
             Rows(rows => rows.Length == 1 && rows[0] != "Beach Store");
-            Assert.Equal(("Beach opening", "HistoryFor".Translate() + " Beach Store"), (Text("lowerDescription"), Text("toolbar_title")));
+            Assert.Equal("Beach opening", Until(() => Text("lowerDescription") is { Length: > 0 } t ? t : null));
+            Assert.Equal("HistoryFor".Translate() + " Beach Store", Text("toolbar_title"));
         }
 
         [Fact]
