@@ -80,13 +80,14 @@ namespace App4Sales.Tests
             OpenScan<ScanView>(camera: false, continuous: true);
 
             Scan("A100");
+            Until(() => Orders.GetOrderLine("A100"));
             Scan("A100");
             Assert.Equal(2m, Until(() => Orders.GetOrderLine("A100")?.Quantity == 2 ? Orders.GetOrderLine("A100") : null).Quantity);
             Scan("B200");
             Assert.Equal(6m, Until(() => Orders.GetOrderLine("B200"))?.Quantity);
             Assert.Contains("2x A100", OnMainThread(() => UserDialogs.Toasts.ToList()));
             Scan("nope");
-            Assert.Contains("BarcodeNotFound".Translate("nope"), OnMainThread(() => UserDialogs.Toasts.ToList()));
+            Assert.NotNull(Until(() => UserDialogs.Toasts.Contains("BarcodeNotFound".Translate("nope")) ? "toasted" : null));
         }
 
         [Fact]
