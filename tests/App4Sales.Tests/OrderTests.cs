@@ -50,6 +50,13 @@ namespace App4Sales.Tests
             return order;
         }
 
+        /// <summary>Taps "More" and waits for the options screen, which opens after the order is saved.</summary>
+        private static void MoreOptions()
+        {
+            Tap("moreOptionsButton");
+            Screen<OrderOptionsView>();
+        }
+
         private static string[] LineCodes() => OnMainThread(() => ActivityThread.FindViews("itemCode").Select(v => ((Android.Widget.TextView)v).Text).ToArray());
 
         [Fact]
@@ -137,15 +144,16 @@ namespace App4Sales.Tests
         public void PicksAContactAndADeliveryAddressOrEntersNewOnes()
         {
             OpenOrder("C002");
-            Tap("moreOptionsButton");
+            MoreOptions();
             Tap("changeContact");
             Screen<OrderChangeContactView>();
             Until(() => Texts("contactPersons").Contains("Els Maes") ? "listed" : null);
             Item("contactPersons", 1);
             Assert.Equal("Els Maes", Until(() => ActivityThread.Top is OrderView && Text("contactPerson") == "Els Maes" ? "Els Maes" : null));
 
-            Tap("moreOptionsButton");
+            MoreOptions();
             Tap("changeContact");
+            Screen<OrderChangeContactView>();
             Tap("newContactPerson");
             Screen<OrderCreateContactView>();
             Type("FirstName", "Piet");
@@ -155,7 +163,7 @@ namespace App4Sales.Tests
             Tap("saveButton");
             Assert.Equal("Piet Jansen", Until(() => ActivityThread.Top is OrderView && Text("contactPerson") == "Piet Jansen" ? "Piet Jansen" : null));
 
-            Tap("moreOptionsButton");
+            MoreOptions();
             Tap("changeDeliveryAddress");
             Screen<OrderChangeDeliveryAddressView>();
             Assert.Equal(new[] { "Havenlaan 2, 8400 Oostende, Belgium", "Kaai 9, 8400 Oostende, Belgium" }, Until(() => Texts("deliveryAddresses") is { Length: > 0 } a ? a : null));
@@ -173,19 +181,19 @@ namespace App4Sales.Tests
         public void TheOrderDiscountNotesAndPricesOfTheBackOfficeApplyToTheOrder()
         {
             OpenOrder();
-            Tap("moreOptionsButton");
+            MoreOptions();
             Tap("loadPrices");
             Assert.Equal("NoCustomerSelected".Translate(), Answer("alert"));
 
             var customer = Mvx.IoCProvider.Resolve<ICustomerService>().GetCustomerByCode("C002").Result;
             ActivityThread.Do(async () => await Orders.ChangeCustomer(customer));
             Until(() => ActivityThread.Top is OrderView && Orders.Customer != null ? "chosen" : null);
-            Tap("moreOptionsButton");
+            MoreOptions();
             Tap("loadPrices");
             Assert.Equal(12.1m, Until(() => Orders.GetOrderLine("A100").LinePrice == 12.1m ? Orders.GetOrderLine("A100") : null).LinePrice);
 
             Until(() => ActivityThread.Top as OrderView);
-            Tap("moreOptionsButton");
+            MoreOptions();
             Type("orderDiscount", "10");
             var before = Text("subTotal");
             Tap("updateDiscountButton");
@@ -213,7 +221,7 @@ namespace App4Sales.Tests
         public void DiscardingTheOrderMovesItToTheDeletedOrders()
         {
             OpenOrder();
-            Tap("moreOptionsButton");
+            MoreOptions();
             Tap("deleteOrder");
             Answer("confirm");
 
@@ -225,7 +233,7 @@ namespace App4Sales.Tests
         public void PicturesFromThePickerAndTheCameraAreKeptOnlyWithDone()
         {
             OpenOrder();
-            Tap("moreOptionsButton");
+            MoreOptions();
             Tap("addAttachments");
             Screen<OrderAttachmentsView>();
             Tap("addButton");
@@ -243,7 +251,7 @@ namespace App4Sales.Tests
 
             // A cancel leaves the order's own list as it was.
             Screen<OrderView>();
-            Tap("moreOptionsButton");
+            MoreOptions();
             Tap("addAttachments");
             Screen<OrderAttachmentsView>();
             Tap("addButton");
@@ -260,18 +268,18 @@ namespace App4Sales.Tests
         {
             OpenOrder();
             Tap("signatureButton");
+            Screen<SignatureView>();
             var pad = OnMainThread(() => (Xamarin.Controls.SignaturePadView)ActivityThread.FindView("signatureView"));
             ActivityThread.Do(() => pad.Draw(new[] { new System.Drawing.PointF(1, 1), new System.Drawing.PointF(5, 5) }));
             Tap("btnSaveSignature");
 
             Assert.NotNull(Until(() => Orders.Order.SignatureBase64));
             Assert.Equal(2, Orders.Order.SignatureDrawingPoints.Length);
-            Assert.Equal(Android.Views.ViewStates.Visible, OnMainThread(() => ActivityThread.FindView("signatureIndicator").Visibility));
+            Assert.NotNull(Until(() => ActivityThread.Top is OrderView && ActivityThread.FindView("signatureIndicator").Visibility == Android.Views.ViewStates.Visible ? "shown" : null));
 
             var tee = Mvx.IoCProvider.Resolve<IItemService>().GetItemByCode("A100").Result;
             ActivityThread.Do(async () => await Orders.UpdateQuantity(tee));
-            Assert.Null(OnMainThread(() => Orders.Order.SignatureBase64));
-            Assert.True(OnMainThread(() => Orders.Order.NewSignatureRequired));
+            Assert.Null(Until(() => Orders.Order.NewSignatureRequired ? Orders.Order : null).SignatureBase64);
         }
     }
 }
