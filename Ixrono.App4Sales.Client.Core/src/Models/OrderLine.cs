@@ -39,7 +39,7 @@ namespace Ixrono.App4Sales.Client.Core.Models
 			{
 				// A zero base price would make the division below throw, so it reports no discount
 				// instead.
-				if (CustomerPriceWithoutDiscount == (decimal)0)
+				if (CustomerPriceWithoutDiscount == 0)
 					return 0;
 
 				// formule: (customer price - price) * 100 / customer price

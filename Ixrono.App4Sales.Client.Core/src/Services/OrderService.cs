@@ -1066,8 +1066,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
                 Orders.Add(Order);
             }
 
-            var orderLine = Order.OrderLines?.FirstOrDefault(x => x.Item?.ItemCode == item.ItemCode);
-            return orderLine;
+            return Order.OrderLines?.FirstOrDefault(x => x.Item?.ItemCode == item.ItemCode);
         }
 
         private bool IsOutstandingItem(ItemBase item)

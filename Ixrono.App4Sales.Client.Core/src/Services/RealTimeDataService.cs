@@ -168,8 +168,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
                     OrderTypeId = orderType
                 };
 
-                var prices = await Post<GetPriceForItemsRequest, List<RealTimeItemPrice>>(Routes.GetPriceForItems, priceForItemsRequest);
-                return prices;
+                return await Post<GetPriceForItemsRequest, List<RealTimeItemPrice>>(Routes.GetPriceForItems, priceForItemsRequest);
             }
             catch (RestException re)
             {
@@ -191,8 +190,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
                 {
                     ItemCodes = itemCodes
                 };
-                var deliveryDates = await Post<GetDeliveryDatesRequest, List<ItemDeliveryDate>>(Routes.GetDeliveryDates, request);
-                return deliveryDates;
+                return await Post<GetDeliveryDatesRequest, List<ItemDeliveryDate>>(Routes.GetDeliveryDates, request);
             }
             catch (RestException re)
             {
@@ -307,8 +305,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
                     CommandType = cmdType,
                     Parameters = parameters
                 };
-                var response = await Post<CommandRequest, CommandResponse>(Routes.Command, request);
-                return response;
+                return await Post<CommandRequest, CommandResponse>(Routes.Command, request);
             }
             catch (Exception ex)
             {
@@ -327,8 +324,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
 
             try
             {
-                var response = await ExecuteCommand("OptA4SGetRelation", "1", new Dictionary<string, string> { { "id", customerGuid.ToString() } });
-                return response;
+                return await ExecuteCommand("OptA4SGetRelation", "1", new Dictionary<string, string> { { "id", customerGuid.ToString() } });
             }
             catch (Exception ex)
             {
@@ -352,8 +348,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
                 }
 
                 var request = new OcrRequest { File = file };
-                var result = await _restService.Post<OcrAnalysisResult>(Routes.OcrAnalyze, request);
-                return result;
+                return await _restService.Post<OcrAnalysisResult>(Routes.OcrAnalyze, request);
             }
             catch (Exception ex)
             {
@@ -373,8 +368,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
                 {
                     CreditCard = creditCard
                 };
-                var result = await Post<CreditCardRequest, CreditCardResponse>(Routes.SendCreditCard, request);
-                return result;
+                return await Post<CreditCardRequest, CreditCardResponse>(Routes.SendCreditCard, request);
             }
             catch (Exception ex)
             {
@@ -484,8 +478,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
 
             try
             {
-                var response = await _restService.Post<TResponse>(route, request);
-                return response;
+                return await _restService.Post<TResponse>(route, request);
             }
             finally
             {
@@ -530,8 +523,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
 
             try
             {
-                var response = await _restService.Get<TResponse>(route, parameters);
-                return response;
+                return await _restService.Get<TResponse>(route, parameters);
             }
             finally
             {

@@ -307,7 +307,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
 
         public virtual async Task<bool> OnBackPressed()
         {
-            return await Task.FromResult(false);
+            return false;
         }
 
         public async Task LoadMenu()

@@ -78,7 +78,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         {
             // Back is always reported as handled; the view closes only if the user confirms in the
             // dialog.
-            ShowConfirmDialog("ChangesAreLost".Translate(), null, new System.Action<bool>(async obj =>
+            ShowConfirmDialog("ChangesAreLost".Translate(), null, async obj =>
             {
                 if (obj)
                 {
@@ -90,9 +90,9 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                     }
                     await NavigationService.Close(this);
                 }
-            }));
+            });
 
-            return await Task.FromResult(true);
+            return true;
         }
 
         public async Task Save()

@@ -445,7 +445,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                  {
                      // Each field gets a popup showing its value, titled with the translated
                      // prefix and the field name.
-                     x.ShowDescription = new Action(() => { base.ShowInfoConfirm(x.Value, "ShowFreeFieldPopUpTitle".Translate() + " " + x.Name); });
+                     x.ShowDescription = () => { base.ShowInfoConfirm(x.Value, "ShowFreeFieldPopUpTitle".Translate() + " " + x.Name); };
                  });
             RaisePropertyChanged(() => FreeFields);
             RaisePropertyChanged(() => FreeFieldsCaption);

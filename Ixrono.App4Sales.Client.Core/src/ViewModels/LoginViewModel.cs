@@ -114,7 +114,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         /// </summary>
         public override async Task<bool> OnBackPressed()
         {
-            return await Task.FromResult(true);
+            return true;
         }
     }
 }
