@@ -27,7 +27,7 @@ namespace Ixrono.App4Sales.Client.Droid
 
             if (!(currentActivity is IMvxView currentView))
             {
-                return await Task.FromResult(false);
+                return false;
             }
 
             // The view model to close may not be the top one; its activity is then looked up by
@@ -38,14 +38,14 @@ namespace Ixrono.App4Sales.Client.Droid
 
                 if (currentActivity == null)
                 {
-                    return await Task.FromResult(false);
+                    return false;
                 }
             }
 
             // Finishing the activity closes it; the base presenter's close logic is not called.
             currentActivity.Finish();
 
-            return await Task.FromResult(true);
+            return true;
         }
 
         /// <summary>

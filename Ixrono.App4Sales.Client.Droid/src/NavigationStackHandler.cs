@@ -46,7 +46,7 @@ namespace Ixrono.App4Sales.Client.Droid
 
             _applicationcontext.StartActivity(intent);
 
-            return await Task.FromResult(true);
+            return true;
         }
 
         private Type GetViewType(string viewName)

@@ -62,13 +62,11 @@ namespace Ixrono.App4Sales.Client.Droid.Extensions
             // null, falls back to a text cell.
             if (header.Type == "img")
             {
-                var v = View.Inflate(row.Context, Resource.Layout.OrderLines_CellImage, null) as ImageView;
-                return v;
+                return View.Inflate(row.Context, Resource.Layout.OrderLines_CellImage, null) as ImageView;
             }
             else
             {
-                var tv = row.GetTextView(header.Alignment, null, resourceId, header.Bold);
-                return tv;
+                return row.GetTextView(header.Alignment, null, resourceId, header.Bold);
             }
         }
 

@@ -149,13 +149,13 @@ namespace Ixrono.App4Sales.Client.Droid.Services
                         return new Size(screenWidth, screenHeight);
                     }
 
-                    float ratio = (float)bitmap.Width / (float)bitmap.Height;
+                    float ratio = (float)bitmap.Width / bitmap.Height;
 
                     // The height leaves 70 dp on tablets and 62 dp on phones. Example: screen 1920
                     // px, 186 px reserved gives 1734 px; a 4:3 image then gets width 2312.
                     int heightBitmap = screenHeight - (IsTablet ? ContextExtensions.DpToPx(activity, 70) : ContextExtensions.DpToPx(activity, 62));
 
-                    int widthBitmap = (int)((float)heightBitmap * ratio);
+                    int widthBitmap = (int)(heightBitmap * ratio);
 
                     //if the with of the bitmap is higher than the screen width or 
                     //if it is at least the screen width minus the given margin
