@@ -55,7 +55,7 @@ namespace Ixrono.App4Sales.Client.Core.Dtos
                         }).ToList()
                     },
                     AlternateAddress = GetAlternativeAddress(order.DeliveryAddress),
-                    ContactPerson = GetcontactRequest(order.ContactPerson)
+                    ContactPerson = GetContactRequest(order.ContactPerson)
                 }
             };
 
@@ -107,7 +107,7 @@ namespace Ixrono.App4Sales.Client.Core.Dtos
             };
         }
 
-        private static ContactRequest GetcontactRequest(ContactPerson contactPerson)
+        private static ContactRequest GetContactRequest(ContactPerson contactPerson)
         {
             if (contactPerson == null)
             {

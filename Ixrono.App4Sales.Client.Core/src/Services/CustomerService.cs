@@ -93,17 +93,17 @@ namespace Ixrono.App4Sales.Client.Core.Services
                 // customers get Index 0, 1 and 2 for 100, 100 and 50 of them. The loop stops once
                 // currentIndex * 100 reaches the count; an empty list leaves all indexes
                 // untouched.
-                while (customers.Count > currentIndex * 100)
+                while (customers.Count > currentIndex * BatchSize)
                 {
                     //Set the index of the Customers == match the index in the storage because json structure.
-                    customers.Skip(currentIndex * 100).Take(100).ToList().ForEach(x => x.Index = currentIndex);
+                    customers.Skip(currentIndex * BatchSize).Take(BatchSize).ToList().ForEach(x => x.Index = currentIndex);
                     currentIndex += 1;
                 }
 
                 // The batch size of 100 has to match the block size used for Index above, because
                 // GetCustomerByIndex opens the stored list named by that Index and looks for the
                 // customer inside it.
-                if (await StorageService.StoreBatchAsync(customers, Folder.Customers, 100))
+                if (await StorageService.StoreBatchAsync(customers, Folder.Customers, BatchSize))
                 {
                     // The lite list is only rewritten after the full batch was stored, so a failed
                     // full store leaves the lite list unchanged and returns false.
@@ -254,11 +254,11 @@ namespace Ixrono.App4Sales.Client.Core.Services
             // The batch file is chosen by customer.Index, so a customer whose Index was never set
             // goes into batch 0. The removal by Guid keeps each customer at most once in the
             // batch.
-            var customers2 = await StorageService.GetObjectAsync<List<Customer>>(Folder.Customers, customer.Index.ToString(), false);
-            customers2.RemoveAll(x => x.CustomerGuid == customer.CustomerGuid);
+            var customerBatch = await StorageService.GetObjectAsync<List<Customer>>(Folder.Customers, customer.Index.ToString(), false);
+            customerBatch.RemoveAll(x => x.CustomerGuid == customer.CustomerGuid);
             if (update)
-                customers2.Add(customer);
-            await StorageService.StoreObjectAsync(customers2, Folder.Customers, customer.Index.ToString(), false);
+                customerBatch.Add(customer);
+            await StorageService.StoreObjectAsync(customerBatch, Folder.Customers, customer.Index.ToString(), false);
 
             // We need to clear the cache as we may have just modified this Customer.
             StorageService.RemoveFromCache(customer.CustomerGuid.ToString());

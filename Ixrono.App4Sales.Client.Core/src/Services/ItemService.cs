@@ -170,7 +170,7 @@ namespace Ixrono.App4Sales.Client.Core.Services
 
         public async Task<bool> StoreFreeFields(List<FreeFields> freeFields)
         {
-            return await StorageService.StoreBatchAsync(freeFields, Folder.ItemsFreeFields, 100);
+            return await StorageService.StoreBatchAsync(freeFields, Folder.ItemsFreeFields, BatchSize);
         }
 
         public async Task<Dictionary<int, MatrixBase>> GetMatrixDictionary()

@@ -259,8 +259,7 @@ namespace Ixrono.App4Sales.Client.Core.Utils
                 {
                     if (shouldHaveOrderNumber)
                     {
-                        var value2 = file.Value;
-                        var storedOrder = JsonConvert.DeserializeObject<StoredOrder>(value2);
+                        var storedOrder = JsonConvert.DeserializeObject<StoredOrder>(file.Value);
                         if (string.IsNullOrWhiteSpace(storedOrder?.Order?.OrderNumber))
                         {
                             continue;

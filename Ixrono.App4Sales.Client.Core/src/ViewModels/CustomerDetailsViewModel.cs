@@ -561,7 +561,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
 		{
 			// A missing coordinate is passed as 0; a false result means no navigation app
 			// answered.
-			if (!Mvx.IoCProvider.Resolve<INavigationPlugin>().OpenNavigationApp<CustomerDetailsViewModel>((double) (Customer.Longitude??0), (double) (Customer.Latitude ?? 0), Customer?.VisitAddress))
+			if (!Mvx.IoCProvider.Resolve<INavigationPlugin>().OpenNavigationApp<CustomerDetailsViewModel>(Customer.Longitude ?? 0, Customer.Latitude ?? 0, Customer?.VisitAddress))
             {
                 //ok, so we never received the intent back from the external app. Well, lets just assume the user cancelled it on purpose...
                 MemoryCache.Remove(nameof(CustomerDetailsViewModel));
