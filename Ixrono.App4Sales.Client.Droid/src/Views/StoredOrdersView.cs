@@ -108,7 +108,7 @@ namespace Ixrono.App4Sales.Client.Droid.Views
             // used as the tab position, so it must match the list order above.
             vm.ContextChanged += (obj, e) =>
             {
-                var index = (int)((obj as OrdersListViewModel).Index);
+                var index = (obj as OrdersListViewModel).Index;
                 tab.GetTabAt(index).SetText((obj as A4SViewModelBase).Title);
             };
 
