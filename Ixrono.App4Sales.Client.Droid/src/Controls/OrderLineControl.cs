@@ -175,25 +175,25 @@ namespace Ixrono.App4Sales.Client.Droid.Controls
          // The map is rebuilt on every draw. It holds one control per header name, and LoadData
          // fills only controls found here.
          _controls = new Dictionary<string, View>();
-         foreach (var a in OrderHeaders)
+         foreach (var header in OrderHeaders)
          {
             try
             {
                // ExtraColumn never gets a control in this row.
-               if (a.Name.IsEquals("ExtraColumn"))
+               if (header.Name.IsEquals("ExtraColumn"))
                   continue;
 
                // When two headers share a name, only the first gets a column.
-               if (_controls.ContainsKey(a.Name))
+               if (_controls.ContainsKey(header.Name))
                   continue;
 
-               var control = TableRow.GetColumn(a, Resource.Layout.item_order_line_column_text);
+               var control = TableRow.GetColumn(header, Resource.Layout.item_order_line_column_text);
                if (control != null)
                {
                   // controlNum counts only columns actually added, so skipped or failed headers
                   // leave no gap in the index.
-                  control.SetWidth(this, a, 50, controlNum);
-                  _controls.Add(a.Name, control);
+                  control.SetWidth(this, header, 50, controlNum);
+                  _controls.Add(header.Name, control);
                   TableRow.AddView(control);
                   controlNum++;
                }

@@ -344,27 +344,23 @@ namespace Ixrono.App4Sales.Client.Droid.Views
         {
             var fragment = Fragments.ElementAt(position);
 
-            var tempViewModel = fragment.ViewModel as OrderTypeViewModel;
+            var viewModel = fragment.ViewModel as OrderTypeViewModel;
 
-            if (tempViewModel.SettingsService.OrderSettings.UseMobileView)
+            if (viewModel.SettingsService.OrderSettings.UseMobileView)
             {
-                var fragmentMvxRemake = new OrderTypeMobileFragment()
+                return new OrderTypeMobileFragment()
                 {
                     ViewModel = fragment.ViewModel as OrderTypeMobileViewModel,
                     ActionModeHandler = this.ActionModeHandler
                 };
-
-                return fragmentMvxRemake;
             }
             else
             {
-                var fragmentMvx = new OrderTypeFragment()
+                return new OrderTypeFragment()
                 {
-                    ViewModel = tempViewModel,
+                    ViewModel = viewModel,
                     ActionModeHandler = ActionModeHandler
                 };
-
-                return fragmentMvx;
             }
         }
 
