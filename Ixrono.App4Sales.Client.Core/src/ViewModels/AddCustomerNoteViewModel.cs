@@ -149,7 +149,7 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
         /// </summary>
         private CustomerNote Create()
         {
-            var note = new CustomerNote
+            return new CustomerNote
             {
                 Date = Date,
                 Message = Message,
@@ -165,8 +165,6 @@ namespace Ixrono.App4Sales.Client.Core.ViewModels
                 // A retry keeps the id of the first try, so its offline copy is overwritten.
                 InternalNoteId = _internalNoteId ??= Guid.NewGuid()
             };
-
-            return note;
         }
     }
 }
